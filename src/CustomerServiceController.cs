@@ -1,0 +1,66 @@
+using UnityEngine;
+using System.IO;
+
+/// <summary>
+/// 客服控制器
+/// </summary>
+public class CustomerServiceController: MonoBehaviour {
+	static public CustomerServiceController Init;
+	GameObject WebViewObject;
+
+	void Awake(){
+		if (Init == null) {
+			Init = this;
+		}
+	}
+	
+	static public void Show(){
+		string STar =GlobeClass.GetBrand_FilePath()+"/contactcus.html";
+		// The canvas is only created when the brand's contact page exists on disk.
+		if( File.Exists(STar) ){
+			GameObject Obj = Instantiate(Resources.Load("CustomerServiceCanvas")) as GameObject;
+		}else{
+			UguiMessageBox.Show ("提示", "暂无联系方式");
+		}
+	}
+
+	void Start () {
+		string STar =GlobeClass.GetBrand_FilePath()+"/contactcus.html";
+		// Margins scale from a 1024-wide layout: on a 2048-wide screen the side inset is 624 and
+		// the content 440 high, centred vertically.
+		int Value = Mathf.FloorToInt(312f * UniWebViewHelper.screenWidth / 1024f);
+		int ValueV2=Value;
+		float ScalePath =UniWebViewHelper.screenWidth / 1024f;
+		float ValueV1 = ScalePath * 220;
+		int TopValue =Mathf.FloorToInt((UniWebViewHelper.screenHeight - ValueV1) / 2);
+		int DownValue =TopValue;
+		WebViewObject = WebViewController.LoadNetUrl (STar, new UniWebViewEdgeInsets(TopValue, Value, DownValue, ValueV2), OnReceivedMessage, null, OnWebViewShouldClose);
+	}
+
+	//回调
+	private void OnReceivedMessage(UniWebView webView, UniWebViewMessage message){
+		if (string.Equals(message.path, "OpenUrl")) {
+			string STar =message.args["URL"];
+			if( STar!=string.Empty ){
+				Application.OpenURL (STar);
+			}
+		}else if (string.Equals(message.path, "OpenWWW")) {
+			string STar =message.args["URL"];
+			if( STar!=string.Empty ){
+				// OpenWWW receives a bare host and gets the http scheme prepended.
+				Application.OpenURL ("http://"+STar);
+			}
+		}
+	}
+
+	//关闭回调
+	private bool OnWebViewShouldClose(UniWebView webView){
+		// Returning false keeps the web view from closing itself; Close is the only way out.
+		return false;
+	}
+
+	public void Close(){
+		WebViewController.Close (WebViewObject);
+		Destroy (gameObject);
+	}
+}

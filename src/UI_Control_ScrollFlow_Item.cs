@@ -1,0 +1,44 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+
+public class UI_Control_ScrollFlow_Item : MonoBehaviour {
+
+	private UI_Control_ScrollFlow parent;
+
+	[HideInInspector]
+	public RectTransform rect;
+	public Image img;
+	public float v;
+	private Vector3 p;
+	private Vector3 s;
+	public float sv;
+	private Color color;
+
+	public void Init(UI_Control_ScrollFlow _parent)
+	{
+		rect=GetComponent<RectTransform>();
+		img=GetComponent<Image>();
+		this.parent=_parent;
+		color=img.color;
+	}
+	/// <summary>
+	/// v accumulates the drag offset; x position, alpha and uniform scale all come from v through
+	/// the parent. Init must run first.
+	/// </summary>
+	public void Drag(float value)
+	{
+		v += value;
+		p= rect.localPosition;
+		p.x=parent.GetPosition(v);
+		rect.localPosition=p;
+		color.a=parent.GetApa(v);
+		img.color=color;	
+		sv=parent.GetScale(v);
+		s.x=sv;
+		s.y=sv;
+		s.z=1;
+		rect.localScale=s;
+		
+	}
+}
