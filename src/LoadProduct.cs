@@ -849,7 +849,7 @@ public class LoadProduct : MonoBehaviour
         }
         // A repeat click on the product already selected skips the reload and only re-applies the
         // current texture to the active tool.
-        if (TextureController.UserTexture.SelectTextureName != id)
+        if (!GlobeClass.Products.ContainsKey(id) || TextureController.UserTexture.SelectTextureName != GlobeClass.Products[id].Title)
         {
             if (GlobeClass.Products.ContainsKey(id))
             {
@@ -873,10 +873,10 @@ public class LoadProduct : MonoBehaviour
                     int w = LoadTexture.texture.width;
                     int h = LoadTexture.texture.height;
                     // The product is reported to the server only when the current texture is
-                    // missing or has a different name than this id.
+                    // missing or has a different name than this product's Title.
                     if (TextureController.UserTexture.SelectTexture != null)
                     {
-                        if (TextureController.UserTexture.SelectTexture.name != id)
+                        if (TextureController.UserTexture.SelectTexture.name != data.Title)
                         {
                             //把产品信息发送至服务器
                             SendMessageToServer.SendProductMessage(id);

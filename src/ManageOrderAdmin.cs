@@ -213,7 +213,7 @@ public class ManageOrderAdmin : MonoBehaviour {
             SceneImage.sprite = MOB.MinImage;
             NumberText.text = "订单编号：" + MOB.OrderNumber;
             TimeText.text = "下单时间：" + MOB.OrderTime;
-            WayText.text = "提货方式：" + (MOB.OrderWay == "0" ? "物流" : "自提");
+            WayText.text = "提货方式：" + MOB.OrderWay;
             JSSizeText.text = "实际尺寸：" + MOB.JSSize;
             JSTotalText.text = "实际预估价格（包含其他费用）：" + MOB.JSTotal;
             TotalText.text = "合计：" + MOB.OrderTotal;

@@ -39,6 +39,7 @@ public class ManageOrderBase : MonoBehaviour {
         // The stored OrderWay is the display text, not the raw "0"/other code, so readers of this
         // field get the label.
         OrderWay = _orderWay == "0" ? "物流" : "自提";
+        OrderTotal = _orderTotal;
         OrderPay = _orderPay;
         // The raw state code is kept, while the label is only put on screen, so callers can
         // convert it themselves.

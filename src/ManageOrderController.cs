@@ -165,6 +165,7 @@ public class ManageOrderController : MonoBehaviour
         JSQTotal = OrderWindows.FindChild("JSQ/Total").GetComponent<Text>();
         LightToggle = OrderWindows.Find("Other/Light/Toggle").GetComponent<Toggle>();
         LightPriceText = OrderWindows.Find("Other/Light/Toggle/Label").GetComponent<Text>();
+        DeleteProductSwitch = OrderWindows.Find("Product/DeleteSwitch").GetComponent<Toggle>();
         // The fees start at "0" so the float parsing in CalculateTotal gets a number.
         OtherExpenses.text = "0";//加载新客户时金额重置
         InstallationInput.text = "0";

@@ -127,6 +127,7 @@ public class ManagePaving : MonoBehaviour {
             WWW NetworkObject = new WWW(GlobeClass.NetworkApi, message);
            UguiWaitingBox.Show("处理中...", NetworkObject, (ResultWWW) =>
             {
+               UguiWaitingBox.Close();
                if (string.IsNullOrEmpty(ResultWWW.error))
                 {
                     // On success the reply is "1*bindingUrl*addUrl*qrId*priceRatio"; "-1" carries

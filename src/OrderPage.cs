@@ -159,8 +159,7 @@ public class OrderPage : PageListBase
         {
             if (ItemsIndex < Items.Count)
             {
-                // Reads Items at the slot index i, while the end check uses ItemsIndex.
-                OrderData OD = (OrderData)Items[i];//强制转换类型
+                OrderData OD = (OrderData)Items[ItemsIndex];//强制转换类型
                 GameObjectItems[i].name = OD.OrderId;//修改组件名
                 LoadTexture = new WWW(OD.OrderMinImage);//创建WWW类，加载方案的渲染图
                 yield return LoadTexture;

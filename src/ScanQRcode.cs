@@ -280,7 +280,7 @@ public class ScanQRcode : MonoBehaviour
                                 // Irregular paving with the separate type opens the irregular
                                 // panel only for "public" products. Other product types in that
                                 // case get no message.
-                                if(TextureController.UserTexture.PavingType==PavingMethod.Irregular&&TextureController.UserTexture.PM == PaveType.SeparateType )
+                                if(TextureController.UserTexture.PavingType==PavingMethod.Irregular&&TextureController.UserTexture.PM == ProductModel.Solution )
                                 {
                                     if (LoadProduct.LoadProductObject.ProductType == "public")
                                     {
