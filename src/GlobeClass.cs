@@ -209,11 +209,6 @@ public static class GlobeClass
                 modes[number][Attr(product, "id")] = Attr(product, "type");
             }
         }
-        //当前场景没有记录时没有可用产品
-        if (OpenSceneName != string.Empty && !modes.ContainsKey(OpenSceneName))
-        {
-            modes.Add(OpenSceneName, new Dictionary<string, string>());
-        }
         ProductInMode = modes;
     }
 
