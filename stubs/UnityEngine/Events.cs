@@ -17,6 +17,7 @@ namespace UnityEngine.Events
         internal string MethodName;
         internal bool HasArgument;
         internal Object Argument;
+        internal string StringArgument;
 
         internal static GameObject ObjectOf(Object o)
         {
@@ -67,7 +68,7 @@ namespace UnityEngine.Events
                 {
                     Type pt = ps[0].ParameterType;
                     GameObject arg = ObjectOf(Argument);
-                    object value = null;
+                    object value = StringArgument;
                     if (!ReferenceEquals(arg, null))
                         value = pt == typeof(GameObject) || pt == typeof(Object) ? (object)arg : arg.GetComponent(pt);
                     args = new[] { value };
@@ -80,7 +81,7 @@ namespace UnityEngine.Events
 
         internal PersistentCall Remap(Func<Object, Object> remap)
         {
-            return new PersistentCall { Target = remap(Target), TypeName = TypeName, MethodName = MethodName, HasArgument = HasArgument, Argument = remap(Argument) };
+            return new PersistentCall { Target = remap(Target), TypeName = TypeName, MethodName = MethodName, HasArgument = HasArgument, Argument = remap(Argument), StringArgument = StringArgument };
         }
     }
 

@@ -145,7 +145,7 @@ namespace UnityEngine
             if (f != null) f.SetValue(c, v); else p.SetValue(c, v, null);
         }
 
-        // "<objectPath>:<ComponentType>.<Method>(<argPath>)", several separated by ';'.
+        // "<objectPath>:<ComponentType>.<Method>(<argPath>)", several separated by ';'; ('text') passes a string constant.
         static void AddListeners(UnityEventBase ev, string value, GameObject self, GameObject root)
         {
             foreach (string raw in value.Split(';'))
@@ -164,7 +164,8 @@ namespace UnityEngine
                     TypeName = sig.Substring(0, dot),
                     MethodName = sig.Substring(dot + 1),
                     HasArgument = argPath.Length > 0,
-                    Argument = argPath.Length > 0 ? Resolve(argPath, self, root) : null
+                    Argument = argPath.Length > 0 && argPath[0] != '\'' ? Resolve(argPath, self, root) : null,
+                    StringArgument = argPath.Length > 1 && argPath[0] == '\'' ? argPath.Trim('\'') : null
                 };
                 Component target = call.FindComponent();
                 if (ReferenceEquals(target, null)) throw new InvalidDataException("listener '" + s + "': no " + call.TypeName + " on the target");
