@@ -16,6 +16,35 @@ public static class Player
     static readonly Queue<string> Lines = new Queue<string>();
     static bool InputEnded;
 
+    static bool hooked;
+
+    // Unity's part at start: the UI scenes get their objects, then the sign-in stand-in (once).
+    public static void Start(string dataVersion)
+    {
+        if (!hooked)
+        {
+            hooked = true;
+            // Unity's scene loading: the UI scenes the code loads by name get their root objects from Scenes/<name>.xml.
+            string scenes = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Scenes");
+            SceneManager.sceneLoaded += (scene, mode) =>
+            {
+                string file = Path.Combine(scenes, scene.name + ".xml");
+                if (File.Exists(file))
+                {
+                    EngineHost.LoadView(file);
+                }
+            };
+        }
+
+        // The sign-in, once: the default account, its two databases, then Login checks the data files.
+        Console.WriteLine("data: " + Application.persistentDataPath);
+        DataHelper.CreateAllSceneDataBase();
+        UserDataHelper.CreatUserSceneDataBase();
+        SceneManager.LoadScene("Login");
+        EngineHost.Step(FrameSeconds);
+        FileDownloaded.Init.TestingFiles(dataVersion);
+    }
+
     public static int Main(string[] args)
     {
         Console.OutputEncoding = new UTF8Encoding(false);
@@ -26,24 +55,7 @@ public static class Player
         }
         string dataVersion = args[0];
 
-        // Unity's scene loading: the UI scenes the code loads by name get their root objects from Scenes/<name>.xml.
-        string scenes = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Scenes");
-        SceneManager.sceneLoaded += (scene, mode) =>
-        {
-            string file = Path.Combine(scenes, scene.name + ".xml");
-            if (File.Exists(file))
-            {
-                EngineHost.LoadView(file);
-            }
-        };
-
-        // The sign-in, once: the default account, its two databases, then Login checks the data files.
-        Console.WriteLine("data: " + Application.persistentDataPath);
-        DataHelper.CreateAllSceneDataBase();
-        UserDataHelper.CreatUserSceneDataBase();
-        SceneManager.LoadScene("Login");
-        EngineHost.Step(FrameSeconds);
-        FileDownloaded.Init.TestingFiles(dataVersion);
+        Start(dataVersion);
 
         Thread reader = new Thread(ReadInput);
         reader.IsBackground = true;
@@ -150,7 +162,7 @@ public static class Player
         }
     }
 
-    static GameObject Find(string path)
+    public static GameObject Find(string path)
     {
         GameObject go = EngineHost.Find(path);
         if (go == null)
@@ -165,7 +177,7 @@ public static class Player
         return go;
     }
 
-    static void Click(string path)
+    public static void Click(string path)
     {
         GameObject go = Find(path);
         if (go == null)
@@ -193,7 +205,7 @@ public static class Player
         }
     }
 
-    static void TypeText(string path, string text)
+    public static void TypeText(string path, string text)
     {
         GameObject go = Find(path);
         if (go == null)
