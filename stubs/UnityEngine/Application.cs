@@ -33,8 +33,9 @@ namespace UnityEngine
         public static bool runInBackground { get; set; }
         public static bool isMobilePlatform { get { return false; } }
 
-        // There is no browser: the URL is logged.
-        public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
+        // There is no browser: the URL is logged and kept as the last one opened.
+        public static string LastOpenedURL;
+        public static void OpenURL(string url) { LastOpenedURL = url; Debug.Log("Application.OpenURL: " + url); }
 
         public static void Quit() { Debug.Log("Application.Quit"); }
     }
