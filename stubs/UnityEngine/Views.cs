@@ -214,6 +214,7 @@ namespace UnityEngine
                 float[] v = Floats(s, 4, 4);
                 return new RectOffset((int)v[0], (int)v[1], (int)v[2], (int)v[3]);
             }
+            if (t == typeof(RenderTexture)) { float[] v = Floats(s, 2, 2); return new RenderTexture((int)v[0], (int)v[1], 24); }
             if (t.IsArray)
             {
                 string[] parts = s.Split(';').Select(x => x.Trim()).Where(x => x.Length > 0).ToArray();
