@@ -13,6 +13,10 @@ public class DatabaseTests
         DataHelper.CreateAllSceneDataBase();
         Assert.True(DataHelper.SetUserInformation("demo001", "20", "1111", "2099-01-01", "1", "", ""));
         Assert.Equal("1", DataHelper.GetRole("demo001"));
+        Assert.Equal("1111", DataHelper.GetPermissions("demo001"));
+        Assert.Equal("2099-01-01", DataHelper.GetExptime("demo001"));
+        Assert.Equal(new[] { "20", "" }, DataHelper.GetBrand("demo001"));
+        Assert.Null(DataHelper.GetBrand("nobody"));
         Assert.True(DataHelper.ExecuteNonQuery("update dbversion set version='1.1' where id=1"));
         DataHelper.CreateAllSceneDataBase();
         Assert.Equal("1.2", DataHelper.SelectDataBase("select version from dbversion where id=1").Rows[0][0].ToString());
