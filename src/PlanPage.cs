@@ -260,6 +260,7 @@ public class PlanPage : PageListBase
                 }
                 else
                 {
+                    UguiWaitingBox.Close();
                     UguiMessageBox.Show("提示", "该场景文件已经更新，无法还原方案！");
                 }
             }
