@@ -39,6 +39,12 @@ namespace UnityEngine
             Engine.ProcessDestroyQueue();
         }
 
+        // A tap on the screen: Input.GetMouseButtonDown(0) is true during the next frame.
+        public static void Tap()
+        {
+            Input.s_DownFrame = Time.frameCount + 1;
+        }
+
         // Steps 0.02 s frames, sleeping ~10 ms real time between them, until the condition holds; false on timeout.
         public static bool RunUntil(Func<bool> condition, float timeoutSeconds = 10f)
         {
@@ -63,6 +69,7 @@ namespace UnityEngine
             Resources.ClearCache();
             AssetBundle.ClearAll();
             Time.ResetTime();
+            Input.s_DownFrame = -1;
         }
 
         // Reads a view file and instantiates it into the active scene (Awake of its active components runs).
