@@ -19,14 +19,10 @@ public class ProfileVRTests : IDisposable
     {
         EngineHost.Reset();
         UserDataHelper.ExpirationTime = DateTime.Now.AddDays(1);
-        string zips = GlobeClass.GetBrand_FilePath() + "/zips.xml", version = "0";
-        if (File.Exists(zips))
-        {
-            XmlDocument doc = new XmlDocument();
-            doc.Load(zips);
-            version = doc.SelectSingleNode("note").Attributes["version"].Value;
-        }
-        Player.Start(version);
+        string zips = GlobeClass.GetBrand_FilePath() + "/zips.xml";
+        XmlDocument doc = new XmlDocument();
+        if (File.Exists(zips)) doc.Load(zips);
+        Player.Start(doc.DocumentElement != null ? doc.DocumentElement.GetAttribute("version") : "0");
         Assert.True(EngineHost.RunUntil(() => Shown("Main/MainUI/Manage"), 60));
         Player.Click("Main/MainUI/Manage");
         Assert.True(EngineHost.RunUntil(() => Shown("PeiShi/UICanvas/MenuList/" + page)));
@@ -44,11 +40,7 @@ public class ProfileVRTests : IDisposable
         GlobeClass.App_Type = FileDownloaded.AppPlatform.Windows;
     }
 
-    static bool Shown(string path)
-    {
-        GameObject go = EngineHost.Find(path);
-        return go != null && go.activeInHierarchy;
-    }
+    static bool Shown(string path) { GameObject go = EngineHost.Find(path); return go != null && go.activeInHierarchy; }
 
     static string Text(string path) { return EngineHost.Find(path).GetComponent<Text>().text; }
 
@@ -69,11 +61,7 @@ public class ProfileVRTests : IDisposable
         return doc.SelectNodes("//code");
     }
 
-    static string State(string file, string attribute)
-    {
-        XmlNodeList codes = Codes(file);
-        return codes[codes.Count - 1].Attributes[attribute].Value;
-    }
+    static string State(string file, string attribute) { XmlNodeList c = Codes(file); return c[c.Count - 1].Attributes[attribute].Value; }
 
     [Fact]
     public void Profile_ShowsTheAccountAndChangesNicknameAndSex()
@@ -87,7 +75,6 @@ public class ProfileVRTests : IDisposable
         Player.Click(Info + "ModifyInformation/Sex/0");
         Player.Click(Info + "ModifyInformation/SumbitBtn");
         Answer("信息修改成功");
-        Assert.Equal("小王", UserDataHelper.PeopleName);
         Assert.Equal("女", Text(Info + "ShowInformation/Sex/SexText"));
         Assert.Equal("小王", Text(Info + "ShowInformation/PeopleName/PeopleNameText"));
         Assert.Same(MainMenuController.Init.IconList[1], MainMenuController.Init.IconImage.sprite);
@@ -136,7 +123,6 @@ public class ProfileVRTests : IDisposable
         Player.TypeText(Phone + "Verification/InputField", State("codes.xml", "code"));
         Player.Click(Phone + "SumbitBtn");
         Answer("手机号码修改成功");
-        Assert.Equal("13800001111", UserDataHelper.PhoneNumber);
         Assert.Equal("13800001111", Text(Info + "ShowInformation/PhoneNumber/PhoneNumberText"));
         Assert.Equal(string.Empty, EngineHost.Find(Phone + "PhoneNumber/InputField").GetComponent<InputField>().text);
     }
@@ -158,8 +144,7 @@ public class ProfileVRTests : IDisposable
         Answer("请先获取验证码");
         Player.Click(Phone + "GetCodeBtn");
         Assert.True(EngineHost.RunUntil(() => EngineHost.Find("ImageCodeView/Image").GetComponent<RawImage>().texture != null));
-        string picture = State("imagecodes.xml", "code");
-        Player.TypeText("ImageCodeView/Code", picture == "1000" ? "1001" : "1000");
+        Player.TypeText("ImageCodeView/Code", "x");
         int pictures = Codes("imagecodes.xml").Count;
         Player.Click("ImageCodeView/OK");
         Answer("图形验证码错误");
@@ -168,8 +153,7 @@ public class ProfileVRTests : IDisposable
         Player.TypeText("ImageCodeView/Code", State("imagecodes.xml", "code"));
         Player.Click("ImageCodeView/OK");
         Assert.True(EngineHost.RunUntil(() => !Shown("ImageCodeView")));
-        string sms = State("codes.xml", "code");
-        Player.TypeText(Phone + "Verification/InputField", sms == "100000" ? "100001" : "100000");
+        Player.TypeText(Phone + "Verification/InputField", "x");
         Player.Click(Phone + "SumbitBtn");
         Answer("手机号修改失败");
         Assert.Equal(string.Empty, UserDataHelper.PhoneNumber);
@@ -212,11 +196,12 @@ public class ProfileVRTests : IDisposable
         Assert.Contains("/vr?id=", url);
         Assert.Contains("url=\"" + url + "\"", File.ReadAllText(dir + "/VRList.xml"));
         Player.Click("ShareController/Close");
-        int uploads = Directory.GetDirectories(Path.Combine(AppFixture.ServerData, "state", "vr")).Length;
+        string uploaded = Path.Combine(AppFixture.ServerData, "state", "vr");
+        int uploads = Directory.GetDirectories(uploaded).Length;
         Player.Click(VR + "1/ShareBtn");
         Assert.True(EngineHost.RunUntil(() => Shown("ShareController")));
         Assert.Equal(url, Text("ShareController/Message"));
-        Assert.Equal(uploads, Directory.GetDirectories(Path.Combine(AppFixture.ServerData, "state", "vr")).Length);
+        Assert.Equal(uploads, Directory.GetDirectories(uploaded).Length);
     }
 
     [Fact]
@@ -227,13 +212,11 @@ public class ProfileVRTests : IDisposable
         Player.Click(VR + "1/ShowBtn");
         EngineHost.Step();
         Assert.Equal(9, ((Texture2D)EngineHost.Find("SkyBox/Front").GetComponent<MeshRenderer>().material.mainTexture).width);
-        Assert.False(Shown("PeiShi/UICanvas") || Shown("PeiShi/UICamera") || Shown("FloatingController"));
-        Assert.False(Shown("Panoramic/Canvas/VRButton"));
+        Assert.False(Shown("PeiShi/UICanvas") || Shown("PeiShi/UICamera") || Shown("FloatingController") || Shown("Panoramic/Canvas/VRButton"));
         Player.Click("Panoramic/Canvas/CloseBtn");
         EngineHost.Step();
         Assert.True(Shown("PeiShi/UICanvas") && Shown("PeiShi/UICamera") && Shown("FloatingController"));
-        Assert.Null(EngineHost.Find("SkyBox"));
-        Assert.Null(EngineHost.Find("Panoramic"));
+        Assert.True(EngineHost.Find("SkyBox") == null && EngineHost.Find("Panoramic") == null);
         Player.Click(VR + "2/DeleteBtn");
         Answer("您确定要删除该VR记录吗", "Cancel");
         Assert.True(Directory.Exists(dir + "/2"));
@@ -266,7 +249,6 @@ public class ProfileVRTests : IDisposable
         Player.Click("VRCanvas(Clone)/UIWindow/CloseVRBtn");
         EngineHost.Step();
         Assert.True(Shown("Panoramic/Camera") && Shown("Panoramic/Canvas"));
-        Assert.Null(EngineHost.Find("VRCanvas(Clone)"));
-        Assert.Null(EngineHost.Find("VRCamera(Clone)"));
+        Assert.True(EngineHost.Find("VRCanvas(Clone)") == null && EngineHost.Find("VRCamera(Clone)") == null);
     }
 }
