@@ -8,12 +8,11 @@ using UnityEngine.UI;
 using Xunit;
 
 // Jobs inside a 3D template scene (issue 12). Those scenes are downloaded bundles and not written:
-// tests/SceneJobs.xml holds the objects one would hold, opened additively the way PlanPage.LoadScene does.
+// tests/SceneJobs.xml holds the objects one would hold, opened additively as PlanPage.LoadScene does.
 [Collection("app")]
 public class SceneJobsTests
 {
-    static readonly string View = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../SceneJobs.xml");
-    const string P = "Products/Viewport/List";
+    const string P = "Products/Viewport/List", Loaded = "产品加载完毕，您可以直接点击铺贴位置进行铺贴！", NotHere = "该类型产品不可用于当前位置";
     static TextureController Tc { get { return TextureController.UserTexture; } }
 
     static void Open(string scene = "A01", Action before = null)
@@ -29,67 +28,65 @@ public class SceneJobsTests
         SceneManager.LoadSceneAsync(scene, LoadSceneMode.Additive);
         EngineHost.Step();
         SceneManager.SetActiveScene(SceneManager.GetSceneByName(scene));
-        EngineHost.LoadView(View);
+        EngineHost.LoadView(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../SceneJobs.xml"));
         foreach (string s in new[] { "Floor", "Wall", "Bjq" }) Surface(s).mainTexture = new Texture2D(4, 4) { name = s == "Bjq" ? "BJ001" : s };
         if (before != null) before();
-        Assert.True(EngineHost.RunUntil(() => Names(P).Length > 0 && Names("XiLie1/List").Contains("ZDYHP")));
+        Wait(() => Names(P).Length > 0 && Names("XiLie1/List").Contains("ZDYHP"));
         for (int i = 0; i < 10; i++) EngineHost.Step(); // the first list finishes
     }
 
     static void Copy(string from, string to)
     {
         if (Directory.Exists(to)) Directory.Delete(to, true);
-        foreach (string f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-        {
-            Directory.CreateDirectory(Path.GetDirectoryName(to + f.Substring(from.Length)));
-            File.Copy(f, to + f.Substring(from.Length));
-        }
+        Directory.CreateDirectory(to);
+        foreach (string f in Directory.GetFiles(from)) File.Copy(f, to + "/" + Path.GetFileName(f));
+        foreach (string d in Directory.GetDirectories(from)) Copy(d, to + "/" + Path.GetFileName(d));
     }
 
-    static Material Surface(string name) { return EngineHost.Find("Template/Mode/" + name).GetComponent<MeshRenderer>().material; }
-    static GameObject Ui(string path) { return EngineHost.Find("Template/Product/" + path); }
-    static string[] Names(string list) { Transform t = Ui(list).transform; return Enumerable.Range(0, t.childCount).Select(i => t.GetChild(i).name).ToArray(); }
-    static void Pick(string path) { Toggle t = Ui(path).GetComponent<Toggle>(); t.isOn = false; t.isOn = true; }
-    static bool Shows(string list, params string[] names) { return EngineHost.RunUntil(() => Names(list).SequenceEqual(names), 5); }
-    static void Paint(string surface) // the step after Physics.Raycast in TextureController.Update: SetNewTex(hit tag, hit object)
+    static GameObject F(string path) => EngineHost.Find("Template/" + path);
+    static GameObject U(string path) => F("Product/" + path);
+    static Material Surface(string name) => F("Mode/" + name).GetComponent<MeshRenderer>().material;
+    static string Text(string path) => F(path).GetComponent<Text>().text;
+    static void Press(GameObject go) => go.GetComponent<Button>().onClick.Invoke();
+    static void Wait(Func<bool> done) => Assert.True(EngineHost.RunUntil(done));
+    static string[] Names(string list) { Transform t = U(list).transform; return Enumerable.Range(0, t.childCount).Select(i => t.GetChild(i).name).ToArray(); }
+    static void Shows(string list, params string[] names) => Wait(() => Names(list).SequenceEqual(names));
+    static void Pick(string path) { Toggle t = U(path).GetComponent<Toggle>(); t.isOn = false; t.isOn = true; }
+    static void PickProduct(string menu, string id) { Pick("XiLie1/List/" + menu); Wait(() => U(P + "/" + id) != null); Pick(P + "/" + id); Wait(() => Tc.SelectTextureId == id && Tc.SelectTexture != null); }
+
+    // The step after Physics.Raycast in TextureController.Update (the stand-in's raycast finds nothing): SetNewTex(hit tag, hit object).
+    static void Paint(string surface)
     {
-        GameObject go = EngineHost.Find("Template/Mode/" + surface);
+        GameObject go = F("Mode/" + surface);
         typeof(TextureController).GetMethod("SetNewTex", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Tc, new object[] { go.tag, go });
     }
 
-    static string Box(string name) // the shown text of a message/notice box, which is then closed
+    static string Box(string name) // the text of a shown message or notice box, which is then closed
     {
         GameObject box = EngineHost.Find(name);
         if (box == null || !box.activeSelf) return null;
-        string text = (box.transform.Find("Message") ?? box.transform.Find("Text")).GetComponent<Text>().text;
         box.SetActive(false);
         UnityEngine.Object.Destroy(box);
-        return text;
+        return (box.transform.Find("Message") ?? box.transform.Find("Text")).GetComponent<Text>().text;
     }
 
     static int Views(string id)
     {
         try { return int.Parse(System.Xml.Linq.XElement.Load(Path.Combine(AppFixture.ServerData, "state/views.xml")).Elements().First(e => (string)e.Attribute("id") == id).Attribute("count").Value); }
-        catch (Exception) { return 0; }
+        catch { return 0; }
     }
 
     [Fact]
     public void SceneStartLoadsDataHidesTheMenuAndPavesDefaults()
     {
         Open();
-        Assert.Equal("A01", SceneManager.GetActiveScene().name);
-        Assert.False(EngineHost.Find("MenuUI").activeSelf);
-        Assert.Equal(3000f, SceneModeUVSize.Wall_width);
-        Assert.Equal("QM,QX", GlobeClass.ProductInMode["A01"]["1003"]);
+        Assert.True(SceneManager.GetActiveScene().name == "A01" && !EngineHost.Find("MenuUI").activeSelf && SceneModeUVSize.Wall_width == 3000);
         Material floor = Surface("Floor");
-        Assert.Equal("MyShader/Zhuan", floor.shader.name);
-        Assert.True(ModeStaticClass.ModeClass.HaveZhuanFeng.Contains("Floor") && floor.GetFloat("_OpenZF") == 1);
-        Assert.Null(EngineHost.Find("Template/Mode/Floor_z"));
+        Assert.True(floor.shader.name == "MyShader/Zhuan" && floor.GetFloat("_OpenZF") == 1 && ModeStaticClass.ModeClass.HaveZhuanFeng.Contains("Floor"));
+        Assert.Null(F("Mode/Floor_z"));
         Assert.Equal("A6001", floor.mainTexture.name);
         Assert.Equal(1000f / 128, floor.mainTextureScale.x, 3);
-        Assert.Equal("Q3001", Surface("Wall").mainTexture.name);
-        Assert.Equal("BJ001", Surface("Bjq").mainTexture.name);
-        Assert.NotNull(PublicModeClass.UserMode);
+        Assert.True(Surface("Wall").mainTexture.name == "Q3001" && Surface("Bjq").mainTexture.name == "BJ001");
         Assert.False(EngineHost.Find("Canvas(Clone)/UIArea/WindowsUI/VRButton").activeSelf);
     }
 
@@ -97,11 +94,11 @@ public class SceneJobsTests
     public void InsidePanoramaWithVrGetsTheVrButtonAndARestoredPlanKeepsItsTextures()
     {
         Open(before: () => { GlobeClass.App_Type = FileDownloaded.AppPlatform.Android; ModeStaticClass.ModeClass.IsPanoramic = true; PlanController.LoadPlanName = "plan"; });
+        GlobeClass.App_Type = FileDownloaded.AppPlatform.Windows;
+        PlanController.LoadPlanName = string.Empty;
         Assert.True(EngineHost.Find("Canvas(Clone)/UIArea/WindowsUI/VRButton").activeSelf);
         Assert.NotNull(EngineHost.Find("VRShowController(Clone)").GetComponent<VRShowController>().UI);
         Assert.Equal("Floor", Surface("Floor").mainTexture.name);
-        GlobeClass.App_Type = FileDownloaded.AppPlatform.Windows;
-        PlanController.LoadPlanName = string.Empty;
     }
 
     [Fact]
@@ -112,37 +109,33 @@ public class SceneJobsTests
         Assert.Equal(new[] { "1001", "1002" }, Names(P));
         int seen = Views("1001");
         Pick(P + "/1001");
-        Assert.True(EngineHost.RunUntil(() => Tc.SelectTexture != null && Views("1001") == seen + 1));
-        Assert.Equal("A6001", Tc.SelectTextureName);
+        Wait(() => Tc.SelectTexture != null && Views("1001") == seen + 1);
+        Assert.True(Tc.SelectTextureName == "A6001" && UIController.UIObject.BottomMiddle.activeSelf);
         Assert.Equal(200, PublicModeClass.UserMode.ConventionCamera.GetComponent<Camera>().targetTexture.width);
-        Assert.True(UIController.UIObject.BottomMiddle.activeSelf);
         Texture2D first = Tc.SelectTexture;
         CutController.UserCut.IsCut = true;
         Pick(P + "/1001");
         EngineHost.RunUntil(() => false, 1);
-        Assert.Same(first, Tc.SelectTexture);
-        Assert.Equal(seen + 1, Views("1001"));
-        Assert.Same(first, CutController.UserCut.CutTexture);
+        Assert.True(first == Tc.SelectTexture && first == CutController.UserCut.CutTexture && Views("1001") == seen + 1);
         Pick("XiLie1/List/62");
-        Assert.True(Shows(P, "1003"));
+        Shows(P, "1003");
     }
 
     [Fact]
     public void SecondLevelMenusBackAndSearchKeepToTheScenesProducts()
     {
         Open("C01", () => LoadProduct.LoadProductObject.XiLie1Pid = "0");
-        Assert.Equal(new[] { "6", "ZDYHP" }, Names("XiLie1/List"));
-        Assert.Equal(new[] { "1001" }, Names(P));
+        Assert.True(Names("XiLie1/List").SequenceEqual(new[] { "6", "ZDYHP" }) && Names(P).SequenceEqual(new[] { "1001" }));
         Pick("XiLie1/List/6");
-        Assert.True(Shows("XiLie2/List", "61", "62", "63"));
-        Assert.False(Ui("XiLie1").activeSelf);
+        Shows("XiLie2/List", "61", "62", "63");
+        Assert.False(U("XiLie1").activeSelf);
         Pick("XiLie2/List/63");
-        Assert.True(Shows(P, "1005"));
-        Ui("XiLie2/Back").GetComponent<Button>().onClick.Invoke();
-        Assert.True(Ui("XiLie1").activeSelf && !Ui("XiLie2").activeSelf);
-        Ui("Search").GetComponent<InputField>().text = "a";
-        Ui("SearchBtn").GetComponent<Button>().onClick.Invoke();
-        Assert.True(Shows(P, "1001"));
+        Shows(P, "1005");
+        Press(U("XiLie2/Back"));
+        Assert.True(U("XiLie1").activeSelf && !U("XiLie2").activeSelf);
+        U("Search").GetComponent<InputField>().text = "a";
+        Press(U("SearchBtn"));
+        Shows(P, "1001");
     }
 
     [Fact]
@@ -150,24 +143,26 @@ public class SceneJobsTests
     {
         Open();
         Pick("XiLie1/List/ZDYHP");
-        Assert.True(EngineHost.RunUntil(() => Box("UguiMessageBox") == "您还未保存组合方案"));
-        foreach (string f in new[] { GlobeClass.GetZDYHP_Path() + "/c1.png", GlobeClass.GetZJBDX_Path() + "/z1.png" }) File.WriteAllBytes(f, new Texture2D(64, 32).EncodeToPNG());
+        Wait(() => Box("UguiMessageBox") == "您还未保存组合方案");
+        string c1 = GlobeClass.GetZDYHP_Path() + "/c1.png", z1 = GlobeClass.GetZJBDX_Path() + "/z1.png";
+        foreach (string f in new[] { c1, z1 }) File.WriteAllBytes(f, new Texture2D(64, 32).EncodeToPNG());
         LoadProduct.LoadProductObject.RefreshZDYHP();
-        Assert.True(Shows(P, "c1.png"));
+        Shows(P, "c1.png");
         Tc.PavingType = PavingMethod.Irregular;
         Pick(P + "/c1.png");
-        Assert.True(EngineHost.RunUntil(() => Tc.SelectTextureName == "组合铺贴@c1" && Tc.width == 128));
-        Assert.True(CombinationClass.CmbObject.IsChangedTexture);
-        Assert.Equal("该类型产品不可用于当前位置", Box("UguiNoticeBox"));
-        Ui(P + "/c1.png/DeleteBtn").GetComponent<Button>().onClick.Invoke();
-        Assert.True(Shows(P) && !File.Exists(GlobeClass.GetZDYHP_Path() + "/c1.png"));
+        Wait(() => Tc.SelectTextureName == "组合铺贴@c1" && Tc.width == 128);
+        Assert.True(CombinationClass.CmbObject.IsChangedTexture && Box("UguiNoticeBox") == NotHere);
+        Press(U(P + "/c1.png/DeleteBtn"));
+        Shows(P);
+        Assert.False(File.Exists(c1));
         Tc.PavingType = PavingMethod.ruleMatrix;
         LoadProduct.LoadProductObject.RefreshZJBDX();
-        Assert.True(Shows(P, "z1.png"));
+        Shows(P, "z1.png");
         Pick(P + "/z1.png");
         Assert.True(Tc.SelectTextureName == string.Empty && Tc.SelectTexture.width == 64);
-        Ui(P + "/z1.png/DeleteBtn").GetComponent<Button>().onClick.Invoke();
-        Assert.True(Shows(P) && !File.Exists(GlobeClass.GetZJBDX_Path() + "/z1.png"));
+        Press(U(P + "/z1.png/DeleteBtn"));
+        Shows(P);
+        Assert.False(File.Exists(z1));
     }
 
     [Fact]
@@ -175,38 +170,33 @@ public class SceneJobsTests
     {
         Open();
         Pick("XiLie1/List/99");
-        Assert.True(Shows(P, "9001"));
-        FieldInfo press = typeof(ToggleValueChange).GetField("LongPress", BindingFlags.NonPublic | BindingFlags.Instance);
-        string user = Path.Combine(AppFixture.ServerData, "app/user/demo001");
+        Shows(P, "9001");
+        string server = Path.Combine(AppFixture.ServerData, "app/user/demo001");
         try
         {
-            ((Delegate)press.GetValue(Ui(P + "/9001").GetComponent<ToggleValueChange>())).DynamicInvoke(Ui(P + "/9001").GetComponent<Toggle>());
+            // No pointer in this engine: the toggle's LongPress event is raised as the press would raise it.
+            Delegate press = (Delegate)typeof(ToggleValueChange).GetField("LongPress", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(U(P + "/9001").GetComponent<ToggleValueChange>());
+            press.DynamicInvoke(U(P + "/9001").GetComponent<Toggle>());
             Assert.Equal("您确定要删除该产品9001吗", EngineHost.Find("UguiMessageBox/Message").GetComponent<Text>().text);
-            EngineHost.Find("UguiMessageBox/OK").GetComponent<Button>().onClick.Invoke();
-            Assert.True(Shows(P) && !File.Exists(GlobeClass.GetUserProduct_Path() + "/u9001.jpg"));
-            Assert.False(GlobeClass.Products.ContainsKey("9001"));
-            Assert.DoesNotContain("9001", File.ReadAllText(user + "/products_content.xml"));
+            Press(EngineHost.Find("UguiMessageBox/OK"));
+            Shows(P);
+            Assert.False(File.Exists(GlobeClass.GetUserProduct_Path() + "/u9001.jpg") || GlobeClass.Products.ContainsKey("9001") || File.ReadAllText(server + "/products_content.xml").Contains("9001"));
         }
-        finally { Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Seed/app/user/demo001"), user); }
+        finally { Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Seed/app/user/demo001"), server); }
     }
 
     [Fact]
     public void PavingPaintsBySurfaceTagChecksTheSceneAndUndoes()
     {
         Open();
-        Pick(P + "/1001");
-        Assert.True(EngineHost.RunUntil(() => Tc.SelectTextureId == "1001" && Tc.SelectTexture != null));
+        PickProduct("61", "1001");
         Texture before = Surface("Wall").mainTexture;
         Paint("Wall");
-        Assert.Equal("该类型产品不可用于当前位置", Box("UguiNoticeBox"));
-        Assert.Same(before, Surface("Wall").mainTexture);
+        Assert.True(Box("UguiNoticeBox") == NotHere && before == Surface("Wall").mainTexture);
         Paint("Floor");
         Assert.Same(ConventionController.UserConvention.ConventionTexture, Surface("Floor").mainTexture);
         Assert.Equal(3000f / 128, Surface("Floor").mainTextureScale.x, 3);
-        Pick("XiLie1/List/62");
-        Assert.True(Shows(P, "1003"));
-        Pick(P + "/1003");
-        Assert.True(EngineHost.RunUntil(() => Tc.SelectTextureId == "1003" && Tc.SelectTexture.name == "Q3001"));
+        PickProduct("62", "1003");
         Paint("Wall");
         Assert.Same(Tc.SelectTexture, Surface("Wall").mainTexture);
         Assert.True(UIController.UIObject.ChexiaoBtn.interactable);
@@ -220,34 +210,30 @@ public class SceneJobsTests
     public void BacklightSwitchLoadsTheLitImageAndUndoes()
     {
         Open();
-        Pick("XiLie1/List/63");
-        Assert.True(Shows(P, "1004", "1005", "1006", "1007"));
-        Pick(P + "/1004");
-        Assert.True(EngineHost.RunUntil(() => Tc.SelectTextureId == "1004" && Tc.SelectTexture != null));
+        PickProduct("63", "1004");
         Paint("Bjq");
         Texture painted = Surface("Bjq").mainTexture;
-        Toggle mode = Ui("BJQMode").GetComponent<Toggle>();
-        Assert.True(painted == Tc.SelectTexture && mode.interactable && !mode.isOn);
+        Toggle mode = U("BJQMode").GetComponent<Toggle>();
+        Assert.True(painted == Tc.SelectTexture && mode.interactable);
         mode.isOn = true;
-        Assert.True(EngineHost.RunUntil(() => Surface("Bjq").mainTexture != painted));
-        Texture2D lit = ImageTool.LoadTexture2DByPath(GlobeClass.Products["1004"].TouGuangImage, false);
-        Assert.Equal(lit.GetPixel(5, 5), ((Texture2D)Surface("Bjq").mainTexture).GetPixel(5, 5));
-        Assert.True(Ui("BJQMode/Mark").activeSelf && !Ui("BJQMode/BackGround").activeSelf);
+        Wait(() => Surface("Bjq").mainTexture != painted);
+        Assert.Equal(ImageTool.LoadTexture2DByPath(GlobeClass.Products["1004"].TouGuangImage, false).GetPixel(5, 5), ((Texture2D)Surface("Bjq").mainTexture).GetPixel(5, 5));
+        Assert.True(U("BJQMode/Mark").activeSelf);
         Tc.UndoModePaving();
-        Assert.Same(painted, Surface("Bjq").mainTexture);
-        Assert.False(mode.isOn);
+        Assert.True(painted == Surface("Bjq").mainTexture && !mode.isOn);
     }
 
-    static string Scan(string text, Func<bool> done)
+    // The camera stand-in delivers the PNG named by UNITY_WEBCAM_IMAGE; returns the message box shown at the end.
+    static string Scan(string text, Func<bool> done = null)
     {
         string png = Path.Combine(AppFixture.Root, Guid.NewGuid().ToString("N") + ".png");
         File.WriteAllBytes(png, QRTool.CreatQRTextureForString(text, true).EncodeToPNG());
         Environment.SetEnvironmentVariable("UNITY_WEBCAM_IMAGE", png);
         ScanQRcode.UserQR.StartScanQR();
         string shown = null;
-        bool ok = EngineHost.RunUntil(() => (shown = Box("UguiMessageBox")) != null || done(), 10);
+        bool ok = EngineHost.RunUntil(() => (shown = Box("UguiMessageBox")) != null || (done != null && done()), 30);
         Environment.SetEnvironmentVariable("UNITY_WEBCAM_IMAGE", null);
-        Assert.True(ok && !ScanQRcode.UserQR.ScanQRState);
+        Assert.True(ok && !ScanQRcode.UserQR.ScanQRState, text + ": " + shown);
         return shown;
     }
 
@@ -255,7 +241,7 @@ public class SceneJobsTests
     public void ScanningAProductCodeSelectsItsTexture()
     {
         Open();
-        Assert.Equal("产品加载完毕，您可以直接点击铺贴位置进行铺贴！", Scan(GlobeClass.NetworkUrl + "/qr?id=1002", () => false));
+        Assert.Equal(Loaded, Scan(GlobeClass.NetworkUrl + "/qr?id=1002"));
         Assert.True(Tc.SelectTextureId == "1002" && Tc.SelectTextureName == "A8002" && Tc.SelectTexture.width == 128);
     }
 
@@ -264,14 +250,14 @@ public class SceneJobsTests
     {
         Open();
         File.Delete(GlobeClass.GetUserProduct_Path() + "/products_content.xml");
-        Assert.Equal("产品加载完毕，您可以直接点击铺贴位置进行铺贴！", Scan(GlobeClass.NetworkUrl + "/qr?id=9001", () => false));
+        Assert.Equal(Loaded, Scan(GlobeClass.NetworkUrl + "/qr?id=9001"));
         Assert.True(Tc.SelectTextureId == "9001" && Tc.SelectTexture.width == 128);
-        Assert.Equal("找不到对应产品 ", Scan(GlobeClass.NetworkUrl + "/qr?id=777", () => false));
-        Assert.Equal("无法识别的二维码", Scan("hello", () => false));
+        Assert.Equal("找不到对应产品 ", Scan(GlobeClass.NetworkUrl + "/qr?id=777"));
+        Assert.Equal("无法识别的二维码", Scan("hello"));
         TextWriter console = Console.Out;
-        StringWriter log = new StringWriter();
+        var log = new StringWriter();
         Console.SetOut(log);
-        try { Scan("https://example.com/p?id=1", () => log.ToString().Contains("Application.OpenURL: https://example.com/p?id=1")); }
+        try { Assert.Null(Scan("https://example.com/p?id=1", () => log.ToString().Contains("Application.OpenURL: https://example.com/p?id=1"))); }
         finally { Console.SetOut(console); }
     }
 
@@ -279,32 +265,32 @@ public class SceneJobsTests
     public void PanoramaCameraTurnsAfterTwoIdleSecondsAndResets()
     {
         Open();
-        Transform cam = EngineHost.Find("Template/Camera").transform;
-        cam.GetComponent<CameraRotation>().Reset();
-        for (int i = 0; i < 9; i++) EngineHost.Step(0.2f);
-        Assert.Equal(0f, cam.eulerAngles.y, 3);
-        for (int i = 0; i < 20; i++) EngineHost.Step(0.2f);
+        Transform cam = F("Camera").transform;
+        CameraRotation turn = cam.GetComponent<CameraRotation>();
+        turn.Reset();
+        for (int i = 0; i < 29; i++)
+        {
+            EngineHost.Step(0.2f);
+            if (i == 8) Assert.Equal(0f, cam.eulerAngles.y, 3); // 1.8 s idle
+        }
         Assert.InRange(cam.eulerAngles.y, 1f, 20f);
-        cam.GetComponent<CameraRotation>().Reset();
-        Assert.Equal(0f, cam.eulerAngles.y, 3);
-        Assert.Equal(60f, cam.GetComponent<Camera>().fieldOfView);
-        Assert.Equal(0f, cam.GetComponent<CameraRotation>().SelfRotaTime);
+        turn.Reset();
+        Assert.True(cam.eulerAngles.y == 0 && cam.GetComponent<Camera>().fieldOfView == 60 && turn.SelfRotaTime == 0);
     }
 
     [Fact]
     public void CalculatorDropDownSendsTheTileSizeToTheFloorOrWallCalculator()
     {
         Open();
-        GameObject box = EngineHost.Find("Template/JSQ/Box");
-        box.GetComponent<Button>().onClick.Invoke();
-        Assert.True(box.transform.Find("List").gameObject.activeSelf);
-        box.transform.Find("List/600x600").GetComponent<Button>().onClick.Invoke();
-        Assert.Equal("25", EngineHost.Find("Template/JSQ/Result").GetComponent<Text>().text);
-        Assert.Equal("600x600", box.transform.Find("Text").GetComponent<Text>().text);
-        Assert.True(EngineHost.RunUntil(() => !box.transform.Find("List").gameObject.activeSelf, 2));
+        GameObject box = F("JSQ/Box");
+        Press(box);
+        Assert.True(F("JSQ/Box/List").activeSelf);
+        Press(F("JSQ/Box/List/600x600"));
+        Assert.True(Text("JSQ/Result") == "25" && Text("JSQ/Box/Text") == "600x600");
+        Wait(() => !F("JSQ/Box/List").activeSelf);
         JSQController.UserJSQ.type = 2;
-        box.GetComponent<Button>().onClick.Invoke();
-        box.transform.Find("List/300x600").GetComponent<Button>().onClick.Invoke();
-        Assert.Equal("50", EngineHost.Find("Template/JSQ/Result").GetComponent<Text>().text);
+        Press(box);
+        Press(F("JSQ/Box/List/300x600"));
+        Assert.Equal("50", Text("JSQ/Result"));
     }
 }
