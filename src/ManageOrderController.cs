@@ -854,12 +854,13 @@ public class ManageOrderController : MonoBehaviour
             if (GlobeClass.Products.ContainsKey(ProductId))
             {
                 ProductData data = GlobeClass.Products[ProductId];
-                // Products under UserProductPid are skipped. Rows added here get no OrderProduct
-                // fields and no price from the table.
+                // Products under UserProductPid are skipped. Rows added here get only the product
+                // number, no scene, mode or price from the table.
                 if (data.ParentId != GlobeClass.UserProductPid)
                 {
                     GameObject go = Instantiate(Resources.Load("Order/OrderProductBase")) as GameObject;
                     go.name = ProductId;
+                    go.GetComponent<OrderProduct>().ProductNumber = data.Title;
 
                     go.transform.SetParent(ProductList, false);
 

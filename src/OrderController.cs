@@ -694,6 +694,7 @@ public class OrderController : MonoBehaviour
 					// Rows added here are named by Id, not Title, and they get no price from the
 					// scene price table.
 					go.name = ProductId;
+					go.GetComponent<OrderProduct>().ProductNumber = data.Title;
 					go.transform.SetParent(ProductList, false);
 					go.transform.FindChild("ProductText").GetComponent<Text>().text = "编号：" + data.Title + "\n规格：" + data.Size;
 					WWW LoadTexture = new WWW("file://"+GlobeClass.EscapeURL(data.MinImage));

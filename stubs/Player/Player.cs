@@ -218,6 +218,11 @@ public static class Player
             Console.WriteLine(path + " is not an InputField");
             return;
         }
+        if (!input.interactable)
+        {
+            Console.WriteLine(path + " is not interactable");
+            return;
+        }
         input.text = text;
         input.onEndEdit.Invoke(input.text);
     }
