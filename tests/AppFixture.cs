@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Specialized;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
+using System.Xml;
 using UnityEngine;
 using Xunit;
 
@@ -33,6 +36,33 @@ public class AppFixture : IDisposable
         ServerHost.Stop();
         EngineHost.Reset();
         try { Directory.Delete(Root, true); } catch (Exception) { }
+    }
+
+    // The server's current list version, as the sign-in would be told it.
+    public static string ListVersion()
+    {
+        using (WebClient web = new WebClient())
+        {
+            byte[] reply = web.UploadValues(GlobeClass.NetworkApi, new NameValueCollection { { "a", "rlistxml" }, { "brandid", "20" }, { "username", "demo001" } });
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml(Encoding.UTF8.GetString(reply));
+            return doc.DocumentElement.GetAttribute("version");
+        }
+    }
+
+    // The Player's start with an account that does not expire during the test: the data check
+    // against the server's list (fetching what is missing), then Main.
+    public static void StartToMain()
+    {
+        EngineHost.Reset();
+        UserDataHelper.ExpirationTime = DateTime.Now.AddDays(1);
+        Player.Start(ListVersion());
+        Assert.True(EngineHost.RunUntil(() => EngineHost.Find("Main") != null || EngineHost.Find("UguiMessageBox") != null, 60));
+        if (EngineHost.Find("Main") == null)
+        {
+            Player.Click("UguiMessageBox/OK");
+        }
+        Assert.True(EngineHost.RunUntil(() => EngineHost.Find("Main") != null, 60));
     }
 
     static int FreePort()

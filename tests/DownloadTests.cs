@@ -16,17 +16,6 @@ using Xunit;
 public class DownloadTests
 {
     // The list version the server hands out now (what the sign-in would pass on).
-    static string ListVersion()
-    {
-        using (WebClient web = new WebClient())
-        {
-            byte[] reply = web.UploadValues(GlobeClass.NetworkApi, new NameValueCollection { { "a", "rlistxml" }, { "brandid", "20" }, { "username", "demo001" } });
-            XmlDocument doc = new XmlDocument();
-            doc.LoadXml(Encoding.UTF8.GetString(reply));
-            return doc.DocumentElement.GetAttribute("version");
-        }
-    }
-
     static bool OnMain() { return EngineHost.Find("Main") != null; }
 
     static string BoxMessage()
@@ -52,7 +41,7 @@ public class DownloadTests
     // Brings the local data up to the server's list and ends on Main; returns the list version.
     static string Sync()
     {
-        string version = ListVersion();
+        string version = AppFixture.ListVersion();
         EngineHost.Reset();
         Player.Start(version);
         Assert.True(EngineHost.RunUntil(() => OnMain() || BoxMessage() != null, 20));
@@ -75,7 +64,7 @@ public class DownloadTests
         DataHelper.CreateAllSceneDataBase();
         DataHelper.DeleteAllScene();
         Directory.Delete(GlobeClass.GetApp_FilePath(), true);
-        Player.Start(ListVersion());
+        Player.Start(AppFixture.ListVersion());
         Text slider = EngineHost.Find("Login/DownLoadWindow/ImageSlider/SliderText").GetComponent<Text>();
         Text message = EngineHost.Find("Login/DownLoadWindow/Message").GetComponent<Text>();
         List<string> messages = new List<string>();
@@ -133,7 +122,7 @@ public class DownloadTests
         File.SetLastWriteTimeUtc(App("20/menu.xml"), old);
         File.WriteAllText(App("help/stale.html"), "no longer listed");
         File.AppendAllText(ServerApp("20/index.html"), "<!-- " + Guid.NewGuid().ToString("N") + " -->");
-        string newVersion = ListVersion();
+        string newVersion = AppFixture.ListVersion();
         Assert.NotEqual(version, newVersion);
 
         Assert.StartsWith("检测到有可用的更新文件", StartAndWaitForBox(newVersion));

@@ -29,13 +29,8 @@ public class OrderAdminTests : IDisposable
     // The Player's start, the Manage page, then this test's own user.
     static void OpenManage()
     {
-        EngineHost.Reset();
         UserDataHelper.User_Name = "demo001";
-        UserDataHelper.ExpirationTime = DateTime.Now.AddDays(1);
-        var version = new XmlDocument();
-        version.Load(Path.Combine(AppFixture.ServerData, "state/version.xml"));
-        Player.Start(version.DocumentElement.GetAttribute("version"));
-        Assert.True(EngineHost.RunUntil(() => Find("Main") != null, 30));
+        AppFixture.StartToMain();
         Click("Main/MainUI/Manage");
         Wait(() => Find(Page) != null);
         UserDataHelper.User_Name = "i10user" + (++users);

@@ -18,9 +18,7 @@ public class OrderTests
 
     static void Boot()
     {
-        UserDataHelper.ExpirationTime = DateTime.Now.AddDays(1);
-        Player.Start("1");
-        Until(() => Get("Main") != null, 60);
+        AppFixture.StartToMain();
         GlobeClass.SetProductMenuAndContent();
     }
 

@@ -17,13 +17,7 @@ public class ProfileVRTests : IDisposable
     // Start as a user does: sign in, Main, the management menu, then the given menu page.
     static void OpenPage(string page)
     {
-        EngineHost.Reset();
-        UserDataHelper.ExpirationTime = DateTime.Now.AddDays(1);
-        string zips = GlobeClass.GetBrand_FilePath() + "/zips.xml";
-        XmlDocument doc = new XmlDocument();
-        if (File.Exists(zips)) doc.Load(zips);
-        Player.Start(doc.DocumentElement != null ? doc.DocumentElement.GetAttribute("version") : "0");
-        Assert.True(EngineHost.RunUntil(() => Shown("Main/MainUI/Manage"), 60));
+        AppFixture.StartToMain();
         Player.Click("Main/MainUI/Manage");
         Assert.True(EngineHost.RunUntil(() => Shown("PeiShi/UICanvas/MenuList/" + page)));
         Player.Click("PeiShi/UICanvas/MenuList/" + page);

@@ -16,14 +16,7 @@ public class SceneBrowserTests
     // The start as the Player runs it (sign-in stand-in, data sync, Main), then a menu button of Main.
     static void StartAt(string mainButton)
     {
-        EngineHost.Reset();
-        Player.Start("-");
-        EngineHost.RunUntil(() => EngineHost.Find("Main") != null || EngineHost.Find("UguiMessageBox") != null, 30);
-        if (EngineHost.Find("Main") == null)
-        {
-            Player.Click("UguiMessageBox/OK");
-        }
-        Assert.True(EngineHost.RunUntil(() => EngineHost.Find("Main/MainUI") != null, 30));
+        AppFixture.StartToMain();
         Player.Click("Main/MainUI/" + mainButton);
         Assert.True(EngineHost.RunUntil(() => EngineHost.Find("PeiShi/UICanvas/UIWindow/" + mainButton) != null, 10));
         EngineHost.Step();
