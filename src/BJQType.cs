@@ -10,19 +10,10 @@ public class BJQType : MonoBehaviour
 
     /// <summary>
     /// paving.xml 的 modetype（BMType 名称，如 "DM"，大小写不限）转成 BMType。
-    /// 也接受 GetTypeString 的中文名称；无法识别时为地面。
     /// </summary>
     public static BMType StringToBMType(string modeType)
     {
-        string text = modeType == null ? string.Empty : modeType.Trim();
-        foreach (BMType type in Enum.GetValues(typeof(BMType)))
-        {
-            if (string.Equals(type.ToString(), text, StringComparison.OrdinalIgnoreCase) || GetTypeString(type) == text)
-            {
-                return type;
-            }
-        }
-        return BMType.DM;
+        return (BMType)Enum.Parse(typeof(BMType), modeType, true);
     }
 
     /// <summary>

@@ -2,14 +2,10 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Toggle 的颜色效果：设置 NormalColor 时把目标图形（默认为子物体 Label）改成该颜色
+/// Toggle 的颜色效果：设置 NormalColor 时把子物体 Label 改成该颜色
 /// </summary>
 public class ColorAnim : MonoBehaviour
 {
-    /// <summary>
-    /// 变色的图形，未设置时取子物体 Label
-    /// </summary>
-    public Graphic Target;
     private Color normalColor = Color.black;
 
     /// <summary>
@@ -21,14 +17,7 @@ public class ColorAnim : MonoBehaviour
         set
         {
             normalColor = value;
-            if (Target == null && transform.Find("Label") != null)
-            {
-                Target = transform.Find("Label").GetComponent<Graphic>();
-            }
-            if (Target != null)
-            {
-                Target.color = value;
-            }
+            transform.Find("Label").GetComponent<Graphic>().color = value;
         }
     }
 }

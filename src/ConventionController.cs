@@ -28,7 +28,7 @@ public class ConventionController : MonoBehaviour
 
     /// <summary>
     /// 用选中的产品贴图生成图案贴图：横向 WidthScale 块、纵向 HeightScale 块砖，
-    /// 大小与图案相机的 targetTexture 相同（没有时为产品贴图大小）。没有选中产品时返回null。
+    /// 大小与图案相机的 targetTexture 相同。没有选中产品时返回null。
     /// </summary>
     public Texture2D CreatConventionTexture()
     {
@@ -42,17 +42,9 @@ public class ConventionController : MonoBehaviour
         int cols = WidthScale < 1 ? 1 : Mathf.FloorToInt(WidthScale);
         int rows = HeightScale < 1 ? 1 : Mathf.FloorToInt(HeightScale);
 
-        int w = sw;
-        int h = sh;
-        if (PublicModeClass.UserMode != null && PublicModeClass.UserMode.ConventionCamera != null)
-        {
-            Camera cam = PublicModeClass.UserMode.ConventionCamera.GetComponent<Camera>();
-            if (cam != null && cam.targetTexture != null)
-            {
-                w = cam.targetTexture.width;
-                h = cam.targetTexture.height;
-            }
-        }
+        RenderTexture target = PublicModeClass.UserMode.ConventionCamera.GetComponent<Camera>().targetTexture;
+        int w = target.width;
+        int h = target.height;
 
         Color[] src = source.GetPixels(0, 0, sw, sh);
         Color[] dst = new Color[w * h];

@@ -61,12 +61,7 @@ public class CustomerPage : PageListBase
         {
             return;
         }
-        int index = GetIndexInItems(Tog.gameObject);
-        if (index < 0 || index >= Items.Count)
-        {
-            return;
-        }
-        CustomerData customer = (CustomerData)Items[index];
+        CustomerData customer = (CustomerData)Items[GetIndexInItems(Tog.gameObject)];
         if (Tog.isOn)
         {
             CustomerID = customer.Id;
@@ -80,15 +75,6 @@ public class CustomerPage : PageListBase
             CustomerName = string.Empty;
             CustomerPhone = string.Empty;
             CustomerAddress = string.Empty;
-        }
-    }
-
-    private void SetText(GameObject Item, string child, string text)
-    {
-        Transform t = Item.transform.Find(child);
-        if (t != null)
-        {
-            t.GetComponent<Text>().text = text;
         }
     }
 }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
 /// 切割工具：切割进行中时接收选中的产品贴图
@@ -9,7 +8,6 @@ public class CutController : MonoBehaviour
     public static CutController UserCut;
 
     public bool IsCut;//正在切割
-    public RawImage CutImage;//显示待切割产品的图片
     public Texture2D CutTexture;//待切割的产品贴图
 
     void Awake()
@@ -23,9 +21,5 @@ public class CutController : MonoBehaviour
     public void GetProduct(Texture2D tex)
     {
         CutTexture = tex;
-        if (CutImage != null)
-        {
-            CutImage.texture = tex;
-        }
     }
 }

@@ -57,12 +57,8 @@ public class JSQController : MonoBehaviour
     /// </summary>
     private void Calculate()
     {
-        if (ResultText == null)
-        {
-            return;
-        }
         float width, height;
-        if (TileWidth <= 0 || TileHeight <= 0 || WidthInput == null || HeightInput == null
+        if (TileWidth <= 0 || TileHeight <= 0
             || !float.TryParse(WidthInput.text, out width) || !float.TryParse(HeightInput.text, out height)
             || width <= 0 || height <= 0)
         {

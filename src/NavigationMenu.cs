@@ -4,8 +4,8 @@ using System.Xml;
 
 /// <summary>
 /// 产品选择窗口里的产品菜单（ProductViewer.Menu）。按 tid/parentid 建立菜单树，每个菜单项是
-/// Prefabs/DIYProductXiLieBase 的一个 Toggle（子级按层次缩进），放在本物体下。
-/// 建好后调用 ProductViewer.MenuStart，之后每次选择调用 ProductViewer.MenuClick。
+/// Prefabs/DIYProductXiLieBase 的一个 Toggle（子级按层次缩进），放在本物体（带 ToggleGroup）下。
+/// 建好后调用父物体上 ProductViewer 的 MenuStart，之后每次选择调用 MenuClick。
 /// </summary>
 public class NavigationMenu : MonoBehaviour
 {
@@ -32,10 +32,6 @@ public class NavigationMenu : MonoBehaviour
         ClearMenu();
         MenuNodes = nodes;
         Group = GetComponent<ToggleGroup>();
-        if (Group == null)
-        {
-            Group = gameObject.AddComponent<ToggleGroup>();
-        }
         AddMenu(rootId, 0);
         if (FirstToggle != null)
         {
@@ -48,10 +44,9 @@ public class NavigationMenu : MonoBehaviour
         {
             transform.GetChild(i).GetComponent<ToggleValueChange>().ValueChange += Menu_Click;
         }
-        ProductViewer viewer = GetViewer();
-        if (viewer != null && FristSelectMenuId != string.Empty)
+        if (FristSelectMenuId != string.Empty)
         {
-            viewer.MenuStart(this);
+            transform.parent.GetComponent<ProductViewer>().MenuStart(this);
         }
     }
 
@@ -88,30 +83,12 @@ public class NavigationMenu : MonoBehaviour
         {
             Tog.interactable = false;
             SelectMenuId = Tog.name;
-            ProductViewer viewer = GetViewer();
-            if (viewer != null)
-            {
-                viewer.MenuClick(this);
-            }
+            transform.parent.GetComponent<ProductViewer>().MenuClick(this);
         }
         else
         {
             Tog.interactable = true;
         }
-    }
-
-    //本物体所在的产品选择窗口
-    private ProductViewer GetViewer()
-    {
-        for (Transform t = transform; t != null; t = t.parent)
-        {
-            ProductViewer viewer = t.GetComponent<ProductViewer>();
-            if (viewer != null)
-            {
-                return viewer;
-            }
-        }
-        return null;
     }
 
     /// <summary>

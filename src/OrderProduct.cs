@@ -14,11 +14,11 @@ public class OrderProduct : MonoBehaviour
     public event PriceChangeEventHandler PriceChange;
 
     /// <summary>
-    /// 价格输入框，未设置时取子物体 PriceInputField
+    /// 价格输入框
     /// </summary>
     public InputField PriceInputField;
     /// <summary>
-    /// 备注输入框，未设置时取子物体 NoteInputField（没有时备注为空）
+    /// 备注输入框
     /// </summary>
     public InputField NoteInputField;
 
@@ -39,14 +39,6 @@ public class OrderProduct : MonoBehaviour
 
     void Awake()
     {
-        if (PriceInputField == null)
-        {
-            PriceInputField = transform.Find("PriceInputField").GetComponent<InputField>();
-        }
-        if (NoteInputField == null && transform.Find("NoteInputField") != null)
-        {
-            NoteInputField = transform.Find("NoteInputField").GetComponent<InputField>();
-        }
         PriceInputField.onEndEdit.AddListener(PriceEnd);
     }
 
@@ -84,7 +76,7 @@ public class OrderProduct : MonoBehaviour
     /// </summary>
     public string Note
     {
-        get { return NoteInputField != null ? NoteInputField.text : string.Empty; }
+        get { return NoteInputField.text; }
     }
 
     //价格输入结束

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 using System.Collections;
 
 /// <summary>
@@ -131,10 +132,7 @@ public class PageListBase : MonoBehaviour
 
     private void SetCollider(bool active)
     {
-        if (ColliderGamgObject != null)
-        {
-            ColliderGamgObject.SetActive(active);
-        }
+        ColliderGamgObject.SetActive(active);
     }
 
     /// <summary>
@@ -219,6 +217,14 @@ public class PageListBase : MonoBehaviour
 
     public virtual void SetItem(GameObject item, object data)
     {
+    }
+
+    /// <summary>
+    /// 设置格子中子物体 child 的文字
+    /// </summary>
+    protected void SetText(GameObject item, string child, string text)
+    {
+        item.transform.Find(child).GetComponent<Text>().text = text;
     }
 
     public virtual void DeleteFirstItem(GameObject item)

@@ -20,14 +20,6 @@ public static class SceneModeUVSize
     /// </summary>
     public static void SetSceneSize(int index)
     {
-        if (index < 0)
-        {
-            index = 0;
-        }
-        if (index >= Sizes.Length)
-        {
-            index = Sizes.Length - 1;
-        }
         float size = Sizes[index];
         Wall_width = size;
         Wall_height = size;

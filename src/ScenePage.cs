@@ -22,11 +22,7 @@ public class ScenePage : PageListBase
         Item.name = "SceneBase";
         SetText(Item, "SceneNumber", string.Empty);
         SetText(Item, "SceneText", string.Empty);
-        Transform image = Item.transform.Find("SceneImage");
-        if (image != null)
-        {
-            image.GetComponent<Image>().sprite = null;
-        }
+        Item.transform.Find("SceneImage").GetComponent<Image>().sprite = null;
         Item.SetActive(false);
     }
 
@@ -38,7 +34,7 @@ public class ScenePage : PageListBase
         SetText(Item, "SceneNumber", "编号：" + scene.SceneNumber);
         SetText(Item, "SceneText", "尺寸：" + scene.SceneText);
         Item.SetActive(true);
-        if (Item.transform.Find("SceneImage") != null && !string.IsNullOrEmpty(scene.SceneImage))
+        if (!string.IsNullOrEmpty(scene.SceneImage))
         {
             StartCoroutine(LoadImage(Item, scene.Id, GlobeClass.GetApp_FilePath() + "/" + scene.SceneImage));
         }
@@ -52,15 +48,6 @@ public class ScenePage : PageListBase
         if (string.IsNullOrEmpty(LoadTexture.error) && Item.name == id)
         {
             Item.transform.Find("SceneImage").GetComponent<Image>().sprite = GlobeClass.CreatSprite(LoadTexture.texture, 200, 200);
-        }
-    }
-
-    private void SetText(GameObject Item, string child, string text)
-    {
-        Transform t = Item.transform.Find(child);
-        if (t != null)
-        {
-            t.GetComponent<Text>().text = text;
         }
     }
 }

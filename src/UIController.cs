@@ -31,7 +31,7 @@ public class UIController : MonoBehaviour
     /// </summary>
     public void Irregular_Show()
     {
-        SetPanel(IrregularPanel, true);
+        IrregularPanel.SetActive(true);
     }
 
     /// <summary>
@@ -39,7 +39,7 @@ public class UIController : MonoBehaviour
     /// </summary>
     public void Irregular_Canel()
     {
-        SetPanel(IrregularPanel, false);
+        IrregularPanel.SetActive(false);
     }
 
     /// <summary>
@@ -47,12 +47,9 @@ public class UIController : MonoBehaviour
     /// </summary>
     public void Pinhua_Canel()
     {
-        SetPanel(PinhuaPanel, false);
-        if (PinhuaController.UserController != null)
-        {
-            PinhuaController.UserController.IsChangeTexture = false;
-            PinhuaController.UserController.CreatPinhua = false;
-        }
+        PinhuaPanel.SetActive(false);
+        PinhuaController.UserController.IsChangeTexture = false;
+        PinhuaController.UserController.CreatPinhua = false;
     }
 
     /// <summary>
@@ -60,11 +57,8 @@ public class UIController : MonoBehaviour
     /// </summary>
     public void Combination_Canel()
     {
-        SetPanel(CombinationPanel, false);
-        if (CombinationClass.CmbObject != null)
-        {
-            CombinationClass.CmbObject.IsChangeTexture = false;
-        }
+        CombinationPanel.SetActive(false);
+        CombinationClass.CmbObject.IsChangeTexture = false;
     }
 
     /// <summary>
@@ -72,14 +66,6 @@ public class UIController : MonoBehaviour
     /// </summary>
     public void QRCanel()
     {
-        SetPanel(QRPanel, false);
-    }
-
-    private void SetPanel(GameObject panel, bool show)
-    {
-        if (panel != null)
-        {
-            panel.SetActive(show);
-        }
+        QRPanel.SetActive(false);
     }
 }

@@ -29,18 +29,9 @@ public static class WebViewController
         {
             webView.SetSpinnerLabelText(loadingText);
         }
-        if (onMessage != null)
-        {
-            webView.OnReceivedMessage += onMessage;
-        }
-        if (onLoaded != null)
-        {
-            webView.OnLoadComplete += onLoaded;
-        }
-        if (shouldClose != null)
-        {
-            webView.OnWebViewShouldClose += shouldClose;
-        }
+        webView.OnReceivedMessage += onMessage;
+        webView.OnLoadComplete += onLoaded;
+        webView.OnWebViewShouldClose += shouldClose;
         webView.Load();
         webView.Show();
         return webViewObject;

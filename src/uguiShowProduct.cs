@@ -26,11 +26,11 @@ public static class uguiShowProduct
 
         // 透光效果图：找大图地址相同的产品
         string touGuangUrl = string.Empty;
-        if (modeActive && GlobeClass.Products != null)
+        if (modeActive)
         {
             foreach (ProductData data in GlobeClass.Products.Values)
             {
-                if (!string.IsNullOrEmpty(data.BigImage) && !string.IsNullOrEmpty(data.TouGuangImage)
+                if (!string.IsNullOrEmpty(data.TouGuangImage)
                     && "file://" + GlobeClass.EscapeURL(data.BigImage) == imageUrl)
                 {
                     touGuangUrl = "file://" + GlobeClass.EscapeURL(data.TouGuangImage);
