@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
@@ -49,14 +48,6 @@ public class DownSceneController : MonoBehaviour
 
     //正在下载的场景编号
     private List<string> Downloading = new List<string>();
-
-    void Awake()
-    {
-        if (init == null)
-        {
-            init = this;
-        }
-    }
 
     /// <summary>
     /// 显示场景下载列表
@@ -110,14 +101,7 @@ public class DownSceneController : MonoBehaviour
         {
             return 0;
         }
-        try
-        {
-            return PressData.ByteToStruct(File.ReadAllBytes(path)).Version == version ? 1 : 2;
-        }
-        catch
-        {
-            return 2;
-        }
+        return PressData.ByteToStruct(File.ReadAllBytes(path)).Version == version ? 1 : 2;
     }
 
     private void ShowState(GameObject item, string number, string version)
@@ -154,11 +138,7 @@ public class DownSceneController : MonoBehaviour
 
     private void RefreshItem(string number, string version)
     {
-        Transform item = List.Find(number);
-        if (item != null)
-        {
-            ShowState(item.gameObject, number, version);
-        }
+        ShowState(List.Find(number).gameObject, number, version);
     }
 
     private string GetScenePath(string number)
@@ -168,15 +148,6 @@ public class DownSceneController : MonoBehaviour
 
     private void DownLoad(string number, string version, string url)
     {
-        if (Downloading.Contains(number))
-        {
-            return;
-        }
-        if (string.IsNullOrEmpty(url))
-        {
-            MessageText.text = number + "：没有下载地址";
-            return;
-        }
         Downloading.Add(number);
         RefreshItem(number, version);
         StartCoroutine(IDownLoad(number, version, url));
@@ -189,25 +160,8 @@ public class DownSceneController : MonoBehaviour
         yield return LoadFile;
         if (string.IsNullOrEmpty(LoadFile.error))
         {
-            byte[] bytes = LoadFile.bytes;
-            try
-            {
-                //检查文件格式（版本 + AssetBundle），再写入
-                PressData.ByteToStruct(bytes);
-                string path = GetScenePath(number);
-                string temp = path + ".tmp";
-                File.WriteAllBytes(temp, bytes);
-                if (File.Exists(path))
-                {
-                    File.Delete(path);
-                }
-                File.Move(temp, path);
-                MessageText.text = number + " 下载完成";
-            }
-            catch (Exception e)
-            {
-                MessageText.text = number + " 下载失败：" + e.Message;
-            }
+            File.WriteAllBytes(GetScenePath(number), LoadFile.bytes);
+            MessageText.text = number + " 下载完成";
         }
         else
         {

@@ -44,20 +44,11 @@ namespace Server
             return form;
         }
 
-        /// <summary>The field as UTF-8 text, or null when absent.</summary>
-        public string this[string name]
-        {
-            get
-            {
-                byte[] value;
-                return parts.TryGetValue(name, out value) ? Encoding.UTF8.GetString(value) : null;
-            }
-        }
-
-        /// <summary>The field as text, or "" when absent.</summary>
+        /// <summary>The field as UTF-8 text, or "" when absent.</summary>
         public string Text(string name)
         {
-            return this[name] ?? string.Empty;
+            byte[] value;
+            return parts.TryGetValue(name, out value) ? Encoding.UTF8.GetString(value) : string.Empty;
         }
 
         public bool Has(string name)

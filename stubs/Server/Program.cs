@@ -3,8 +3,8 @@
 // The real server is not part of the project. This console program replaces it on this machine:
 // it listens on http://127.0.0.1:<port>/ and answers every request the app makes (POST /api with
 // a=rlistxml, sceneuse, cuslist, addcustomer, ordergetcode, orderadd, orderlist, orderinfo,
-// orderdel, delproduct, modify, modifytel, uploadvr, and for the missing classes sendcode and
-// productview), plus the URLs its replies hand out: file downloads (/f/<title>), order images and
+// orderdel, delproduct, modify, modifytel, uploadvr, and for the missing classes imagecode,
+// sendcode, feedback and productview), plus the URLs its replies hand out: file downloads (/f/<title>), order images and
 // paving (/order/<id>/...), the customer-address form and its polling URL (/addr?id=), the binding
 // page (/bind?id=), VR panoramas (/vr?id=), product QR links (/qr?id=<productId>) and the SMS
 // inbox of the stand-in phone (/sms?tel=).

@@ -22,16 +22,14 @@ public static class ServerHost
 
     static HttpListener listener;
     static Thread acceptThread;
-    static int port;
     static string dataDir, appDir, stateDir;
-    static string listVersion;
 
     public static void Start(int listenPort, string dataFolder)
     {
         Stop();
+        string listVersion;
         lock (Gate)
         {
-            port = listenPort;
             dataDir = Path.GetFullPath(dataFolder);
             appDir = Path.Combine(dataDir, "app");
             stateDir = Path.Combine(dataDir, "state");
@@ -150,7 +148,7 @@ public static class ServerHost
     static Reply Route(HttpListenerRequest request)
     {
         string path = Uri.UnescapeDataString(request.Url.AbsolutePath);
-        string host = "http://" + (string.IsNullOrEmpty(request.Headers["Host"]) ? "127.0.0.1:" + port : request.Headers["Host"]);
+        string host = "http://" + request.Headers["Host"];
         FormData form = FormData.Read(request);
         if (path == "/api")
         {
@@ -216,9 +214,8 @@ public static class ServerHost
         {
             return Fail(404, "unknown brand");
         }
-        listVersion = CurrentListVersion();
         XmlDocument doc = NewNote();
-        doc.DocumentElement.SetAttribute("version", listVersion);
+        doc.DocumentElement.SetAttribute("version", CurrentListVersion());
         foreach (string title in ListedTitles(brand, user))
         {
             XmlElement x = Add(doc.DocumentElement, "xml");
@@ -844,7 +841,6 @@ public static class ServerHost
                 File.Delete(image);
             }
         }
-        listVersion = CurrentListVersion();
         return Text("1");
     }
 
@@ -1152,15 +1148,7 @@ public static class ServerHost
         {
             return;
         }
-        string seed = new[]
-        {
-            Path.Combine(Path.GetDirectoryName(typeof(ServerHost).Assembly.Location) ?? string.Empty, "Seed"),
-            Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Seed"),
-        }.FirstOrDefault(d => File.Exists(Path.Combine(d, "scenes.xml")));
-        if (seed == null)
-        {
-            throw new DirectoryNotFoundException("Seed folder not found next to Server.exe");
-        }
+        string seed = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Seed");
         foreach (string file in Directory.GetFiles(seed, "*", SearchOption.AllDirectories))
         {
             string target = Path.Combine(dataDir, file.Substring(seed.Length + 1));
