@@ -168,13 +168,11 @@ public class UniWebView : MonoBehaviour
 /// </summary>
 public struct UniWebViewMessage
 {
-    public string rawMessage { get; private set; }
     public string path { get; private set; }
     public Dictionary<string, string> args { get; private set; }
 
     public UniWebViewMessage(string rawMessage) : this()
     {
-        this.rawMessage = rawMessage;
         args = new Dictionary<string, string>();
         string rest = rawMessage;
         int scheme = rest.IndexOf("://", StringComparison.Ordinal);

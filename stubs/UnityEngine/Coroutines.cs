@@ -6,36 +6,28 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public class YieldInstruction { }
-
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float m_Seconds;
         public WaitForSeconds(float seconds) { m_Seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
+    public sealed class WaitForEndOfFrame { }
 
-    public abstract class CustomYieldInstruction : IEnumerator
+    public abstract class CustomYieldInstruction
     {
         public abstract bool keepWaiting { get; }
-        public object Current { get { return null; } }
-        public bool MoveNext() { return keepWaiting; }
-        public virtual void Reset() { }
     }
 
-    public class AsyncOperation : YieldInstruction
+    public class AsyncOperation
     {
         public bool isDone { get; internal set; }
-        public float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
     }
 
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal MonoBehaviour m_Owner;
         internal IEnumerator m_Routine;
-        internal string m_MethodName;
         internal bool m_Done;
         internal object m_Wait;        // what the routine yielded last
         internal int m_WaitFrame;      // frame in which it yielded
@@ -64,14 +56,14 @@ namespace UnityEngine
             s_Timers.Clear();
         }
 
-        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
             if (!owner.gameObject.activeInHierarchy)
             {
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var co = new Coroutine { m_Owner = owner, m_Routine = routine, m_MethodName = methodName };
+            var co = new Coroutine { m_Owner = owner, m_Routine = routine };
             s_Running.Add(co);
             Advance(co);
             return co;
@@ -96,8 +88,8 @@ namespace UnityEngine
             co.m_WaitFrame = Time.frameCount;
             WaitForSeconds ws = y as WaitForSeconds;
             if (ws != null) co.m_WaitUntil = Time.time + ws.m_Seconds;
-            if (y is IEnumerator && !(y is CustomYieldInstruction))
-                y = Start(co.m_Owner, (IEnumerator)y, null);   // a plain IEnumerator runs as a nested coroutine
+            if (y is IEnumerator)
+                y = Start(co.m_Owner, (IEnumerator)y);   // a plain IEnumerator runs as a nested coroutine
             co.m_Wait = y;
         }
 
@@ -133,15 +125,10 @@ namespace UnityEngine
                 if (!co.m_Done && co.m_Wait is WaitForEndOfFrame) Advance(co);
         }
 
-        internal static void Stop(Coroutine co)
-        {
-            if (co != null) Finish(co);
-        }
-
-        internal static void StopAll(MonoBehaviour owner, string methodName)
+        internal static void StopAll(MonoBehaviour owner)
         {
             foreach (Coroutine co in s_Running.ToArray())
-                if (ReferenceEquals(co.m_Owner, owner) && (methodName == null || co.m_MethodName == methodName)) Finish(co);
+                if (ReferenceEquals(co.m_Owner, owner)) Finish(co);
         }
 
         internal static void AddInvoke(MonoBehaviour owner, string methodName, float time, float rate)
@@ -163,7 +150,7 @@ namespace UnityEngine
                 if (!s_Timers.Contains(t)) continue;
                 if (Object.IsNull(t.Owner)) { s_Timers.Remove(t); continue; }
                 if (Time.time < t.Next) continue;
-                if (t.Rate > 0f) t.Next += t.Rate; else s_Timers.Remove(t);
+                t.Next += t.Rate;
                 Engine.Call(t.Owner, t.Method);
             }
         }

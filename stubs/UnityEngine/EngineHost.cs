@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.IO;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
@@ -13,15 +12,6 @@ namespace UnityEngine
 {
     public static class EngineHost
     {
-        static string s_ResourcesRoot;
-
-        // Folder of the Resources views and images (default: <base directory>/Resources).
-        public static string ResourcesRoot
-        {
-            get { return s_ResourcesRoot ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources"); }
-            set { s_ResourcesRoot = value; }
-        }
-
         // One frame: pending Start, Update, Invoke timers, coroutines, LateUpdate, end-of-frame coroutines, destroy queue, scene load.
         public static void Step(float deltaTime = 0.02f)
         {
@@ -181,7 +171,7 @@ namespace UnityEngine
                 foreach (Component c in go.m_Components)
                 {
                     MonoBehaviour m = c as MonoBehaviour;
-                    if (!ReferenceEquals(m, null)) Scheduler.StopAll(m, null);
+                    if (!ReferenceEquals(m, null)) Scheduler.StopAll(m);
                 }
             }
             foreach (Transform child in go.m_Transform.m_Children.ToArray()) RefreshActivation(child.gameObject);
@@ -215,7 +205,7 @@ namespace UnityEngine
             Behaviour b = c as Behaviour;
             if (!ReferenceEquals(b, null) && b.m_Awoken) Send(b, "OnDestroy");
             MonoBehaviour m = c as MonoBehaviour;
-            if (!ReferenceEquals(m, null)) { Scheduler.StopAll(m, null); Scheduler.CancelInvoke(m, null); }
+            if (!ReferenceEquals(m, null)) { Scheduler.StopAll(m); Scheduler.CancelInvoke(m, null); }
             c.m_GameObject.m_Components.Remove(c);
             c.m_Destroyed = true;
         }
@@ -241,7 +231,7 @@ namespace UnityEngine
                 foreach (Component c in g.m_Components)
                 {
                     MonoBehaviour m = c as MonoBehaviour;
-                    if (!ReferenceEquals(m, null)) { Scheduler.StopAll(m, null); Scheduler.CancelInvoke(m, null); }
+                    if (!ReferenceEquals(m, null)) { Scheduler.StopAll(m); Scheduler.CancelInvoke(m, null); }
                     c.m_Destroyed = true;
                 }
                 g.m_Destroyed = true;
@@ -263,7 +253,7 @@ namespace UnityEngine
             object r = Call(b, m);
             IEnumerator routine = r as IEnumerator;
             MonoBehaviour mb = b as MonoBehaviour;
-            if (routine != null && !ReferenceEquals(mb, null) && message == "Start") Scheduler.Start(mb, routine, message);
+            if (routine != null && !ReferenceEquals(mb, null) && message == "Start") Scheduler.Start(mb, routine);
         }
 
         internal static MethodInfo FindMethod(Type t, string name, int parameterCount)

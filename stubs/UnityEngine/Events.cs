@@ -92,10 +92,6 @@ namespace UnityEngine.Events
 
         internal void AddPersistentCall(PersistentCall call) { m_PersistentCalls.Add(call); }
 
-        public int GetPersistentEventCount() { return m_PersistentCalls.Count; }
-
-        public abstract void RemoveAllListeners();
-
         protected void InvokePersistent(object[] eventArgs)
         {
             foreach (PersistentCall c in m_PersistentCalls.ToArray()) c.Invoke(eventArgs);
@@ -116,8 +112,6 @@ namespace UnityEngine.Events
         readonly List<UnityAction> m_Calls = new List<UnityAction>();
 
         public void AddListener(UnityAction call) { m_Calls.Add(call); }
-        public void RemoveListener(UnityAction call) { m_Calls.Remove(call); }
-        public override void RemoveAllListeners() { m_Calls.Clear(); }
 
         public void Invoke()
         {
@@ -132,8 +126,6 @@ namespace UnityEngine.Events
         readonly List<UnityAction<T0>> m_Calls = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) { m_Calls.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { m_Calls.Remove(call); }
-        public override void RemoveAllListeners() { m_Calls.Clear(); }
 
         public void Invoke(T0 arg0)
         {

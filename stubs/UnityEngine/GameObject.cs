@@ -43,8 +43,6 @@ namespace UnityEngine
             }
         }
 
-        public Scene scene { get { return new Scene(m_Transform.root.gameObject.m_Scene); } }
-
         public bool CompareTag(string tag) { return this.tag == tag; }
 
         public void SetActive(bool value)
@@ -124,27 +122,20 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public T GetComponentInChildren<T>()
-        {
-            T[] all = GetComponentsInChildren<T>(false);
-            return all.Length > 0 ? all[0] : default(T);
-        }
-
-        public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        // Active objects only.
+        public T[] GetComponentsInChildren<T>()
         {
             var list = new List<T>();
-            Collect(this, includeInactive, list);
+            Collect(this, list);
             return list.ToArray();
         }
 
-        static void Collect<T>(GameObject go, bool includeInactive, List<T> list)
+        static void Collect<T>(GameObject go, List<T> list)
         {
-            if (!includeInactive && !go.activeInHierarchy) return;
+            if (!go.activeInHierarchy) return;
             foreach (Component c in go.m_Components)
                 if (c is T) list.Add((T)(object)c);
-            foreach (Transform child in go.m_Transform.m_Children) Collect(child.gameObject, includeInactive, list);
+            foreach (Transform child in go.m_Transform.m_Children) Collect(child.gameObject, list);
         }
     }
 }

@@ -39,18 +39,11 @@ namespace UnityEngine
 
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
+        // The project instantiates GameObjects only.
         public static Object Instantiate(Object original)
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-            GameObject go = original as GameObject;
-            Component comp = original as Component;
-            if (!ReferenceEquals(comp, null)) go = comp.gameObject;
-            if (ReferenceEquals(go, null))
-            {
-                Object copy = (Object)original.MemberwiseClone();
-                copy.m_Name = original.name + "(Clone)";
-                return copy;
-            }
+            GameObject go = (GameObject)original;
             var map = new Dictionary<Object, Object>(RefComparer.Instance);
             GameObject clone = Cloner.CloneTree(go, map);
             clone.name = go.name + "(Clone)";
@@ -61,7 +54,7 @@ namespace UnityEngine
             }
             clone.AttachToScene(SceneManagement.SceneManager.ActiveData);
             Engine.RefreshActivation(clone);
-            return ReferenceEquals(comp, null) ? clone : map[comp];
+            return clone;
         }
 
         public static T Instantiate<T>(T original) where T : Object
@@ -79,7 +72,6 @@ namespace UnityEngine
         {
             if (IsNull(target)) return;
             GameObject go = target as GameObject;
-            if (ReferenceEquals(go, null) && target is Component) go = ((Component)target).gameObject;
             if (ReferenceEquals(go, null)) return;
             go = go.transform.root.gameObject;
             if (ReferenceEquals(go.m_Scene, null)) return;

@@ -30,7 +30,6 @@ namespace UnityEngine
     {
         static readonly Dictionary<string, int> Layers = new Dictionary<string, int>
         {
-            { "Default", 0 }, { "TransparentFX", 1 }, { "Ignore Raycast", 2 }, { "Water", 4 }, { "UI", 5 },
             { "House", 8 }, { "Pinhua", 9 }, { "ZhuanFeng", 10 }
         };
 
@@ -43,13 +42,10 @@ namespace UnityEngine
 
     public class Collider : Component
     {
-        public bool enabled { get; set; } = true;
     }
 
     public class BoxCollider : Collider
     {
-        public Vector3 center { get; set; }
-        public Vector3 size { get; set; } = Vector3.one;
     }
 
     public class Collider2D : Behaviour

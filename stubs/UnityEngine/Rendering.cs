@@ -65,48 +65,30 @@ namespace UnityEngine
     public class CanvasGroup : Behaviour
     {
         [SerializeField] float m_Alpha = 1f;
-        [SerializeField] bool m_Interactable = true;
-        [SerializeField] bool m_BlocksRaycasts = true;
 
         public float alpha { get { return m_Alpha; } set { m_Alpha = Mathf.Clamp01(value); } }
-        public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-        public bool blocksRaycasts { get { return m_BlocksRaycasts; } set { m_BlocksRaycasts = value; } }
     }
 
     public class Renderer : Component
     {
         [SerializeField] bool m_Enabled = true;
-        [SerializeField] Material m_SharedMaterial;
-        [SerializeField] Vector3 m_BoundsCenter;
-        [SerializeField] Vector3 m_BoundsSize = Vector3.one;
         [NonSerialized] Material m_Material;
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 
-        public Material sharedMaterial
-        {
-            get { return m_Material != null ? m_Material : m_SharedMaterial; }
-            set { m_SharedMaterial = value; m_Material = null; }
-        }
-
-        // This renderer's own copy, made on first use.
+        // This renderer's own material, made on first use.
         public Material material
         {
             get
             {
                 if (m_Material == null)
-                    m_Material = m_SharedMaterial != null ? new Material(m_SharedMaterial) : new Material((Shader)null) { name = "Default-Material" };
+                    m_Material = new Material((Shader)null) { name = "Default-Material" };
                 return m_Material;
             }
-            set { m_Material = value; }
         }
 
-        // World-space bounds; size set by whoever builds the object.
-        public Bounds bounds
-        {
-            get { return new Bounds(m_BoundsCenter, m_BoundsSize); }
-            set { m_BoundsCenter = value.center; m_BoundsSize = value.size; }
-        }
+        // Nothing is measured: a unit cube.
+        public Bounds bounds { get { return new Bounds(Vector3.one); } }
     }
 
     public class MeshRenderer : Renderer
@@ -144,17 +126,6 @@ namespace UnityEngine
 
         public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
 
-        public Material(Material source)
-        {
-            shader = source.shader;
-            name = source.name;
-            foreach (var kv in source.textures) textures[kv.Key] = kv.Value;
-            foreach (var kv in source.floats) floats[kv.Key] = kv.Value;
-            foreach (var kv in source.colors) colors[kv.Key] = kv.Value;
-            foreach (var kv in source.scales) scales[kv.Key] = kv.Value;
-            foreach (var kv in source.offsets) offsets[kv.Key] = kv.Value;
-        }
-
         public Shader shader { get; set; }
 
         public Texture mainTexture { get { return GetTexture(MainTex); } set { SetTexture(MainTex, value); } }
@@ -181,7 +152,6 @@ namespace UnityEngine
         public static Material skybox
         {
             get { return s_Skybox ?? (s_Skybox = new Material(Shader.Find("Skybox/Procedural"))); }
-            set { s_Skybox = value; }
         }
     }
 }

@@ -11,11 +11,11 @@ namespace UnityEngine
     {
         static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
 
-        // Resources/<path>.xml → an inactive prefab outside every scene; <path>.png|.jpg|.jpeg → Texture2D; else null.
+        // Resources/<path>.xml (the folder beside the program) → an inactive prefab outside every scene; <path>.png|.jpg|.jpeg → Texture2D; else null.
         public static Object Load(string path)
         {
             if (string.IsNullOrEmpty(path)) return null;
-            string basePath = Path.Combine(EngineHost.ResourcesRoot, path.Replace('/', Path.DirectorySeparatorChar));
+            string basePath = Path.Combine(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources"), path.Replace('/', Path.DirectorySeparatorChar));
             Object cached;
             if (s_Cache.TryGetValue(basePath, out cached) && !Object.IsNull(cached)) return cached;
             Object result = null;

@@ -22,14 +22,10 @@ namespace UnityEngine.SceneManagement
         internal Scene(SceneData data) { m_Data = data; }
 
         public string name { get { return m_Data == null ? null : m_Data.name; } }
-        public bool isLoaded { get { return m_Data != null && m_Data.loaded; } }
-        public int rootCount { get { return m_Data == null ? 0 : m_Data.roots.Count; } }
         public bool IsValid() { return m_Data != null && m_Data.loaded; }
         public GameObject[] GetRootGameObjects() { return m_Data == null ? new GameObject[0] : m_Data.roots.ToArray(); }
 
-        public static bool operator ==(Scene a, Scene b) { return ReferenceEquals(a.m_Data, b.m_Data); }
-        public static bool operator !=(Scene a, Scene b) { return !(a == b); }
-        public override bool Equals(object other) { return other is Scene && this == (Scene)other; }
+        public override bool Equals(object other) { return other is Scene && ReferenceEquals(m_Data, ((Scene)other).m_Data); }
         public override int GetHashCode() { return m_Data == null ? 0 : m_Data.GetHashCode(); }
     }
 
@@ -72,13 +68,9 @@ namespace UnityEngine.SceneManagement
             s_DontDestroy = new SceneData("DontDestroyOnLoad");
         }
 
-        public static int sceneCount { get { return s_Loaded.Count; } }
-
-        public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
-
-        public static void LoadScene(string sceneName, LoadSceneMode mode)
+        public static void LoadScene(string sceneName)
         {
-            s_Pending.Add(new Pending { Name = sceneName, Mode = mode, Op = new AsyncOperation() });
+            s_Pending.Add(new Pending { Name = sceneName, Mode = LoadSceneMode.Single, Op = new AsyncOperation() });
         }
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
@@ -87,8 +79,6 @@ namespace UnityEngine.SceneManagement
             s_Pending.Add(p);
             return p.Op;
         }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
 
         public static Scene GetActiveScene() { return new Scene(s_Active); }
 

@@ -85,13 +85,11 @@ namespace UnityEngine
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
         {
             format = textureFormat;
-            mipmapCount = mipChain ? 2 : 1;
             m_Width = width; m_Height = height;
             m_Pixels = Blank(width, height, new Color32(205, 205, 205, (byte)(HasAlpha ? 205 : 255)));
         }
 
         public TextureFormat format { get; private set; }
-        public int mipmapCount { get; private set; }
 
         bool HasAlpha { get { return format != TextureFormat.RGB24; } }
 
@@ -108,31 +106,6 @@ namespace UnityEngine
             return m_Pixels[y * m_Width + x];
         }
 
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (x < 0 || y < 0 || x >= m_Width || y >= m_Height) return;
-            m_Pixels[y * m_Width + x] = Store(color);
-        }
-
-        public Color GetPixelBilinear(float u, float v)
-        {
-            if (m_Width == 0 || m_Height == 0) return Color.clear;
-            float fx = u * m_Width - 0.5f, fy = v * m_Height - 0.5f;
-            int x0 = Mathf.FloorToInt(fx), y0 = Mathf.FloorToInt(fy);
-            float tx = fx - x0, ty = fy - y0;
-            Color a = GetPixel(x0, y0), b = GetPixel(x0 + 1, y0), c = GetPixel(x0, y0 + 1), d = GetPixel(x0 + 1, y0 + 1);
-            return new Color(
-                Bilerp(a.r, b.r, c.r, d.r, tx, ty), Bilerp(a.g, b.g, c.g, d.g, tx, ty),
-                Bilerp(a.b, b.b, c.b, d.b, tx, ty), Bilerp(a.a, b.a, c.a, d.a, tx, ty));
-        }
-
-        static float Bilerp(float a, float b, float c, float d, float tx, float ty)
-        {
-            return (a + (b - a) * tx) * (1 - ty) + (c + (d - c) * tx) * ty;
-        }
-
-        public Color[] GetPixels() { return GetPixels(0, 0, m_Width, m_Height); }
-
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
         {
             if (x < 0 || y < 0 || blockWidth < 0 || blockHeight < 0 || x + blockWidth > m_Width || y + blockHeight > m_Height)
@@ -144,41 +117,17 @@ namespace UnityEngine
             return result;
         }
 
-        public void SetPixels(Color[] colors) { SetPixels(0, 0, m_Width, m_Height, colors); }
-
-        public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
-        {
-            if (colors == null || colors.Length < blockWidth * blockHeight)
-                throw new ArgumentException("Array size must be at least width*height");
-            for (int j = 0; j < blockHeight; j++)
-                for (int i = 0; i < blockWidth; i++)
-                {
-                    int px = x + i, py = y + j;
-                    if (px < 0 || py < 0 || px >= m_Width || py >= m_Height) continue;
-                    m_Pixels[py * m_Width + px] = Store(colors[j * blockWidth + i]);
-                }
-        }
-
-        public Color32[] GetPixels32() { return (Color32[])m_Pixels.Clone(); }
-
-        public void SetPixels32(Color32[] colors)
+        public void SetPixels(Color[] colors)
         {
             if (colors == null || colors.Length < m_Pixels.Length)
                 throw new ArgumentException("Array size must be at least width*height");
             for (int i = 0; i < m_Pixels.Length; i++) m_Pixels[i] = Store(colors[i]);
         }
 
+        public Color32[] GetPixels32() { return (Color32[])m_Pixels.Clone(); }
+
         // Unity uploads to the GPU here; the pixels already are the texture.
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
-
-        public bool Resize(int width, int height)
-        {
-            m_Width = width; m_Height = height;
-            m_Pixels = Blank(width, height, new Color32(0, 0, 0, (byte)(HasAlpha ? 0 : 255)));
-            return true;
-        }
 
         // Copies from RenderTexture.active (bottom-left origin); the screen (no active target) is blank.
         public void ReadPixels(Rect source, int destX, int destY)
@@ -208,8 +157,7 @@ namespace UnityEngine
         }
 
         public byte[] EncodeToPNG() { return Encode(ImageFormat.Png, 0); }
-        public byte[] EncodeToJPG() { return EncodeToJPG(75); }
-        public byte[] EncodeToJPG(int quality) { return Encode(ImageFormat.Jpeg, Mathf.Clamp(quality, 1, 100)); }
+        public byte[] EncodeToJPG() { return Encode(ImageFormat.Jpeg, 75); }
 
         byte[] Encode(ImageFormat fmt, int quality)
         {
@@ -269,13 +217,9 @@ namespace UnityEngine
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
         {
             m_Width = width; m_Height = height;
-            this.depth = depth;
-            this.format = format;
         }
 
         public static RenderTexture active { get; set; }
-        public int depth { get; set; }
-        public RenderTextureFormat format { get; set; }
 
         // Nothing is drawn: a camera's render is a blank (opaque black) image of this size.
         internal Color32 Pixel(int x, int y)
@@ -288,8 +232,6 @@ namespace UnityEngine
 
     public struct WebCamDevice
     {
-        public string name { get; internal set; }
-        public bool isFrontFacing { get; internal set; }
     }
 
     // The camera delivers the picture of the file named by UNITY_WEBCAM_IMAGE (re-read when the file changes).
@@ -299,14 +241,9 @@ namespace UnityEngine
         string m_LoadedPath;
         DateTime m_LoadedTime;
 
-        public WebCamTexture() : this(640, 480) { }
-
         public WebCamTexture(int requestedWidth, int requestedHeight)
         {
-            this.requestedWidth = requestedWidth;
-            this.requestedHeight = requestedHeight;
             m_Width = 16; m_Height = 16;
-            deviceName = "";
         }
 
         static string ImagePath { get { return Environment.GetEnvironmentVariable("UNITY_WEBCAM_IMAGE"); } }
@@ -317,13 +254,10 @@ namespace UnityEngine
             {
                 string path = ImagePath;
                 if (string.IsNullOrEmpty(path) || !File.Exists(path)) return new WebCamDevice[0];
-                return new[] { new WebCamDevice { name = "Stand-in Camera", isFrontFacing = false } };
+                return new[] { new WebCamDevice() };
             }
         }
 
-        public string deviceName { get; set; }
-        public int requestedWidth { get; set; }
-        public int requestedHeight { get; set; }
         public float requestedFPS { get; set; }
         public bool isPlaying { get; private set; }
         public int videoRotationAngle { get { return 0; } }
@@ -331,7 +265,6 @@ namespace UnityEngine
 
         public void Play() { isPlaying = true; Refresh(); }
         public void Stop() { isPlaying = false; }
-        public void Pause() { isPlaying = false; }
 
         public bool didUpdateThisFrame { get { return isPlaying && Refresh(); } }
 
@@ -368,19 +301,11 @@ namespace UnityEngine
         Sprite() { }
 
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return Create(texture, rect, pivot, 100f);
-        }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
-        {
             if (texture == null) throw new ArgumentException("Texture is null");
-            return new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, name = texture.name };
+            return new Sprite { texture = texture, name = texture.name };
         }
     }
 }

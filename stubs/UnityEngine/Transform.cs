@@ -78,28 +78,16 @@ namespace UnityEngine
             foreach (Transform c in m_Children.ToArray()) c.SetParent(null, true);
         }
 
-        public int GetSiblingIndex()
+        public void SetAsLastSibling()
         {
-            if (!ReferenceEquals(m_Parent, null)) return m_Parent.m_Children.IndexOf(this);
-            var scene = gameObject.m_Scene;
-            return ReferenceEquals(scene, null) ? 0 : scene.roots.IndexOf(gameObject);
+            if (!ReferenceEquals(m_Parent, null)) MoveLast(m_Parent.m_Children, this);
+            else if (!ReferenceEquals(gameObject.m_Scene, null)) MoveLast(gameObject.m_Scene.roots, gameObject);
         }
 
-        public void SetSiblingIndex(int index)
-        {
-            if (!ReferenceEquals(m_Parent, null)) Move(m_Parent.m_Children, this, index);
-            else if (!ReferenceEquals(gameObject.m_Scene, null)) Move(gameObject.m_Scene.roots, gameObject, index);
-        }
-
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
-
-        static void Move<T>(List<T> list, T item, int index)
+        static void MoveLast<T>(List<T> list, T item)
         {
             list.Remove(item);
-            if (index < 0) index = 0;
-            if (index > list.Count) index = list.Count;
-            list.Insert(index, item);
+            list.Add(item);
         }
 
         // Name or slash path relative to this transform; inactive children too; null when absent.
@@ -121,13 +109,6 @@ namespace UnityEngine
 
         [Obsolete("FindChild has been deprecated. Use Find instead")]
         public Transform FindChild(string name) { return Find(name); }
-
-        public bool IsChildOf(Transform parent)
-        {
-            for (Transform t = this; !ReferenceEquals(t, null); t = t.m_Parent)
-                if (ReferenceEquals(t, parent)) return true;
-            return false;
-        }
 
         public IEnumerator GetEnumerator() { return m_Children.ToArray().GetEnumerator(); }
 
@@ -153,12 +134,9 @@ namespace UnityEngine
             get { return ReferenceEquals(m_Parent, null) ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale); }
         }
 
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value.x, value.y, value.z); } }
-        public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler(value.x, value.y, value.z); } }
+        public Vector3 eulerAngles { get { return rotation.eulerAngles; } }
 
         public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
 
         public Vector3 TransformPoint(Vector3 point)
         {
@@ -182,7 +160,6 @@ namespace UnityEngine
         public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
         public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
 
         internal override void CopyLocalFrom(Transform t)
         {
@@ -192,7 +169,6 @@ namespace UnityEngine
             sizeDelta = r.sizeDelta;
             anchorMin = r.anchorMin;
             anchorMax = r.anchorMax;
-            pivot = r.pivot;
         }
 
         public Vector2 anchoredPosition
@@ -203,23 +179,17 @@ namespace UnityEngine
 
         public Vector2 offsetMin
         {
-            get { return anchoredPosition - Scale(sizeDelta, pivot); }
-            set
-            {
-                Vector2 d = value - offsetMin;
-                sizeDelta -= d;
-                anchoredPosition += Scale(d, Vector2.one - pivot);
-            }
+            get { return anchoredPosition - Half(sizeDelta); }
         }
 
         public Vector2 offsetMax
         {
-            get { return anchoredPosition + Scale(sizeDelta, Vector2.one - pivot); }
+            get { return anchoredPosition + Half(sizeDelta); }
             set
             {
                 Vector2 d = value - offsetMax;
                 sizeDelta += d;
-                anchoredPosition += Scale(d, pivot);
+                anchoredPosition += Half(d);
             }
         }
 
@@ -231,11 +201,11 @@ namespace UnityEngine
                 Vector2 ps = ReferenceEquals(p, null) ? new Vector2(Screen.width, Screen.height) : p.rect.size;
                 float w = ps.x * (anchorMax.x - anchorMin.x) + sizeDelta.x;
                 float h = ps.y * (anchorMax.y - anchorMin.y) + sizeDelta.y;
-                return new Rect(-pivot.x * w, -pivot.y * h, w, h);
+                return new Rect(-w / 2f, -h / 2f, w, h);
             }
         }
 
-        static Vector2 Scale(Vector2 a, Vector2 b) { return new Vector2(a.x * b.x, a.y * b.y); }
+        static Vector2 Half(Vector2 v) { return new Vector2(v.x / 2f, v.y / 2f); }
     }
 
     public class UnityException : Exception

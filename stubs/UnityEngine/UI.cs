@@ -19,14 +19,9 @@ namespace UnityEngine.UI
         [SerializeField] Color m_Color = Color.white;
 
         public virtual Color color { get { return m_Color; } set { m_Color = value; } }
-        public RectTransform rectTransform { get { return transform as RectTransform; } }
     }
 
-    public class MaskableGraphic : Graphic
-    {
-    }
-
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         [SerializeField] string m_Text = "";
         [SerializeField] int m_FontSize = 14;
@@ -52,14 +47,14 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
         [SerializeField] Sprite m_Sprite;
 
         public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
     }
 
-    public class RawImage : MaskableGraphic
+    public class RawImage : Graphic
     {
         [SerializeField] Texture m_Texture;
 
@@ -81,7 +76,7 @@ namespace UnityEngine.UI
 
         [SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
 
-        public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
+        public ButtonClickedEvent onClick { get { return m_OnClick; } }
     }
 
     public class Toggle : Selectable
@@ -92,7 +87,7 @@ namespace UnityEngine.UI
         [SerializeField] ToggleGroup m_Group;
         [SerializeField] ToggleEvent m_OnValueChanged = new ToggleEvent();
 
-        public ToggleEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
+        public ToggleEvent onValueChanged { get { return m_OnValueChanged; } }
 
         // Setting a group while this toggle is on (and active) switches the group's other toggles off.
         public ToggleGroup group
@@ -166,13 +161,11 @@ namespace UnityEngine.UI
         public class SubmitEvent : UnityEvent<string> { }
 
         [SerializeField] string m_Text = "";
-        [SerializeField] Text m_TextComponent;
         [SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
 
-        public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-        public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
-        public Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; } }
+        public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } }
+        public SubmitEvent onEndEdit { get { return m_OnEndEdit; } }
 
         // Raises onValueChanged when the text changes; never onEndEdit.
         public string text
@@ -183,7 +176,6 @@ namespace UnityEngine.UI
                 string v = value ?? "";
                 if (m_Text == v) return;
                 m_Text = v;
-                if (m_TextComponent != null) m_TextComponent.text = v;
                 m_OnValueChanged.Invoke(v);
             }
         }
@@ -191,26 +183,22 @@ namespace UnityEngine.UI
 
     public class ScrollRect : UIBehaviour
     {
-        [SerializeField] RectTransform m_Content;
         [SerializeField] float m_VerticalNormalizedPosition = 1f;
-        [SerializeField] float m_HorizontalNormalizedPosition;
 
-        public RectTransform content { get { return m_Content; } set { m_Content = value; } }
         public Vector2 velocity { get; set; }
         public float verticalNormalizedPosition { get { return m_VerticalNormalizedPosition; } set { m_VerticalNormalizedPosition = Mathf.Clamp01(value); } }
-        public float horizontalNormalizedPosition { get { return m_HorizontalNormalizedPosition; } set { m_HorizontalNormalizedPosition = Mathf.Clamp01(value); } }
     }
 
     public abstract class LayoutGroup : UIBehaviour
     {
         [SerializeField] RectOffset m_Padding = new RectOffset();
 
-        public RectOffset padding { get { return m_Padding; } set { m_Padding = value; } }
+        public RectOffset padding { get { return m_Padding; } }
 
         public abstract float preferredWidth { get; }
         public abstract float preferredHeight { get; }
 
-        // Sizes of the active children: a LayoutElement's preferred/min size where set, else the child's sizeDelta.
+        // Sizes of the active children: a LayoutElement's preferred width / min height where set, else the child's sizeDelta.
         internal List<Vector2> ChildSizes()
         {
             var sizes = new List<Vector2>();
@@ -220,14 +208,11 @@ namespace UnityEngine.UI
                 Transform c = t.GetChild(i);
                 if (!c.gameObject.activeSelf) continue;
                 LayoutElement le = c.GetComponent<LayoutElement>();
-                if (le != null && le.enabled && le.ignoreLayout) continue;
                 RectTransform rt = c as RectTransform;
                 Vector2 s = rt != null ? rt.sizeDelta : Vector2.zero;
                 if (le != null && le.enabled)
                 {
                     if (le.preferredWidth >= 0) s.x = le.preferredWidth;
-                    if (le.preferredHeight >= 0) s.y = le.preferredHeight;
-                    if (le.minWidth >= 0) s.x = Math.Max(s.x, le.minWidth);
                     if (le.minHeight >= 0) s.y = Math.Max(s.y, le.minHeight);
                 }
                 sizes.Add(s);
@@ -236,39 +221,28 @@ namespace UnityEngine.UI
         }
     }
 
-    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
+    // The children stacked without spacing: the widest child's width, the sum of their heights.
+    public class VerticalLayoutGroup : LayoutGroup
     {
-        [SerializeField] float m_Spacing;
-
-        public float spacing { get { return m_Spacing; } set { m_Spacing = value; } }
-
-        internal float Along(bool vertical)
+        public override float preferredWidth
         {
-            List<Vector2> sizes = ChildSizes();
-            float sum = 0f;
-            foreach (Vector2 s in sizes) sum += vertical ? s.y : s.x;
-            if (sizes.Count > 1) sum += m_Spacing * (sizes.Count - 1);
-            return sum + (vertical ? padding.vertical : padding.horizontal);
+            get
+            {
+                float max = 0f;
+                foreach (Vector2 s in ChildSizes()) max = Math.Max(max, s.x);
+                return max + padding.horizontal;
+            }
         }
 
-        internal float Across(bool vertical)
+        public override float preferredHeight
         {
-            float max = 0f;
-            foreach (Vector2 s in ChildSizes()) max = Math.Max(max, vertical ? s.x : s.y);
-            return max + (vertical ? padding.horizontal : padding.vertical);
+            get
+            {
+                float sum = 0f;
+                foreach (Vector2 s in ChildSizes()) sum += s.y;
+                return sum + padding.vertical;
+            }
         }
-    }
-
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
-    {
-        public override float preferredWidth { get { return Across(true); } }
-        public override float preferredHeight { get { return Along(true); } }
-    }
-
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
-    {
-        public override float preferredWidth { get { return Along(false); } }
-        public override float preferredHeight { get { return Across(false); } }
     }
 
     public class GridLayoutGroup : LayoutGroup
@@ -322,36 +296,27 @@ namespace UnityEngine.UI
 
     public class LayoutElement : UIBehaviour
     {
-        [SerializeField] bool m_IgnoreLayout;
-        [SerializeField] float m_MinWidth = -1f;
         [SerializeField] float m_MinHeight = -1f;
         [SerializeField] float m_PreferredWidth = -1f;
-        [SerializeField] float m_PreferredHeight = -1f;
 
-        public virtual bool ignoreLayout { get { return m_IgnoreLayout; } set { m_IgnoreLayout = value; } }
-        public virtual float minWidth { get { return m_MinWidth; } set { m_MinWidth = value; } }
         public virtual float minHeight { get { return m_MinHeight; } set { m_MinHeight = value; } }
         public virtual float preferredWidth { get { return m_PreferredWidth; } set { m_PreferredWidth = value; } }
-        public virtual float preferredHeight { get { return m_PreferredHeight; } set { m_PreferredHeight = value; } }
     }
 
     public class ContentSizeFitter : UIBehaviour
     {
-        public enum FitMode { Unconstrained = 0, MinSize = 1, PreferredSize = 2 }
+        public enum FitMode { Unconstrained = 0, PreferredSize = 2 }
 
-        [SerializeField] FitMode m_HorizontalFit = FitMode.Unconstrained;
         [SerializeField] FitMode m_VerticalFit = FitMode.Unconstrained;
 
-        public FitMode horizontalFit { get { return m_HorizontalFit; } set { m_HorizontalFit = value; } }
         public FitMode verticalFit { get { return m_VerticalFit; } set { m_VerticalFit = value; } }
 
-        // Unity's layout pass: the object's size follows its layout group's preferred size.
+        // Unity's layout pass: the object's height follows its layout group's preferred height.
         void LateUpdate()
         {
             RectTransform rt = transform as RectTransform;
             if (rt == null) return;
             Vector2 size = rt.sizeDelta;
-            if (m_HorizontalFit != FitMode.Unconstrained) size.x = LayoutUtility.GetPreferredWidth(rt);
             if (m_VerticalFit != FitMode.Unconstrained) size.y = LayoutUtility.GetPreferredHeight(rt);
             if (size != rt.sizeDelta) rt.sizeDelta = size;
         }
@@ -374,17 +339,13 @@ namespace UnityEngine.UI
         {
             if (rect == null) return 0f;
             LayoutElement le = rect.GetComponent<LayoutElement>();
-            if (le != null && le.enabled)
-            {
-                float p = width ? le.preferredWidth : le.preferredHeight;
-                if (p >= 0) return p;
-            }
+            if (width && le != null && le.enabled && le.preferredWidth >= 0) return le.preferredWidth;
             float best = 0f;
             LayoutGroup g = rect.GetComponent<LayoutGroup>();
             if (g != null && g.enabled) best = Math.Max(best, width ? g.preferredWidth : g.preferredHeight);
             Text t = rect.GetComponent<Text>();
             if (t != null && t.enabled) best = Math.Max(best, width ? t.preferredWidth : t.fontSize * 1.2f);
-            if (le != null && le.enabled) best = Math.Max(best, width ? le.minWidth : le.minHeight);
+            if (!width && le != null && le.enabled) best = Math.Max(best, le.minHeight);
             return best;
         }
     }

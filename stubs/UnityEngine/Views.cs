@@ -42,8 +42,7 @@ namespace UnityEngine
             if (e.HasAttribute("layer"))
             {
                 string l = e.GetAttribute("layer");
-                int n;
-                if (!int.TryParse(l, out n)) n = LayerMask.NameToLayer(l);
+                int n = LayerMask.NameToLayer(l);
                 if (n < 0) throw new InvalidDataException(source + ": unknown layer '" + l + "'");
                 go.layer = n;
             }
@@ -190,10 +189,10 @@ namespace UnityEngine
 
         static float F(string s) { return float.Parse(s.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture); }
 
-        static float[] Floats(string s, int min, int max)
+        static float[] Floats(string s)
         {
             string[] parts = s.Split(',');
-            if (parts.Length < min || parts.Length > max) throw new FormatException("expected " + min + ".." + max + " numbers: '" + s + "'");
+            if (parts.Length != 2) throw new FormatException("expected 2 numbers: '" + s + "'");
             return parts.Select(F).ToArray();
         }
 
@@ -202,19 +201,10 @@ namespace UnityEngine
             if (t == typeof(string)) return s;
             if (t == typeof(int)) return int.Parse(s.Trim(), CultureInfo.InvariantCulture);
             if (t == typeof(float)) return F(s);
-            if (t == typeof(double)) return double.Parse(s.Trim(), CultureInfo.InvariantCulture);
             if (t == typeof(bool)) return bool.Parse(s.Trim());
             if (t.IsEnum) return Enum.Parse(t, s.Trim(), true);
-            if (t == typeof(Vector2)) { float[] v = Floats(s, 2, 2); return new Vector2(v[0], v[1]); }
-            if (t == typeof(Vector3)) { float[] v = Floats(s, 3, 3); return new Vector3(v[0], v[1], v[2]); }
-            if (t == typeof(Color)) { float[] v = Floats(s, 3, 4); return new Color(v[0], v[1], v[2], v.Length > 3 ? v[3] : 1f); }
-            if (t == typeof(Rect)) { float[] v = Floats(s, 4, 4); return new Rect(v[0], v[1], v[2], v[3]); }
-            if (t == typeof(RectOffset))
-            {
-                float[] v = Floats(s, 4, 4);
-                return new RectOffset((int)v[0], (int)v[1], (int)v[2], (int)v[3]);
-            }
-            if (t == typeof(RenderTexture)) { float[] v = Floats(s, 2, 2); return new RenderTexture((int)v[0], (int)v[1], 24); }
+            if (t == typeof(Vector2)) { float[] v = Floats(s); return new Vector2(v[0], v[1]); }
+            if (t == typeof(RenderTexture)) { float[] v = Floats(s); return new RenderTexture((int)v[0], (int)v[1], 24); }
             if (t.IsArray)
             {
                 string[] parts = s.Split(';').Select(x => x.Trim()).Where(x => x.Length > 0).ToArray();
@@ -223,13 +213,11 @@ namespace UnityEngine
                 return arr;
             }
             s = s.Trim();
-            if (s.Length == 0 && typeof(Object).IsAssignableFrom(t)) return null;
             if (t == typeof(Sprite))
             {
                 Texture2D tex = LoadImage(s);
                 return Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), new Vector2(0.5f, 0.5f));
             }
-            if (t.IsAssignableFrom(typeof(Texture2D)) && typeof(Texture).IsAssignableFrom(t)) return LoadImage(s);
             if (t == typeof(GameObject)) return Resolve(s, self, root);
             if (typeof(Component).IsAssignableFrom(t))
             {

@@ -27,7 +27,6 @@ namespace UnityEngine
         // The request starts here: GET without a form, POST with one.
         public WWW(string url, WWWForm form)
         {
-            this.url = url;
             byte[] body = null;
             string contentType = null;
             if (form != null) body = form.Encode(out contentType);
@@ -37,13 +36,9 @@ namespace UnityEngine
             t.Start();
         }
 
-        public string url { get; private set; }
-
         public bool isDone { get { lock (sync) return m_Done; } }
 
         public override bool keepWaiting { get { return !isDone; } }
-
-        public float progress { get { return isDone ? 1f : 0f; } }
 
         // Null on success (and while running); a message on failure or an HTTP error status.
         public string error { get { lock (sync) return m_Done ? m_Error : null; } }
@@ -184,19 +179,14 @@ namespace UnityEngine
             parts.Add(new Part { Name = fieldName, Data = Encoding.UTF8.GetBytes(value ?? "") });
         }
 
-        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
+        public void AddBinaryData(string fieldName, byte[] contents) { AddBinaryData(fieldName, contents, null); }
 
-        public void AddBinaryData(string fieldName, byte[] contents) { AddBinaryData(fieldName, contents, null, null); }
-
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName) { AddBinaryData(fieldName, contents, fileName, null); }
-
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
+        public void AddBinaryData(string fieldName, byte[] contents, string fileName)
         {
             contents = contents ?? new byte[0];
             bool png = contents.Length >= 8 && contents[0] == 0x89 && contents[1] == 0x50 && contents[2] == 0x4E && contents[3] == 0x47;
             if (fileName == null) fileName = fieldName + (png ? ".png" : ".dat");
-            if (mimeType == null) mimeType = png ? "image/png" : "application/octet-stream";
-            parts.Add(new Part { Name = fieldName, Data = contents, FileName = fileName, MimeType = mimeType });
+            parts.Add(new Part { Name = fieldName, Data = contents, FileName = fileName, MimeType = png ? "image/png" : "application/octet-stream" });
             hasBinary = true;
         }
 
