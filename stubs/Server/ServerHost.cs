@@ -496,16 +496,10 @@ public static class ServerHost
         return Text("1*" + host + "/bind?id=" + id + "*" + host + "/addr?id=" + id + "*" + id + "*" + ratio);
     }
 
-    static XmlElement FindQr(XmlDocument doc, string id)
+    // The element of that kind whose id attribute is id, or null.
+    static XmlElement ById(XmlDocument doc, string element, string id)
     {
-        foreach (XmlElement q in doc.DocumentElement.SelectNodes("q"))
-        {
-            if (q.GetAttribute("id") == id)
-            {
-                return q;
-            }
-        }
-        return null;
+        return doc.DocumentElement.SelectNodes(element).Cast<XmlElement>().FirstOrDefault(e => e.GetAttribute("id") == id);
     }
 
     /// <summary>addUrl: GET = the phone's address form; a POST of that form stores the address;
@@ -513,7 +507,7 @@ public static class ServerHost
     static Reply AddressUrl(string method, FormData f)
     {
         XmlDocument doc = LoadState("qrcodes.xml");
-        XmlElement q = FindQr(doc, f.Text("id"));
+        XmlElement q = ById(doc, "q", f.Text("id"));
         if (q == null)
         {
             return Fail(404, "unknown code");
@@ -572,7 +566,7 @@ public static class ServerHost
     /// <summary>bindingUrl: a page naming the code and its user (the app only shows it as a QR code).</summary>
     static Reply BindingPage(FormData f)
     {
-        XmlElement q = FindQr(LoadState("qrcodes.xml"), f.Text("id"));
+        XmlElement q = ById(LoadState("qrcodes.xml"), "q", f.Text("id"));
         if (q == null)
         {
             return Fail(404, "unknown code");
@@ -630,17 +624,6 @@ public static class ServerHost
         return Text("1*" + o.GetAttribute("orderid"));
     }
 
-    static XmlElement FindOrder(XmlDocument doc, string id)
-    {
-        foreach (XmlElement o in doc.DocumentElement.SelectNodes("order"))
-        {
-            if (o.GetAttribute("id") == id)
-            {
-                return o;
-            }
-        }
-        return null;
-    }
 
     static bool HasOrderFile(XmlElement o, string name)
     {
@@ -692,7 +675,7 @@ public static class ServerHost
     /// <summary>a=orderinfo: the order's product rows and fees; HTTP 404 for an unknown id.</summary>
     static Reply OrderInfo(FormData f, string host)
     {
-        XmlElement o = FindOrder(LoadState("orders.xml"), f.Text("id"));
+        XmlElement o = ById(LoadState("orders.xml"), "order", f.Text("id"));
         if (o == null)
         {
             return Fail(404, "unknown order");
@@ -742,7 +725,7 @@ public static class ServerHost
     static Reply OrderDelete(FormData f)
     {
         XmlDocument doc = LoadState("orders.xml");
-        XmlElement o = FindOrder(doc, f.Text("id"));
+        XmlElement o = ById(doc, "order", f.Text("id"));
         if (o == null || o.GetAttribute("username") != f.Text("username"))
         {
             return Text("-1*订单不存在");
@@ -766,7 +749,7 @@ public static class ServerHost
     static Reply OrderFile(string rest)
     {
         string[] p = rest.Split('/');
-        if (p.Length != 2 || FindOrder(LoadState("orders.xml"), p[0]) == null)
+        if (p.Length != 2 || ById(LoadState("orders.xml"), "order", p[0]) == null)
         {
             return Fail(404, "not found");
         }
@@ -785,7 +768,7 @@ public static class ServerHost
     /// <summary>orderinfo url (opened in the browser with &amp;uid=): a page with the order.</summary>
     static Reply OrderPage(FormData f, string host)
     {
-        XmlElement o = FindOrder(LoadState("orders.xml"), f.Text("id"));
+        XmlElement o = ById(LoadState("orders.xml"), "order", f.Text("id"));
         if (o == null)
         {
             return Fail(404, "unknown order");
@@ -914,7 +897,7 @@ public static class ServerHost
             return Text("-1*缺少产品编号");
         }
         XmlDocument doc = LoadState("views.xml");
-        XmlElement v = doc.DocumentElement.SelectNodes("v").Cast<XmlElement>().FirstOrDefault(e => e.GetAttribute("id") == id);
+        XmlElement v = ById(doc, "v", id);
         if (v == null)
         {
             v = Add(doc.DocumentElement, "v");
@@ -1052,7 +1035,7 @@ public static class ServerHost
         string name = f.Text("name");
         string tel = f.Text("tel").Trim();
         XmlDocument codes = LoadState("codes.xml");
-        XmlElement c = codes.DocumentElement.SelectNodes("code").Cast<XmlElement>().FirstOrDefault(e => e.GetAttribute("id") == f.Text("VerificationId"));
+        XmlElement c = ById(codes, "code", f.Text("VerificationId"));
         if (name.Length == 0 || tel.Length == 0 || c == null || c.GetAttribute("used") == "1" || c.GetAttribute("tel") != tel || c.GetAttribute("code") != f.Text("VerificationCode").Trim())
         {
             return Text("-1");
@@ -1110,7 +1093,7 @@ public static class ServerHost
     /// <summary>uploadvr url: a page showing the six stored faces.</summary>
     static Reply VrPage(FormData f)
     {
-        XmlElement v = LoadState("vr.xml").DocumentElement.SelectNodes("vr").Cast<XmlElement>().FirstOrDefault(e => e.GetAttribute("id") == f.Text("id"));
+        XmlElement v = ById(LoadState("vr.xml"), "vr", f.Text("id"));
         if (v == null)
         {
             return Fail(404, "unknown panorama");
