@@ -1,11 +1,12 @@
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>
 /// 产品列表项：把产品从列表拖到三维墙地面上。
-/// 拖动要靠指针事件，本引擎没有指针输入，所以不会开始拖动，IsDrag 一直为 false。
+/// 沿列表滚动方向的拖动交给所在列表滚动，其他方向的拖动开始拖产品，松开时铺到高亮的墙地面上。
 /// </summary>
-public class ProductDrag : MonoBehaviour
+public class ProductDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
 {
     /// <summary>
     /// 是否正在拖动产品
@@ -15,4 +16,39 @@ public class ProductDrag : MonoBehaviour
     /// 所在列表的 ScrollRect
     /// </summary>
     public ScrollRect ParentScrollRect;
+
+    private bool ScrollList;//本次拖动交给列表
+
+    public void OnBeginDrag(PointerEventData eventData)
+    {
+        float x = Mathf.Abs(eventData.delta.x), y = Mathf.Abs(eventData.delta.y);
+        ScrollList = ParentScrollRect != null && ((ParentScrollRect.vertical && y > x) || (ParentScrollRect.horizontal && x > y));
+        if (ScrollList)
+        {
+            ParentScrollRect.OnBeginDrag(eventData);
+        }
+        else
+        {
+            IsDrag = true;
+        }
+    }
+
+    public void OnDrag(PointerEventData eventData)
+    {
+        if (ScrollList)
+        {
+            ParentScrollRect.OnDrag(eventData);
+        }
+    }
+
+    public void OnEndDrag(PointerEventData eventData)
+    {
+        if (ScrollList)
+        {
+            ParentScrollRect.OnEndDrag(eventData);
+            return;
+        }
+        IsDrag = false;
+        TextureController.UserTexture.EndProductDrag();
+    }
 }

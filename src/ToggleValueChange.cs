@@ -1,10 +1,11 @@
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>
 /// 挂在 Toggle 上，isOn 每次改变（开和关）时发出 ValueChange 事件并传出该 Toggle
 /// </summary>
-public class ToggleValueChange : MonoBehaviour
+public class ToggleValueChange : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 {
     public delegate void ToggleValueChangeEventHandler(Toggle Tog);
     public delegate void LongPressEventHandler(Toggle Tog);
@@ -13,13 +14,14 @@ public class ToggleValueChange : MonoBehaviour
     /// </summary>
     public event ToggleValueChangeEventHandler ValueChange;
     /// <summary>
-    /// 长按事件（本引擎没有指针输入，长按无法发生，所以不会触发）
+    /// 长按事件：按住 Toggle 超过 LongPressTime 秒时发出一次
     /// </summary>
-#pragma warning disable 67
     public event LongPressEventHandler LongPress;
-#pragma warning restore 67
+    private const float LongPressTime = 1f;//长按时间（秒）
 
     private Toggle Tog;
+    private bool Pressed;
+    private float PressTime;
 
     void Awake()
     {
@@ -32,6 +34,29 @@ public class ToggleValueChange : MonoBehaviour
         if (ValueChange != null)
         {
             ValueChange(Tog);
+        }
+    }
+
+    public void OnPointerDown(PointerEventData eventData)
+    {
+        Pressed = true;
+        PressTime = Time.time;
+    }
+
+    public void OnPointerUp(PointerEventData eventData)
+    {
+        Pressed = false;
+    }
+
+    void Update()
+    {
+        if (Pressed && Time.time - PressTime >= LongPressTime)
+        {
+            Pressed = false;
+            if (LongPress != null)
+            {
+                LongPress(Tog);
+            }
         }
     }
 }

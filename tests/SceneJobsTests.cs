@@ -7,8 +7,9 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs inside a 3D template scene (issue 12). Those scenes are downloaded bundles and not written:
-// tests/SceneJobs.xml holds the objects one would hold, opened additively as PlanPage.LoadScene does.
+// Jobs inside a 3D template scene (issues 12, 16). Those scenes are downloaded bundles and not written:
+// tests/SceneJobs.xml holds the objects one would hold, opened additively as PlanPage.LoadScene does;
+// its ModeStaticClass creates the UI layer (Resources/Canvas.xml) that the jobs are driven through.
 [Collection("app")]
 public class SceneJobsTests
 {
@@ -31,7 +32,7 @@ public class SceneJobsTests
         EngineHost.LoadView(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../SceneJobs.xml"));
         foreach (string s in new[] { "Floor", "Wall", "Bjq" }) Surface(s).mainTexture = new Texture2D(4, 4) { name = s == "Bjq" ? "BJ001" : s };
         if (before != null) before();
-        Wait(() => Names(P).Length > 0 && Names("XiLie1/List").Contains("ZDYHP"));
+        Wait(() => U(P) != null && Names(P).Length > 0 && Names("XiLie1/List").Contains("ZDYHP"));
         for (int i = 0; i < 10; i++) EngineHost.Step(); // the first list finishes
     }
 
@@ -44,9 +45,10 @@ public class SceneJobsTests
     }
 
     static GameObject F(string path) => EngineHost.Find("Template/" + path);
-    static GameObject U(string path) => F("Product/" + path);
+    static GameObject C(string path) => EngineHost.Find("Canvas(Clone)/UIArea/" + path);
+    static GameObject U(string path) => C("Product/" + path);
     static Material Surface(string name) => F("Mode/" + name).GetComponent<MeshRenderer>().material;
-    static string Text(string path) => F(path).GetComponent<Text>().text;
+    static string Text(string path) => C(path).GetComponent<Text>().text;
     static void Press(GameObject go) => go.GetComponent<Button>().onClick.Invoke();
     static void Wait(Func<bool> done) => Assert.True(EngineHost.RunUntil(done));
     static string[] Names(string list) { Transform t = U(list).transform; return Enumerable.Range(0, t.childCount).Select(i => t.GetChild(i).name).ToArray(); }
@@ -124,7 +126,7 @@ public class SceneJobsTests
     [Fact]
     public void SecondLevelMenusBackAndSearchKeepToTheScenesProducts()
     {
-        Open("C01", () => LoadProduct.LoadProductObject.XiLie1Pid = "0");
+        Open("C01", () => ((GameObject)Resources.Load("Canvas")).transform.Find("UIArea/Product").GetComponent<LoadProduct>().XiLie1Pid = "0");
         Assert.True(Names("XiLie1/List").SequenceEqual(new[] { "6", "ZDYHP" }) && Names(P).SequenceEqual(new[] { "1001" }));
         Pick("XiLie1/List/6");
         Shows("XiLie2/List", "61", "62", "63");
@@ -174,15 +176,41 @@ public class SceneJobsTests
         string server = Path.Combine(AppFixture.ServerData, "app/user/demo001");
         try
         {
-            // No pointer in this engine: the toggle's LongPress event is raised as the press would raise it.
-            Delegate press = (Delegate)typeof(ToggleValueChange).GetField("LongPress", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(U(P + "/9001").GetComponent<ToggleValueChange>());
-            press.DynamicInvoke(U(P + "/9001").GetComponent<Toggle>());
+            EngineHost.PointerDown(U(P + "/9001"));
+            EngineHost.RunUntil(() => false, 0.5f);
+            Assert.Null(EngineHost.Find("UguiMessageBox"));
+            Wait(() => EngineHost.Find("UguiMessageBox") != null);
+            EngineHost.PointerUp();
             Assert.Equal("您确定要删除该产品9001吗", EngineHost.Find("UguiMessageBox/Message").GetComponent<Text>().text);
             Press(EngineHost.Find("UguiMessageBox/OK"));
             Shows(P);
             Assert.False(File.Exists(GlobeClass.GetUserProduct_Path() + "/u9001.jpg") || GlobeClass.Products.ContainsKey("9001") || File.ReadAllText(server + "/products_content.xml").Contains("9001"));
         }
         finally { Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Seed/app/user/demo001"), server); }
+    }
+
+    [Fact]
+    public void DraggingAProductOutPaintsTheSurfaceAndDraggingAlongTheListScrollsIt()
+    {
+        Open();
+        PickProduct("61", "1001");
+        GameObject item = U(P + "/1001");
+        Texture before = Surface("Floor").mainTexture;
+        EngineHost.PointerDown(item);
+        EngineHost.Drag(new Vector2(0, 40));
+        Assert.True(!ProductDrag.IsDrag && U("Products/Viewport/List").GetComponent<RectTransform>().anchoredPosition.y == 40);
+        EngineHost.PointerUp();
+        EngineHost.PointerDown(item);
+        EngineHost.Step();
+        Assert.True(IPointerOverUI.Instance.IsPointerOverUIObject());
+        EngineHost.Drag(new Vector2(-200, 10));
+        EngineHost.Step();
+        Assert.True(ProductDrag.IsDrag);
+        // The surface TextureController.Update highlights under the finger (the stand-in's raycast finds nothing).
+        typeof(TextureController).GetField("MoveGO", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Tc, F("Mode/Floor"));
+        EngineHost.PointerUp();
+        Assert.True(!ProductDrag.IsDrag && !IPointerOverUI.Instance.IsPointerOverUIObject());
+        Assert.True(before != Surface("Floor").mainTexture && ConventionController.UserConvention.ConventionTexture == Surface("Floor").mainTexture);
     }
 
     [Fact]
@@ -200,9 +228,9 @@ public class SceneJobsTests
         Paint("Wall");
         Assert.Same(Tc.SelectTexture, Surface("Wall").mainTexture);
         Assert.True(UIController.UIObject.ChexiaoBtn.interactable);
-        Tc.UndoModePaving();
+        Press(C("WindowsUI/ChexiaoBtn"));
         Assert.Same(before, Surface("Wall").mainTexture);
-        Tc.ReductionModePaving();
+        Press(C("WindowsUI/HuanyuanBtn"));
         Assert.Same(Tc.SelectTexture, Surface("Wall").mainTexture);
     }
 
@@ -219,22 +247,27 @@ public class SceneJobsTests
         Wait(() => Surface("Bjq").mainTexture != painted);
         Assert.Equal(ImageTool.LoadTexture2DByPath(GlobeClass.Products["1004"].TouGuangImage, false).GetPixel(5, 5), ((Texture2D)Surface("Bjq").mainTexture).GetPixel(5, 5));
         Assert.True(U("BJQMode/Mark").activeSelf);
-        Tc.UndoModePaving();
+        Press(C("WindowsUI/ChexiaoBtn"));
         Assert.True(painted == Surface("Bjq").mainTexture && !mode.isOn);
     }
 
-    // The camera stand-in delivers the PNG named by UNITY_WEBCAM_IMAGE; returns the message box shown at the end.
+    // The camera stand-in delivers the PNG named by UNITY_WEBCAM_IMAGE; the scan starts from its button. Returns the message box shown at the end.
     static string Scan(string text, Func<bool> done = null)
     {
-        string png = Path.Combine(AppFixture.Root, Guid.NewGuid().ToString("N") + ".png");
-        File.WriteAllBytes(png, QRTool.CreatQRTextureForString(text, true).EncodeToPNG());
-        Environment.SetEnvironmentVariable("UNITY_WEBCAM_IMAGE", png);
-        ScanQRcode.UserQR.StartScanQR();
+        Camera(QRTool.CreatQRTextureForString(text, true));
+        Press(C("WindowsUI/QRBtn"));
         string shown = null;
         bool ok = EngineHost.RunUntil(() => (shown = Box("UguiMessageBox")) != null || (done != null && done()), 30);
         Environment.SetEnvironmentVariable("UNITY_WEBCAM_IMAGE", null);
-        Assert.True(ok && !ScanQRcode.UserQR.ScanQRState, text + ": " + shown);
+        Assert.True(ok && !ScanQRcode.UserQR.ScanQRState && !C("QRPanel").activeSelf, text + ": " + shown);
         return shown;
+    }
+
+    static void Camera(Texture2D frame)
+    {
+        string png = Path.Combine(AppFixture.Root, Guid.NewGuid().ToString("N") + ".png");
+        File.WriteAllBytes(png, frame.EncodeToPNG());
+        Environment.SetEnvironmentVariable("UNITY_WEBCAM_IMAGE", png);
     }
 
     [Fact]
@@ -254,6 +287,12 @@ public class SceneJobsTests
         Assert.True(Tc.SelectTextureId == "9001" && Tc.SelectTexture.width == 128);
         Assert.Equal("找不到对应产品 ", Scan(GlobeClass.NetworkUrl + "/qr?id=777"));
         Assert.Equal("无法识别的二维码", Scan("hello"));
+        Camera(new Texture2D(64, 64)); // no code: the scan goes on until the panel is closed
+        Press(C("WindowsUI/QRBtn"));
+        Wait(() => ScanQRcode.UserQR.ScanQRState);
+        Press(C("QRPanel/CloseBtn"));
+        Environment.SetEnvironmentVariable("UNITY_WEBCAM_IMAGE", null);
+        Assert.True(!ScanQRcode.UserQR.ScanQRState && !C("QRPanel").activeSelf);
         TextWriter console = Console.Out;
         var log = new StringWriter();
         Console.SetOut(log);
@@ -282,15 +321,17 @@ public class SceneJobsTests
     public void CalculatorDropDownSendsTheTileSizeToTheFloorOrWallCalculator()
     {
         Open();
-        GameObject box = F("JSQ/Box");
+        C("JSQ/W").GetComponent<InputField>().text = "3";
+        C("JSQ/H").GetComponent<InputField>().text = "2.5";
+        GameObject box = C("JSQ/Box");
         Press(box);
-        Assert.True(F("JSQ/Box/List").activeSelf);
-        Press(F("JSQ/Box/List/600x600"));
+        Assert.True(C("JSQ/Box/List").activeSelf);
+        Press(C("JSQ/Box/List/600x600"));
         Assert.True(Text("JSQ/Result") == "25" && Text("JSQ/Box/Text") == "600x600");
-        Wait(() => !F("JSQ/Box/List").activeSelf);
+        Wait(() => !C("JSQ/Box/List").activeSelf);
         JSQController.UserJSQ.type = 2;
         Press(box);
-        Press(F("JSQ/Box/List/300x600"));
+        Press(C("JSQ/Box/List/300x600"));
         Assert.Equal("50", Text("JSQ/Result"));
     }
 }

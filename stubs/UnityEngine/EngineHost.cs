@@ -6,6 +6,7 @@ using System.Diagnostics;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -35,6 +36,65 @@ namespace UnityEngine
             Input.s_DownFrame = Time.frameCount + 1;
         }
 
+        static PointerEventData s_Pointer;
+        static GameObject s_Dragged;
+
+        // A finger down on a UI object: its IPointerDownHandler gets the event, button 0 is held from the next frame and the pointer is over UI.
+        public static void PointerDown(GameObject target)
+        {
+            s_Pointer = new PointerEventData();
+            s_Dragged = null;
+            EventSystem.current.m_Pressed = target;
+            Input.s_DownFrame = Time.frameCount + 1;
+            Input.s_Held = true;
+            Execute<IPointerDownHandler>(target, h => h.OnPointerDown(s_Pointer));
+        }
+
+        // The held finger moves by delta: the first move begins a drag (IBeginDragHandler), each move is an IDragHandler event.
+        public static void Drag(Vector2 delta)
+        {
+            GameObject pressed = EventSystem.current.m_Pressed;
+            s_Pointer.delta = delta;
+            s_Pointer.position += delta;
+            if (s_Dragged == null) s_Dragged = Execute<IBeginDragHandler>(pressed, h => h.OnBeginDrag(s_Pointer)) ?? pressed;
+            Execute<IDragHandler>(s_Dragged, h => h.OnDrag(s_Pointer));
+        }
+
+        // The finger lifts: IPointerUpHandler, then IEndDragHandler when it was dragging; button 0 goes up in the next frame.
+        public static void PointerUp()
+        {
+            GameObject pressed = EventSystem.current.m_Pressed;
+            EventSystem.current.m_Pressed = null;
+            Input.s_Held = false;
+            Input.s_UpFrame = Time.frameCount + 1;
+            s_Pointer.delta = Vector2.zero;
+            Execute<IPointerUpHandler>(pressed, h => h.OnPointerUp(s_Pointer));
+            if (s_Dragged != null) Execute<IEndDragHandler>(s_Dragged, h => h.OnEndDrag(s_Pointer));
+            s_Dragged = null;
+        }
+
+        // As Unity's ExecuteEvents.ExecuteHierarchy: the nearest object up from target with an active handler; each of its handlers runs. Returns that object.
+        static GameObject Execute<T>(GameObject target, Action<T> call) where T : class, IEventSystemHandler
+        {
+            for (Transform t = Object.IsNull(target) ? null : target.transform; !ReferenceEquals(t, null); t = t.parent)
+            {
+                var handlers = new List<T>();
+                foreach (Component c in t.gameObject.m_Components)
+                {
+                    Behaviour b = c as Behaviour;
+                    if (c is T && (ReferenceEquals(b, null) || (b.m_Enabled && t.gameObject.activeInHierarchy))) handlers.Add(c as T);
+                }
+                if (handlers.Count == 0) continue;
+                foreach (T h in handlers)
+                {
+                    try { call(h); }
+                    catch (Exception e) { Engine.LogException(e); }
+                }
+                return t.gameObject;
+            }
+            return null;
+        }
+
         // Steps 0.02 s frames, sleeping ~10 ms real time between them, until the condition holds; false on timeout.
         public static bool RunUntil(Func<bool> condition, float timeoutSeconds = 10f)
         {
@@ -59,7 +119,9 @@ namespace UnityEngine
             Resources.ClearCache();
             AssetBundle.ClearAll();
             Time.ResetTime();
-            Input.s_DownFrame = -1;
+            Input.s_DownFrame = Input.s_UpFrame = -1;
+            Input.s_Held = false;
+            EventSystem.current.m_Pressed = null;
         }
 
         // Reads a view file and instantiates it into the active scene (Awake of its active components runs).

@@ -9,7 +9,7 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
-    // A listener saved with the object (what the inspector wires): component of type TypeName on Target, method, optional object argument.
+    // A listener saved with the object (what the inspector wires): component of type TypeName on Target (or the GameObject itself), method, optional object or constant argument.
     internal sealed class PersistentCall
     {
         internal Object Target;
@@ -26,10 +26,10 @@ namespace UnityEngine.Events
             return ReferenceEquals(go, null) ? ((Component)o).gameObject : go;
         }
 
-        internal Component FindComponent()
+        internal object FindComponent()
         {
             GameObject go = ObjectOf(Target);
-            if (ReferenceEquals(go, null)) return null;
+            if (ReferenceEquals(go, null) || TypeName == "GameObject") return go;
             foreach (Component c in go.m_Components)
                 for (Type t = c.GetType(); t != null; t = t.BaseType)
                     if (t.Name == TypeName || t.FullName == TypeName) return c;
@@ -56,7 +56,7 @@ namespace UnityEngine.Events
 
         internal void Invoke(object[] eventArgs)
         {
-            Component target = FindComponent();
+            object target = FindComponent();
             if (ReferenceEquals(target, null)) return;
             MethodInfo m = FindMethod(target.GetType(), eventArgs);
             if (m == null) { Debug.LogError("Listener method not found: " + TypeName + "." + MethodName); return; }
@@ -71,6 +71,7 @@ namespace UnityEngine.Events
                     object value = StringArgument;
                     if (!ReferenceEquals(arg, null))
                         value = pt == typeof(GameObject) || pt == typeof(Object) ? (object)arg : arg.GetComponent(pt);
+                    else if (pt != typeof(string)) value = Convert.ChangeType(StringArgument, pt, System.Globalization.CultureInfo.InvariantCulture);
                     args = new[] { value };
                 }
                 else args = eventArgs;

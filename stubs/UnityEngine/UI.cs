@@ -10,6 +10,33 @@ namespace UnityEngine.EventSystems
     {
         public virtual bool IsActive() { return isActiveAndEnabled; }
     }
+
+    // The pointer events EngineHost.PointerDown, Drag and PointerUp deliver.
+    public class PointerEventData
+    {
+        public Vector2 position;
+        public Vector2 delta;
+    }
+
+    public interface IEventSystemHandler { }
+    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
+    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
+    public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
+    public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
+    public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
+
+    // One event system for the whole app: the pointer is over UI while it is held down on a UI object.
+    public class EventSystem
+    {
+        public static EventSystem current { get; } = new EventSystem();
+
+        internal GameObject m_Pressed;
+
+        public bool IsPointerOverGameObject()
+        {
+            return !Object.IsNull(m_Pressed) && m_Pressed.transform is RectTransform;
+        }
+    }
 }
 
 namespace UnityEngine.UI
@@ -181,9 +208,26 @@ namespace UnityEngine.UI
         }
     }
 
-    public class ScrollRect : UIBehaviour
+    // A drag moves the content along the directions the list scrolls in.
+    public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
         [SerializeField] float m_VerticalNormalizedPosition = 1f;
+        [SerializeField] RectTransform m_Content;
+        [SerializeField] bool m_Horizontal = true;
+        [SerializeField] bool m_Vertical = true;
+
+        public RectTransform content { get { return m_Content; } set { m_Content = value; } }
+        public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
+        public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
+
+        public virtual void OnBeginDrag(PointerEventData eventData) { }
+        public virtual void OnEndDrag(PointerEventData eventData) { }
+
+        public virtual void OnDrag(PointerEventData eventData)
+        {
+            if (m_Content == null) return;
+            m_Content.anchoredPosition += new Vector2(m_Horizontal ? eventData.delta.x : 0f, m_Vertical ? eventData.delta.y : 0f);
+        }
 
         public Vector2 velocity { get; set; }
         public float verticalNormalizedPosition { get { return m_VerticalNormalizedPosition; } set { m_VerticalNormalizedPosition = Mathf.Clamp01(value); } }

@@ -144,7 +144,7 @@ namespace UnityEngine
             if (f != null) f.SetValue(c, v); else p.SetValue(c, v, null);
         }
 
-        // "<objectPath>:<ComponentType>.<Method>(<argPath>)", several separated by ';'; ('text') passes a string constant.
+        // "<objectPath>:<ComponentType>.<Method>(<argPath>)", several separated by ';'; ('text') passes a constant; GameObject as the type calls the object itself.
         static void AddListeners(UnityEventBase ev, string value, GameObject self, GameObject root)
         {
             foreach (string raw in value.Split(';'))
@@ -166,7 +166,7 @@ namespace UnityEngine
                     Argument = argPath.Length > 0 && argPath[0] != '\'' ? Resolve(argPath, self, root) : null,
                     StringArgument = argPath.Length > 1 && argPath[0] == '\'' ? argPath.Trim('\'') : null
                 };
-                Component target = call.FindComponent();
+                object target = call.FindComponent();
                 if (ReferenceEquals(target, null)) throw new InvalidDataException("listener '" + s + "': no " + call.TypeName + " on the target");
                 if (call.FindMethod(target.GetType(), null) == null)
                     throw new InvalidDataException("listener '" + s + "': no method " + call.MethodName + " with " + (call.HasArgument ? "one parameter" : "at most one parameter"));
