@@ -766,8 +766,7 @@ public class ManageOrderController : MonoBehaviour
         WWWForm message = new WWWForm();
 
         message.AddField("a", "orderadd");
-        // This sends GlobeClass.OpenSceneName, not the SceneNumber field of this controller.
-        message.AddField("scene_number", GlobeClass.OpenSceneName);
+        message.AddField("scene_number", SceneNumber);
         message.AddField("panel", LightToggle.isOn ? "1" : "0");
         message.AddBinaryData("post", ImageByte);
         message.AddBinaryData("paving", pavingByte, "paving.xml");

@@ -277,7 +277,7 @@ public class ScanQRcode : MonoBehaviour
                                 TextureController.UserTexture.SelectTextureName = product_name;
                                 TextureController.UserTexture.SelectTextureId = product_id;
                                 TextureController.UserTexture.SetSelectTexture(GlobeClass.ApplyTextureByTexture(LoadTexture.texture),w,h);
-                                // Irregular paving with the separate type opens the irregular
+                                // Irregular paving in the solution model opens the irregular
                                 // panel only for "public" products. Other product types in that
                                 // case get no message.
                                 if(TextureController.UserTexture.PavingType==PavingMethod.Irregular&&TextureController.UserTexture.PM == ProductModel.Solution )
