@@ -8,7 +8,6 @@ public class CutController : MonoBehaviour
     public static CutController UserCut;
 
     public bool IsCut;//正在切割
-    public Texture2D CutTexture;//待切割的产品贴图
 
     void Awake()
     {
@@ -20,6 +19,5 @@ public class CutController : MonoBehaviour
     /// </summary>
     public void GetProduct(Texture2D tex)
     {
-        CutTexture = tex;
     }
 }

@@ -90,7 +90,6 @@ public static class GlobeClass
             }
             return productMenuNodes;
         }
-        set { productMenuNodes = value; }
     }
 
     private static Dictionary<string, ProductData> products;
@@ -107,7 +106,6 @@ public static class GlobeClass
             }
             return products;
         }
-        set { products = value; }
     }
 
     /// <summary>

@@ -11,7 +11,6 @@ public class SceneInformation
     /// scene_istour："1" 表示有 720 全景
     /// </summary>
     public string Is720;
-    public string SceneArea;
     /// <summary>
     /// scene_text：尺寸文本 "WxH"
     /// </summary>
@@ -24,7 +23,6 @@ public class SceneInformation
         SceneImage = sceneImage;
         ScenePath = scenePath;
         Is720 = is720;
-        SceneArea = sceneArea;
         SceneText = sceneText;
     }
 }

@@ -116,7 +116,7 @@ public class SceneJobsTests
         CutController.UserCut.IsCut = true;
         Pick(P + "/1001");
         EngineHost.RunUntil(() => false, 1);
-        Assert.True(first == Tc.SelectTexture && first == CutController.UserCut.CutTexture && Views("1001") == seen + 1);
+        Assert.True(first == Tc.SelectTexture && Views("1001") == seen + 1);
         Pick("XiLie1/List/62");
         Shows(P, "1003");
     }
