@@ -714,7 +714,7 @@ public class DataHelper
     /// Opens its own connection for each call, independent of any DataHelper instance, and reports
     /// failure only as false.
     /// </summary>
-    private static bool ExecuteNonQuery(string strsq, params SqliteParameter[] parameters)
+    public static bool ExecuteNonQuery(string strsq, params SqliteParameter[] parameters)
     {
         SqliteConnection sqlConn = new SqliteConnection(Strcn);
         try
@@ -745,7 +745,7 @@ public class DataHelper
     /// Copies rows the same way as the instance version, but on a connection of its own. Returns
     /// null on error and an empty table when nothing matches.
     /// </summary>
-    private static DataTable SelectDataBase(string sql, params SqliteParameter[] parameters)
+    public static DataTable SelectDataBase(string sql, params SqliteParameter[] parameters)
     {
         SqliteConnection sqlConn = new SqliteConnection(Strcn);
         try

@@ -1,4 +1,5 @@
 using System.IO;
+using Mono.Data.Sqlite;
 using UnityEngine;
 using Xunit;
 
@@ -17,9 +18,9 @@ public class DatabaseTests
         Assert.Equal("2099-01-01", DataHelper.GetExptime("demo001"));
         Assert.Equal(new[] { "20", "" }, DataHelper.GetBrand("demo001"));
         Assert.Null(DataHelper.GetBrand("nobody"));
-        Assert.True(DataHelper.ExecuteNonQuery("update dbversion set version='1.1' where id=1"));
+        Assert.True(DataHelper.ExecuteNonQuery("update dbversion set version=@version where id=@id", new SqliteParameter("@version", "1.1"), new SqliteParameter("@id", 1)));
         DataHelper.CreateAllSceneDataBase();
-        Assert.Equal("1.2", DataHelper.SelectDataBase("select version from dbversion where id=1").Rows[0][0].ToString());
+        Assert.Equal("1.2", DataHelper.SelectDataBase("select version from dbversion where id=@id", new SqliteParameter("@id", 1)).Rows[0][0].ToString());
         Assert.Equal(0, DataHelper.SelectDataBase("select * from userbrand").Rows.Count);
     }
 

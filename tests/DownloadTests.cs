@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
+using Mono.Data.Sqlite;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -108,7 +109,7 @@ public class DownloadTests
         AnswerAndReachMain("OK");
         Assert.True(File.Exists(App("20/menu.xml")));
 
-        DataHelper.ExecuteNonQuery("delete from scenelist where id=103");
+        DataHelper.ExecuteNonQuery("delete from scenelist where id=@id", new SqliteParameter("@id", 103));
         Assert.StartsWith("检测到本地文件不全", StartAndWaitForBox(version));
         AnswerAndReachMain("OK");
         Assert.True(HasScene("103"));

@@ -61,7 +61,7 @@ public class OrderTests
     static string QR(string view)
     {
         var t = (Texture2D)Get(view + "/QRImage").GetComponent<RawImage>().texture;
-        return ZXing.BarcodeReaderColor32Extensions.Decode(new ZXing.BarcodeReader(), t.GetPixels32(), t.width, t.height).Text;
+        return ZXing.BarcodeReaderColor32Extensions.Decode(new ZXing.BarcodeReader { Options = { PureBarcode = true } }, t.GetPixels32(), t.width, t.height).Text;
     }
 
     static GameObject Get(string path) { return EngineHost.Find(path); }
