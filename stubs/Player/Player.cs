@@ -84,7 +84,7 @@ public static class Player
                 }
                 if (ended)
                 {
-                    return 0;
+                    return Quit();
                 }
                 if (line != null)
                 {
@@ -94,7 +94,7 @@ public static class Player
                         double seconds;
                         if (!Run(line.Trim(), out seconds))
                         {
-                            return 0;
+                            return Quit();
                         }
                         waitUntil = clock.Elapsed.TotalSeconds + seconds;
                     }
@@ -111,6 +111,13 @@ public static class Player
                 Thread.Sleep((int)(rest * 1000));
             }
         }
+    }
+
+    // Unity's quit: every scene object gets OnDestroy (FileDownloaded aborts its download thread), then the process ends.
+    static int Quit()
+    {
+        EngineHost.Reset();
+        return 0;
     }
 
     static void ReadInput()
