@@ -55,7 +55,6 @@ namespace UnityEngine
         {
             GameObject pressed = EventSystem.current.m_Pressed;
             s_Pointer.delta = delta;
-            s_Pointer.position += delta;
             if (s_Dragged == null) s_Dragged = Execute<IBeginDragHandler>(pressed, h => h.OnBeginDrag(s_Pointer)) ?? pressed;
             Execute<IDragHandler>(s_Dragged, h => h.OnDrag(s_Pointer));
         }
@@ -67,7 +66,6 @@ namespace UnityEngine
             EventSystem.current.m_Pressed = null;
             Input.s_Held = false;
             Input.s_UpFrame = Time.frameCount + 1;
-            s_Pointer.delta = Vector2.zero;
             Execute<IPointerUpHandler>(pressed, h => h.OnPointerUp(s_Pointer));
             if (s_Dragged != null) Execute<IEndDragHandler>(s_Dragged, h => h.OnEndDrag(s_Pointer));
             s_Dragged = null;
@@ -78,19 +76,16 @@ namespace UnityEngine
         {
             for (Transform t = Object.IsNull(target) ? null : target.transform; !ReferenceEquals(t, null); t = t.parent)
             {
-                var handlers = new List<T>();
-                foreach (Component c in t.gameObject.m_Components)
+                bool found = false;
+                foreach (Component c in t.gameObject.m_Components.ToArray())
                 {
-                    Behaviour b = c as Behaviour;
-                    if (c is T && (ReferenceEquals(b, null) || (b.m_Enabled && t.gameObject.activeInHierarchy))) handlers.Add(c as T);
-                }
-                if (handlers.Count == 0) continue;
-                foreach (T h in handlers)
-                {
+                    T h = c as T;
+                    if (h == null || !((Behaviour)c).isActiveAndEnabled) continue;
+                    found = true;
                     try { call(h); }
                     catch (Exception e) { Engine.LogException(e); }
                 }
-                return t.gameObject;
+                if (found) return t.gameObject;
             }
             return null;
         }

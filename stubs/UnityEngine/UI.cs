@@ -14,7 +14,6 @@ namespace UnityEngine.EventSystems
     // The pointer events EngineHost.PointerDown, Drag and PointerUp deliver.
     public class PointerEventData
     {
-        public Vector2 position;
         public Vector2 delta;
     }
 
