@@ -79,8 +79,9 @@ public class ApplicationController : MonoBehaviour
             foreach (XmlNode node in nodes)
             {
                 SceneCountList.Add(node.Attributes["id"].Value, node.Attributes["usenum"].Value);
-                // Only counts that differ from the cached value are queued for the database write.
-                if (node.Attributes["usenum"].Value != GlobeClass.SceneClicks[node.Attributes["id"].Value].ToString())
+                // Only counts that differ from the cached value are queued for the database write; an id
+                // the cache lacks counts as differing.
+                if (node.Attributes["usenum"].Value != Convert.ToString(GlobeClass.SceneClicks[node.Attributes["id"].Value]))
                 {
                     UpdateList.Add(node.Attributes["id"].Value, node.Attributes["usenum"].Value);
                 }
@@ -104,11 +105,17 @@ public class ApplicationController : MonoBehaviour
     {
         DataHelper Sql = new DataHelper();
         Hashtable UpdateList = (Hashtable)List;
-        foreach(DictionaryEntry Entry in UpdateList)
+        try
         {
-            Sql.UpdateSceneClick(Entry.Key.ToString(), Entry.Value.ToString());
+            foreach(DictionaryEntry Entry in UpdateList)
+            {
+                Sql.UpdateSceneClick(Entry.Key.ToString(), Entry.Value.ToString());
+            }
         }
-        Sql.Close();
+        finally
+        {
+            Sql.Close();
+        }
     }
 
     void OnDestroy()

@@ -397,10 +397,10 @@ public class DataHelper
         // later ones with "and", so any combination of filters produces valid SQL.
         if (function_space!="all")
         {
-            sql = sql + "where function_space like @function_space ";
-            // Wrapped in % signs, so this is a substring match on the stored text, which can hold
-            // several comma-separated ids. Example: "2" matches both "2" and "3,2".
-            parameters.Add(new SqliteParameter("@function_space", "%" + function_space + "%"));
+            sql = sql + "where ','||function_space||',' like @function_space ";
+            // The stored text can hold several comma-separated ids, so the id is matched as a whole
+            // item of that list. Example: "2" matches both "2" and "3,2", but not "12".
+            parameters.Add(new SqliteParameter("@function_space", "%," + function_space + ",%"));
         }
 
         if (space_style != "all")
@@ -465,8 +465,8 @@ public class DataHelper
         parameters.Add(new SqliteParameter("@scene_free", Type));
 
         // Example: function_space "2", the other filters "all", Is720 true and Sort "Area" give
-        // "select * from scenelist where function_space like @function_space and scene_istour='1'
-        // and scene_free=@scene_free order by scene_area desc".
+        // "select * from scenelist where ','||function_space||',' like @function_space and
+        // scene_istour='1' and scene_free=@scene_free order by scene_area desc".
         string sqlselect = "select * from scenelist " + sql +" order by "+ sortsql + " desc";
         return SelectDataBase(sqlselect, parameters.ToArray());
     }

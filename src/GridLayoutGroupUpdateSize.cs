@@ -31,12 +31,12 @@ public class GridLayoutGroupUpdateSize : MonoBehaviour {
 			// branch below may then overwrite using Width.
 			GetComponent<RectTransform> ().sizeDelta = new Vector2 (mwidth, Height);
 		}
-		if (GetComponent<GridLayoutGroup> ().preferredHeight != Height&&GetComponent<GridLayoutGroup>().preferredHeight>mheight) {
+		if (GetComponent<GridLayoutGroup>().preferredHeight>mheight) {
 			
 			Height = GetComponent<GridLayoutGroup>().preferredHeight;
 			GetComponent<RectTransform> ().sizeDelta = new Vector2 (Width, Height);
 		}else{
-			// Writes y as mheight whenever height did not just change, even if Height is larger.
+			// Falls back to the designed height when the content needs no more than it.
 			GetComponent<RectTransform> ().sizeDelta = new Vector2 (Width, mheight);
 		}
 	}

@@ -124,14 +124,18 @@ public class ImageViewer : MonoBehaviour
             // usable image.
             yield return loadtexture;
 
-            if (string.IsNullOrEmpty(loadtexture.error) && loadtexture.texture != null)
+            // Each read of texture decodes a new one, so it is read once.
+            Texture2D texture = string.IsNullOrEmpty(loadtexture.error) ? loadtexture.texture : null;
+            loadtexture.Dispose();
+
+            if (texture != null)
             {
-                (loadtexture.texture).filterMode = FilterMode.Bilinear;
+                texture.filterMode = FilterMode.Bilinear;
 
                 if (CallBack != null)
                 {
 
-                    CallBack.Invoke(loadtexture.texture);
+                    CallBack.Invoke(texture);
                 }
             }
         }
@@ -198,14 +202,17 @@ public class ImageViewer : MonoBehaviour
 
             yield return loadtexture;
 
-            if (string.IsNullOrEmpty(loadtexture.error) && loadtexture.texture != null)
+            Texture2D texture = string.IsNullOrEmpty(loadtexture.error) ? loadtexture.texture : null;
+            loadtexture.Dispose();
+
+            if (texture != null)
             {
-                (loadtexture.texture).filterMode = FilterMode.Bilinear;
+                texture.filterMode = FilterMode.Bilinear;
 
                 if (CallBack != null)
                 {
 
-                    CallBack.Invoke(loadtexture.texture);
+                    CallBack.Invoke(texture);
                 }
 
                 //删除拍照临时文件图片

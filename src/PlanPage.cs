@@ -88,6 +88,7 @@ public class PlanPage : PageListBase
             {
                 Debug.Log(LoadTexture.error);
             }
+            LoadTexture.Dispose();
             // Handlers split this name on '*' and take the second part, so a plan name containing
             // '*' would be cut short.
             GameObjectItems[i].name = temp.Plan_Id + "*" + temp.Plan_Name;
@@ -204,6 +205,7 @@ public class PlanPage : PageListBase
             int width = Mathf.FloorToInt(LoadTexture.texture.width * 90 / (float)LoadTexture.texture.height);
             GameObjectItems[pageItems - 1].transform.Find("PlanImage").GetComponent<Image>().sprite = GlobeClass.CreatSprite(LoadTexture.texture, width, 90);
         }
+        LoadTexture.Dispose();
 
     }
 
@@ -252,8 +254,8 @@ public class PlanPage : PageListBase
                     PeiShiController.SceneTemp = AssetBundle.LoadFromMemory(msf.AbByte);
                     GlobeClass.OpenSceneName = scenenum;
                     GlobeClass.HideScene = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
-                    // This reads Rows[0] whatever the row count was above.
-                    GlobeClass.OpenSceneSize = table.Rows[0]["scene_text"].ToString();
+                    // Without a single row for the scene, its size is left empty.
+                    GlobeClass.OpenSceneSize = table.Rows.Count == 1 ? table.Rows[0]["scene_text"].ToString() : string.Empty;
                     // The scene is loaded additively, with the current scene name kept in
                     // HideScene.
                     yield return UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(scenenum, UnityEngine.SceneManagement.LoadSceneMode.Additive);

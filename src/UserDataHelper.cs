@@ -122,22 +122,24 @@ public class UserDataHelper
         // Plan names are unique per brand, not per file; the same name may exist under another
         // user_brand.
         string strsql = "select id from userplan where plan_name=@plan_name and user_brand=@user_brand";
-        SqliteConnection sqlConn = new SqliteConnection(GetConnString());
-        sqlConn.Open();
-        SqliteCommand cmdSelect = new SqliteCommand(strsql, sqlConn);
-        cmdSelect.Parameters.Add(new SqliteParameter("@plan_name", PlanName));
-        cmdSelect.Parameters.Add(new SqliteParameter("@user_brand", Brand));
+        using (SqliteConnection sqlConn = new SqliteConnection(GetConnString()))
+        {
+            sqlConn.Open();
+            SqliteCommand cmdSelect = new SqliteCommand(strsql, sqlConn);
+            cmdSelect.Parameters.Add(new SqliteParameter("@plan_name", PlanName));
+            cmdSelect.Parameters.Add(new SqliteParameter("@user_brand", Brand));
 
-        SqliteDataReader DataDataReader = cmdSelect.ExecuteReader();//查询，返回DataDataReader
-        if (DataDataReader.Read())
-        {
-            sqlConn.Close();
-            return true;
-        }
-        else
-        {
-            sqlConn.Close();
-            return false;
+            SqliteDataReader DataDataReader = cmdSelect.ExecuteReader();//查询，返回DataDataReader
+            if (DataDataReader.Read())
+            {
+                sqlConn.Close();
+                return true;
+            }
+            else
+            {
+                sqlConn.Close();
+                return false;
+            }
         }
     }
 

@@ -212,6 +212,28 @@ public class DownloadTests
     }
 
     [Fact]
+    public void UseCountOfASceneTheLocalListLacksKeepsThePollingGoing()
+    {
+        UserDataHelper.ExpirationTime = DateTime.Now.AddDays(1);
+        try
+        {
+            Sync();
+            DataHelper.ExecuteNonQuery("delete from scenelist where id=@id", new SqliteParameter("@id", 103));
+            GlobeClass.SceneClicks = null;
+            string count = BumpUseCount("101", "A01");
+            Minute();
+            Assert.True(EngineHost.RunUntil(() => ClickSum("101") == count, 10), "count not written");
+            Assert.NotNull(GlobeClass.SceneClicks["103"]);
+        }
+        finally
+        {
+            UserDataHelper.ExpirationTime = default(DateTime);
+            Sync();
+        }
+        Assert.True(HasScene("103"));
+    }
+
+    [Fact]
     public void ExpiredAccountReturnsToLoginAndTheControllerIsGone()
     {
         UserDataHelper.ExpirationTime = DateTime.Now.AddMinutes(-1);

@@ -170,6 +170,18 @@ public class PhotoLayoutTests
     }
 
     [Fact]
+    public void GridTallerThanDesignedKeepsItsHeight()
+    {
+        LoadLayoutView();
+        RectTransform column = EngineHost.Find("LayoutHelpers/Column").GetComponent<RectTransform>();
+        EngineHost.Step();
+        Assert.Equal(new Vector2(100, 200), column.sizeDelta);
+        EngineHost.Find("LayoutHelpers/Column/Cell2").SetActive(false);
+        EngineHost.Step();
+        Assert.Equal(new Vector2(100, 150), column.sizeDelta);
+    }
+
+    [Fact]
     public void NavigationBackgroundFollowsItsPlace()
     {
         LoadLayoutView();

@@ -232,4 +232,27 @@ public class SceneBrowserTests
         Assert.Equal("还原方案", PlanController.LoadPlanName);
         Assert.Null(Message());
     }
+
+    [Fact]
+    public void RestoreOfAPlanWhoseSceneIsNoLongerListedOpensItsSceneFile()
+    {
+        string file = GlobeClass.GetScene_Path() + "/Z01.unity3d";
+        byte[] bundle = Encoding.UTF8.GetBytes("<Scene name=\"Z01\"><GameObject name=\"Z01Root\"/></Scene>");
+        File.WriteAllBytes(file, new byte[] { 1, 0, 0, 0, (byte)'1' }.Concat(bundle).ToArray());
+        try
+        {
+            StartAt("Manage");
+            MakePlans("旧场景方案", "Z01");
+            ShowPlans();
+            Player.Click(Plans + "Mask/List/" + EngineHost.Find(Plans + "Mask/List").transform.GetChild(0).name + "/RestoreBtn");
+            Assert.True(EngineHost.RunUntil(() => EngineHost.Find("Z01Root") != null, 10));
+            Assert.Equal("Z01", GlobeClass.OpenSceneName);
+            Assert.Equal("", GlobeClass.OpenSceneSize);
+            Assert.Equal("旧场景方案", PlanController.LoadPlanName);
+        }
+        finally
+        {
+            File.Delete(file);
+        }
+    }
 }
