@@ -506,35 +506,33 @@ public class FileDownloaded : MonoBehaviour {
             int blockSize = 1024 * 512;
             byte[] buffer = new byte[blockSize];
             System.Net.HttpWebRequest request = (System.Net.HttpWebRequest)System.Net.HttpWebRequest.Create(uri);
-            using (var response = request.GetResponse()) {
-                // A length of -1 (none sent) is read from the stream as well.
-                if (response.ContentLength != 0) {
-                    request.AddRange(0);
-                    string Directory = GetDirectoryPath(saveFile);
-                    if (!System.IO.Directory.Exists(Directory)) {
-                        System.IO.Directory.CreateDirectory(Directory);
-                    }
-                    using (Stream socketStream = response.GetResponseStream()) {
-                        int size = socketStream.Read(buffer, 0, blockSize);
-                        using (FileStream stream = new FileStream(TempFilePath, FileMode.Create)) {
-                            while (size > 0) {
-                                stream.Write(buffer, 0, size);
-                                size = socketStream.Read(buffer, 0, blockSize);
-                                SecondDownLoadLength += size;// 当前一秒的文件总长度
-                            }
-                            socketStream.Close();
-                            stream.Close();
-                        }
-                    }
-                    if (File.Exists(TempFilePath)) {
-                        if (File.Exists(saveFile)) {
-                            File.Delete(saveFile);
-                        }
-                        File.Move(TempFilePath, saveFile);
-                    }
-                } else {
-                    File.Create(saveFile).Close();
+            var response = request.GetResponse();
+            // A length of -1 (none sent) is read from the stream as well.
+            if (response.ContentLength != 0) {
+                request.AddRange(0);
+                string Directory = GetDirectoryPath(saveFile);
+                if (!System.IO.Directory.Exists(Directory)) {
+                    System.IO.Directory.CreateDirectory(Directory);
                 }
+                Stream socketStream = response.GetResponseStream();
+                int size = socketStream.Read(buffer, 0, blockSize);
+                FileStream stream = new FileStream(TempFilePath, FileMode.Create);
+                while (size > 0) {
+                    stream.Write(buffer, 0, size);
+                    size = socketStream.Read(buffer, 0, blockSize);
+                    SecondDownLoadLength += size;// 当前一秒的文件总长度
+                }
+                socketStream.Close();
+                stream.Close();
+                if (File.Exists(TempFilePath)) {
+                    if (File.Exists(saveFile)) {
+                        File.Delete(saveFile);
+                    }
+                    File.Move(TempFilePath, saveFile);
+                }
+            } else {
+                File.Create(saveFile).Close();
+                response.Close();
             }
         } catch (Exception ex) {
             Debug.Log(ex.Message);
