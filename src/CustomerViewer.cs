@@ -64,13 +64,15 @@ public class CustomerViewer : MonoBehaviour {
 					XmlDocument xmlDoc = new XmlDocument();
 					xmlDoc.LoadXml(WWWResult.text);
 					XmlNodeList xnl = xmlDoc.SelectSingleNode("note").ChildNodes;
-					// The list is cleared only after the XML parses, so a bad response leaves the
+					// The list is replaced only after every node parses, so a bad response leaves the
 					// previous customers in place.
-					MainItems.Clear();
+					System.Collections.ArrayList Temp = new System.Collections.ArrayList();
 					foreach (XmlNode books in xnl){
-						MainItems.Add( new CustomerData(books.Attributes["id"].Value, books.Attributes["title"].Value, 
+						Temp.Add( new CustomerData(books.Attributes["id"].Value, books.Attributes["title"].Value, 
 							                books.Attributes["phone"].Value, books.Attributes["address"].Value));
 					}
+					MainItems.Clear();
+					MainItems.AddRange(Temp);
 					CPage.SetItems(MainItems);
 				}catch{
 					UguiMessageBox.Show("提示","服务器故障，请重试");

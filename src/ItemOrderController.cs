@@ -120,6 +120,8 @@ public class ItemOrderController : MonoBehaviour {
 		OtherExpenses.text = "0";
 		InstallationInput.text = "0";
 		LogisticsInput.text = "0";
+		JSQWidth.text = "0";
+		JSQHeight.text = "0";
 
 		// The product row is built only after the server answers with status "1"; on "-1" or a
 		// failed connection the window closes.
@@ -314,6 +316,7 @@ public class ItemOrderController : MonoBehaviour {
 			}
 			
 			ProductPanel.GetComponent<OrderProduct>().PriceChange += new OrderProduct.PriceChangeEventHandler(CalculateTotal);
+			ProductPanel.GetComponent<OrderProduct>().PriceChange += new OrderProduct.PriceChangeEventHandler(ForecastTotal);
 
 			ProductPanel.transform.FindChild("ProductImage").GetComponent<ButtonClick>().ButtonOnClick += new ButtonClick.ButtonClickEventHandler(ShowProduct);
 
@@ -404,7 +407,7 @@ public class ItemOrderController : MonoBehaviour {
 				// the estimate is the full price plus costs rather than a scaled one.
 				if(width <= ProductWidth){
 					if(height <= ProductHeight){
-						JSQTotal.text = (GetProductTotal() + float.Parse(OtherExpenses.text) + float.Parse(InstallationInput.text) + float.Parse(LogisticsInput.text) + LightPrice).ToString("0.00");
+						JSQTotal.text = (GetProductTotal() + float.Parse(OtherExpenses.text) + float.Parse(InstallationInput.text) + float.Parse(LogisticsInput.text) + (LightToggle.isOn ? LightPrice : 0)).ToString("0.00");
 					}else{
 						UguiMessageBox.Show("提示","实际高度不能大于产品高度");
 					}
@@ -536,10 +539,14 @@ public class ItemOrderController : MonoBehaviour {
 		// Showing the address panel is what marks the shipping details as confirmed.
 		if(AddressInformation.activeSelf == true){
 			if(ProductList.childCount != 0){
-				// A non-zero total is sent without the online check below; only a zero total asks
-				// for confirmation and needs Loginway "1".
+				// Either total needs Loginway "1" (an online sign-in); only a zero total also asks
+				// for confirmation.
 				if(OrderTotal != 0){
-					StartCoroutine("SumbitNetWork");
+					if(UserDataHelper.Loginway == "1"){
+						StartCoroutine("SumbitNetWork");
+					}else{
+						UguiMessageBox.Show("提示","离线登录状态不可以提交订单，请重新联网登录\n（离线登录后再联网仍视为离线登录）");
+					}
 				}else{
 					UguiMessageBox.Show("提示","该订单合计为‘0’，确定要提交吗？",UguiMessageButtonStyle.OkAndCanel,new UguiMessageBox.MessageBoxButtonEventArgs(delegate(UguiMessageButton Ubtn) {
 						switch(Ubtn){

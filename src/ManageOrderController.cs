@@ -251,7 +251,7 @@ public class ManageOrderController : MonoBehaviour
         foreach (string Id in GlobeClass.Products.Keys)
         {
             ProductData data = GlobeClass.Products[Id];
-            if (data.Title == Btn.transform.parent.name)
+            if (data.Title == Btn.transform.parent.GetComponent<OrderProduct>().ProductNumber)
             {
                 string Title = data.Title;
                 string _Size = data.Size;
@@ -353,7 +353,8 @@ public class ManageOrderController : MonoBehaviour
                 if (data.Title == ProductNumber)
                 {
                     GameObject go = Instantiate(Resources.Load("Order/OrderProductBase")) as GameObject;
-                    // ShowProduct finds the data again by matching this row name against Title.
+                    // ShowProduct finds the data again by matching the row's ProductNumber against
+                    // Title.
                     go.name = ProductNumber;
 
                     go.GetComponent<OrderProduct>().ProductNumber = ProductNumber;
@@ -382,6 +383,7 @@ public class ManageOrderController : MonoBehaviour
                     }
                     // Price edits on a row go through PriceChange so that the order total updates.
                     go.GetComponent<OrderProduct>().PriceChange += CalculateTotal;
+                    go.GetComponent<OrderProduct>().PriceChange += ForecastTotal;
 
                     go.transform.FindChild("ProductImage").GetComponent<ButtonClick>().ButtonOnClick += ShowProduct;
 
@@ -826,11 +828,11 @@ public class ManageOrderController : MonoBehaviour
     {
         DeleteProductSwitch.isOn = false;
         // The names of the rows already in the list are passed to the viewer, which keys them in a
-        // Hashtable. Duplicate row names would make Add throw.
+        // Hashtable. Two rows of one product share a name and give one entry.
         Hashtable SelectList = new Hashtable();
         for (int i = 0; i < ProductList.childCount; i++)
         {
-            SelectList.Add(ProductList.GetChild(i).name, null);
+            SelectList[ProductList.GetChild(i).name] = null;
         }
         ProductViewer.Show(SelectList, AddProductInList);
     }
@@ -871,6 +873,7 @@ public class ManageOrderController : MonoBehaviour
                         go.transform.Find("ProductImage").GetComponent<Image>().sprite = GlobeClass.CreatSprite(LoadTexture.texture,60, 60);
                     }
                     go.GetComponent<OrderProduct>().PriceChange += CalculateTotal;
+                    go.GetComponent<OrderProduct>().PriceChange += ForecastTotal;
 
                     go.transform.FindChild("ProductImage").GetComponent<ButtonClick>().ButtonOnClick += ShowProduct;
 

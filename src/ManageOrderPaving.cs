@@ -116,6 +116,7 @@ public class ManageOrderPaving : MonoBehaviour
                             pack.transform.SetParent(pav.transform.FindChild("ProductList").transform, false);  //将产品组件添加到成品组件的子级中，作为其子级
                             pack.transform.localScale = new Vector3(1, 1, 1);//调整产品缩放比例
                             pack.transform.FindChild("ProductImage").GetComponent<ButtonClick>().ButtonOnClick += ShowProduct;//绑定按钮事件
+                            LoadTexture.Dispose();
                             LoadTexture = null;
                         }
                     }
@@ -138,6 +139,7 @@ public class ManageOrderPaving : MonoBehaviour
         {
             Debug.Log(LoadXml.error);  //通过debug类输出查询结果
         }
+        LoadXml.Dispose();
         // Runs on success and on a failed load alike, so the order window always switches to the
         // product window and the waiting box closes.
         Resources.UnloadUnusedAssets();//卸载未使用的加载资源

@@ -171,7 +171,7 @@ public class OrderController : MonoBehaviour
 		foreach (string Key in GlobeClass.Products.Keys)
 		{
 			ProductData Temp = GlobeClass.Products[Key];
-			if (Temp.Title == Btn.transform.parent.name)
+			if (Temp.Title == Btn.transform.parent.GetComponent<OrderProduct>().ProductNumber)
 			{
 				string Number = Temp.Title;
 				string Size = Temp.Size;
@@ -255,8 +255,8 @@ public class OrderController : MonoBehaviour
 				if (data.Title == ProductNumber)
 				{
 					GameObject go = Instantiate(Resources.Load("Order/OrderProductBase")) as GameObject;
-					// Rows built here are named by the product Title. ShowProduct matches this
-					// name against Title to find the product.
+					// Rows built here are named by the product Title. ShowProduct matches the row's
+					// ProductNumber against Title to find the product.
 					go.name = ProductNumber;
 					go.GetComponent<OrderProduct>().ProductNumber = ProductNumber;
 					go.GetComponent<OrderProduct>().SceneNumber = ModeNumber;
@@ -272,6 +272,7 @@ public class OrderController : MonoBehaviour
 						go.transform.Find("ProductImage").GetComponent<Image>().sprite = GlobeClass.CreatSprite(LoadTexture.texture, 60, 60);
 					}
 					go.GetComponent<OrderProduct>().PriceChange += new OrderProduct.PriceChangeEventHandler(CalculateTotal);
+					go.GetComponent<OrderProduct>().PriceChange += new OrderProduct.PriceChangeEventHandler(ForecastTotal);
 					go.transform.FindChild("ProductImage").GetComponent<ButtonClick>().ButtonOnClick += new ButtonClick.ButtonClickEventHandler(ShowProduct);
 					go.transform.FindChild("DeletePanel/DeleteBtn").GetComponent<ButtonClick>().ButtonOnClick += new ButtonClick.ButtonClickEventHandler(DeleteProduct);
 					break;
@@ -549,7 +550,15 @@ public class OrderController : MonoBehaviour
 			{
 				if (OrderTotal != 0)
 				{
-					StartCoroutine("SumbitNetWork");
+					// An offline sign-in may not submit any order, as on the zero-total path below.
+					if (UserDataHelper.Loginway == "1")
+					{
+						StartCoroutine("SumbitNetWork");
+					}
+					else
+					{
+						UguiMessageBox.Show("提示", "离线登录状态不可以提交订单，请重新联网登录\n（离线登录后再联网仍视为离线登录）");
+					}
 				}
 				else
 				{
@@ -665,10 +674,10 @@ public class OrderController : MonoBehaviour
 	public void ShowAddProduct()
 	{
 		// The names already in the list are passed so the viewer knows which products are already
-		// chosen. Hashtable.Add throws if two rows share a name.
+		// chosen. Two rows of one product share a name and give one entry.
 		Hashtable ht=new Hashtable();
 		for(int i=0;i<ProductList.childCount;i++){
-			ht.Add(ProductList.GetChild(i).name,null);
+			ht[ProductList.GetChild(i).name]=null;
 		}
 		ProductViewer.Show(ht, AddProductInList);
 	}
@@ -704,6 +713,7 @@ public class OrderController : MonoBehaviour
 						go.transform.Find("ProductImage").GetComponent<Image>().sprite = GlobeClass.CreatSprite(LoadTexture.texture, 60, 60);
 					}
 					go.GetComponent<OrderProduct>().PriceChange += new OrderProduct.PriceChangeEventHandler(CalculateTotal);
+					go.GetComponent<OrderProduct>().PriceChange += new OrderProduct.PriceChangeEventHandler(ForecastTotal);
 					go.transform.FindChild("ProductImage").GetComponent<ButtonClick>().ButtonOnClick += new ButtonClick.ButtonClickEventHandler(ShowProduct);
 					go.transform.FindChild("DeletePanel/DeleteBtn").GetComponent<ButtonClick>().ButtonOnClick += new ButtonClick.ButtonClickEventHandler(DeleteProduct);
 				}

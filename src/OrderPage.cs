@@ -83,6 +83,7 @@ public class OrderPage : PageListBase
                 GameObjectItems[i].GetComponent<ManageOrderBase>().SetOrderInformation(OD.OrderNumber, OD.OrderTime, OD.OrderWay, OD.OrderTotal, OD.OrderPay, OD.OrderState, OD.CustomerName, OD.CustomerPhone, OD.CustomerAddress, null, OD.OrderBigImage, Size, OD.JSTotal);//添加组件信息
                 
             }
+            LoadTexture.Dispose();
             GameObjectItems[i].SetActive(true);//显示组件
         }
         MessageText.SetActive(false);
@@ -179,6 +180,7 @@ public class OrderPage : PageListBase
                     GameObjectItems[i].GetComponent<ManageOrderBase>().SetOrderInformation(OD.OrderNumber, OD.OrderTime, OD.OrderWay, OD.OrderTotal, OD.OrderPay, OD.OrderState, OD.CustomerName, OD.CustomerPhone, OD.CustomerAddress, null, OD.OrderBigImage, Size, OD.JSTotal);//添加组件信息
                     
                 }
+                LoadTexture.Dispose();
                 GameObjectItems[i].SetActive(true);//显示组件
                 ItemsIndex++;
             }

@@ -158,6 +158,6 @@ public class ProductViewer : MonoBehaviour
         // Cleared explicitly after resetting the toggles, whatever their change handlers did.
         PList.SelectProduts.Clear();
         Menu.ClearMenu();
-        Destroy(Init.gameObject);
+        Destroy(gameObject);
     }
 }

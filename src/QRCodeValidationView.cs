@@ -77,6 +77,7 @@ public class QRCodeValidationView : MonoBehaviour
             // nested coroutine.
             if (NetworkObject.text == string.Empty)
             {
+                NetworkObject.Dispose();
                 if (Reset)
                 {
                     ResetBtn.SetActive(false);

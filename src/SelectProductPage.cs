@@ -79,6 +79,7 @@ public class SelectProductPage : PageListBase
                 GameObjectItems[pindex].SetActive(true);
                 pindex++;
             }
+            LoadTexture.Dispose();
         }
         LoadTexture = null;
         ColliderGamgObject.SetActive(false);

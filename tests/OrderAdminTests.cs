@@ -273,4 +273,34 @@ public class OrderAdminTests : IDisposable
         Wait(() => Find(Page + "/PackageWindows").activeSelf && Find("UguiWaitingBox") == null);
         Assert.Equal(0, Find(list).transform.childCount);
     }
+
+    [Fact]
+    public void DetailWithABadReplyClosesTheWaitingBox()
+    {
+        OpenManage();
+        string number = AddOrder("丙", "0");
+        Click(Win + "/RefreshBtn");
+        Loaded(number);
+        GlobeClass.NetworkApi = GlobeClass.NetworkUrl + "/f/20/index.html";
+        Click(Row(number) + "/InfoBtn");
+        Wait(() => Find("UguiWaitingBox") == null);
+    }
+
+    [Fact]
+    public void DetailClosedWhileLoadingLeavesTheNextOrderItsOwnProducts()
+    {
+        OpenManage();
+        string a = AddOrder("甲", "0"), b = AddOrder("乙", "0", "Y1001*A01*墙面*30.00*x");
+        Click(Win + "/RefreshBtn");
+        Loaded(b, a);
+        string products = Info + "/OrderPanel/Product/ProductList";
+        Click(Row(a) + "/InfoBtn");
+        Wait(() => Find(products + "/A6001") != null);
+        Click(Info + "/CloseBtn");
+        Wait(() => Find("UguiWaitingBox") == null);
+        Click(Row(b) + "/InfoBtn");
+        Wait(() => Find(products + "/Y1001") != null && Find("UguiWaitingBox") == null);
+        EngineHost.RunUntil(() => Find(products + "/Q3001") != null, 2);
+        Assert.Equal(new[] { "Y1001" }, Enumerable.Range(0, Find(products).transform.childCount).Select(i => Find(products).transform.GetChild(i).name));
+    }
 }

@@ -322,4 +322,90 @@ public class OrderTests
         QRCodeValidationView.Show(url);
         Assert.Equal(url, QR("QRCodeValidationCanvas"));
     }
+
+    static OrderController DesignOrder(string name, string paving)
+    {
+        var oc = new GameObject("Design").AddComponent<OrderController>();
+        oc.OrderWindows = Get(W).GetComponent<RectTransform>();
+        oc.UIWindows = oc.OrderUI = Get(M + "Plans").GetComponent<RectTransform>();
+        EngineHost.Step();
+        GlobeClass.OpenSceneName = "A01";
+        string dir = Plan(name);
+        if (paving != null) File.WriteAllText(dir + "/paving.xml", paving);
+        oc.SetOrderInformation(name, dir);
+        Until(() => Shown(W) && Idle() && T(O + "Total/TotalText") == "500.00");
+        return oc;
+    }
+
+    [Fact]
+    public void OneProductEstimateLeavesOutTheLightPanelSwitchedOff()
+    {
+        EngineHost.Reset();
+        Boot();
+        GlobeClass.OpenSceneName = "A01";
+        const string I = "ItemOrderCanvas(Clone)/OrderWindows/";
+        ItemOrderController.Show("1004");
+        Until(() => Shown(I + "Total") && Idle() && T(I + "Total/TotalText") == "1280.00");
+        Click(I + "Other/Light/Toggle");
+        Assert.Equal("980.00", T(I + "Total/TotalText"));
+        TypeText(I + "JSQ/WidthInputField", "1000");
+        TypeText(I + "JSQ/HeightInputField", "2000");
+        Assert.Equal("980.00", T(I + "JSQ/Total"));
+    }
+
+    [Fact]
+    public void PlanOrderProductAddedFromTheViewerShowsItsDetails()
+    {
+        EngineHost.Reset();
+        Boot();
+        OpenPlanOrder("p22show");
+        Click(O + "Product/AddProductBtn");
+        Pick("1002");
+        Click(L + "1002/ProductImage");
+        Assert.Equal("产品编号：A8002        产品尺寸：800x800", T("uguiShowProduct/Caption"));
+    }
+
+    [Fact]
+    public void OrdersOfAnOfflineSignInAreNotSubmitted()
+    {
+        EngineHost.Reset();
+        Boot();
+        Click("Main/MainUI/Manage");
+        Until(() => Get(W) != null);
+        var oc = DesignOrder("p22off", null);
+        oc.SetAddress("李四", "137", "广州");
+        const string I = "ItemOrderCanvas(Clone)/OrderWindows/";
+        try
+        {
+            UserDataHelper.Loginway = "0";
+            oc.Sumbit();
+            Assert.Equal("离线登录状态不可以提交订单，请重新联网登录\n（离线登录后再联网仍视为离线登录）", Msg());
+            Ok();
+            ItemOrderController.Show("1001");
+            Until(() => Shown(I + "Total") && Idle() && T(I + "Total/TotalText") == "420.00");
+            Get("ItemOrderCanvas(Clone)").GetComponent<ItemOrderController>().SetAddress("周七", "136", "杭州");
+            Click(I + "SumbitBtn");
+            Assert.Equal("离线登录状态不可以提交订单，请重新联网登录\n（离线登录后再联网仍视为离线登录）", Msg());
+        }
+        finally { UserDataHelper.Loginway = "1"; }
+    }
+
+    [Fact]
+    public void PlanWithAProductTwiceOpensTheProductViewer()
+    {
+        EngineHost.Reset();
+        Boot();
+        const string twice = "<note><p productnumber='A6001' scenenumber='A01' modetype='DM'/><p productnumber='A6001' scenenumber='A01' modetype='QM'/></note>";
+        string button = PlanButton("p22twice");
+        File.WriteAllText(GlobeClass.GetUserPlan_Path() + "/p22twice/paving.xml", twice);
+        Click(button);
+        Until(() => Shown(W) && Idle() && T(O + "Total/TotalText") == "500.00");
+        Click(O + "Product/AddProductBtn");
+        Until(() => Shown(P + "1002"));
+        Click(PV + "CloseBtn");
+        Click(O + "CloseBtn");
+        EngineHost.Step();
+        DesignOrder("p22twice2", twice).ShowAddProduct();
+        Until(() => Shown(P + "1002"));
+    }
 }

@@ -51,8 +51,13 @@ namespace UnityEngine
                 return null;
             }
             var routine = (IEnumerator)m.Invoke(this, withArg ? new[] { value } : null);
-            return Scheduler.Start(this, routine);
+            Coroutine co = Scheduler.Start(this, routine);
+            if (co != null) co.m_Name = methodName;
+            return co;
         }
+
+        // Stops the coroutines of this behaviour that were started with this method name.
+        public void StopCoroutine(string methodName) { Scheduler.Stop(this, methodName); }
 
         public void InvokeRepeating(string methodName, float time, float repeatRate) { Scheduler.AddInvoke(this, methodName, time, repeatRate); }
         public void CancelInvoke(string methodName) { Scheduler.CancelInvoke(this, methodName); }

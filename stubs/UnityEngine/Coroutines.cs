@@ -28,6 +28,7 @@ namespace UnityEngine
     {
         internal MonoBehaviour m_Owner;
         internal IEnumerator m_Routine;
+        internal string m_Name;        // method name when started by name
         internal bool m_Done;
         internal object m_Wait;        // what the routine yielded last
         internal int m_WaitFrame;      // frame in which it yielded
@@ -129,6 +130,12 @@ namespace UnityEngine
         {
             foreach (Coroutine co in s_Running.ToArray())
                 if (ReferenceEquals(co.m_Owner, owner)) Finish(co);
+        }
+
+        internal static void Stop(MonoBehaviour owner, string name)
+        {
+            foreach (Coroutine co in s_Running.ToArray())
+                if (ReferenceEquals(co.m_Owner, owner) && co.m_Name == name) Finish(co);
         }
 
         internal static void AddInvoke(MonoBehaviour owner, string methodName, float time, float rate)
