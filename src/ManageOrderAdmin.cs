@@ -202,89 +202,89 @@ public class ManageOrderAdmin : MonoBehaviour {
         // A malformed reply still throws out of the coroutine, but the finally below closes the
         // waiting box first.
         try {
-            if(string.IsNullOrEmpty(NetworkObject.error)) {
-                Debug.Log(NetworkObject.text);
-                XmlDocument xmldoc = new XmlDocument();
-                xmldoc.XmlResolver = null;
-                xmldoc.LoadXml(NetworkObject.text);
-                XmlNodeList nodes = xmldoc.SelectSingleNode("note").ChildNodes;
-                WWW LoadTexture = null;
-                // Summary fields come from the list item's component; only products, fees, remarks and
-                // paths come from this reply.
-                ManageOrderBase MOB = Item.GetComponent<ManageOrderBase>();
-                SceneImage.sprite = MOB.MinImage;
-                NumberText.text = "订单编号：" + MOB.OrderNumber;
-                TimeText.text = "下单时间：" + MOB.OrderTime;
-                WayText.text = "提货方式：" + MOB.OrderWay;
-                JSSizeText.text = "实际尺寸：" + MOB.JSSize;
-                JSTotalText.text = "实际预估价格（包含其他费用）：" + MOB.JSTotal;
-                TotalText.text = "合计：" + MOB.OrderTotal;
-                PayText.text = "实际付款：" + MOB.OrderPay;
-                StateText.text = "订单状态：" + ConversionState(MOB.OrderState);
-                NameAndPhoneText.text = "姓名：" + MOB.CustomerName + "       联系电话：" + MOB.CustomerPhone ;
-                AddressText.text = "地址：" + MOB.CustomerAddress;
-                BigImage = MOB.BigImage;
-                // "otype" is optional and defaults to "0". Only "1" makes each product also read its
-                // "price" attribute.
-                string proType = xmldoc.SelectSingleNode("note").Attributes["otype"] != null ? xmldoc.SelectSingleNode("note").Attributes["otype"].Value : "0";
-                foreach (XmlNode node in nodes) {
-                    if(node.Name == "pro") {
-                        string ProductNumber = node.Attributes["proid"].Value;
-                        string SceneNumber = node.Attributes["scene_number"].Value;
-                        string ModeType = node.Attributes["position"].Value;
-                        // Products are matched on Title against the catalogue. A product with no match
-                        // adds no row, and the break stops at the first match.
-                        foreach(var key in GlobeClass.Products.Keys) {
-                            ProductData data = GlobeClass.Products[key];
-                            if(data.Title == ProductNumber) {
-                                GameObject go = UnityEngine.Object.Instantiate(Resources.Load("Manage/OrderProductBase")) as GameObject;
-                                // ShowProduct later finds the catalogue entry through this name, via
-                                // the image button's parent.
-                                go.name = ProductNumber;
-                                go.transform.SetParent(ProductList,false);
-                                go.transform.FindChild("ModeType").GetComponent<Text>().text = SceneNumber + "\n" + ModeType;
-                                go.transform.FindChild("ProductText").GetComponent<Text>().text = "编号：" + data.Title;
-                                if (proType == "1") {
-                                    Text p = go.transform.FindChild("ProductText").GetComponent<Text>();
-                                    p.text = p.text + "\n" + "价格：" + node.Attributes["price"].Value;
-                                }
-                                go.transform.FindChild("NoteText").GetComponent<Text>().text = node.Attributes["remaks"].Value;
-                                LoadTexture = new WWW("file://" + GlobeClass.EscapeURL(data.MinImage));
-                                // Each thumbnail is awaited before the next node is read, so rows
-                                // appear one by one and load time grows with the product count.
-                                yield return LoadTexture;
-                                if(string.IsNullOrEmpty(LoadTexture.error)) {
-                                    // Thumbnails are made into 60x60 sprites. A failed load keeps the
-                                    // prefab's default image.
-                                    go.transform.Find("ProductImage").GetComponent<Image>().sprite = GlobeClass.CreatSprite(LoadTexture.texture,60,60);
-                                }
-                                go.transform.FindChild("ProductImage").GetComponent<ButtonClick>().ButtonOnClick += ShowProduct;
-                                break;
+        if(string.IsNullOrEmpty(NetworkObject.error)) {
+            Debug.Log(NetworkObject.text);
+            XmlDocument xmldoc = new XmlDocument();
+            xmldoc.XmlResolver = null;
+            xmldoc.LoadXml(NetworkObject.text);
+            XmlNodeList nodes = xmldoc.SelectSingleNode("note").ChildNodes;
+            WWW LoadTexture = null;
+            // Summary fields come from the list item's component; only products, fees, remarks and
+            // paths come from this reply.
+            ManageOrderBase MOB = Item.GetComponent<ManageOrderBase>();
+            SceneImage.sprite = MOB.MinImage;
+            NumberText.text = "订单编号：" + MOB.OrderNumber;
+            TimeText.text = "下单时间：" + MOB.OrderTime;
+            WayText.text = "提货方式：" + MOB.OrderWay;
+            JSSizeText.text = "实际尺寸：" + MOB.JSSize;
+            JSTotalText.text = "实际预估价格（包含其他费用）：" + MOB.JSTotal;
+            TotalText.text = "合计：" + MOB.OrderTotal;
+            PayText.text = "实际付款：" + MOB.OrderPay;
+            StateText.text = "订单状态：" + ConversionState(MOB.OrderState);
+            NameAndPhoneText.text = "姓名：" + MOB.CustomerName + "       联系电话：" + MOB.CustomerPhone ;
+            AddressText.text = "地址：" + MOB.CustomerAddress;
+            BigImage = MOB.BigImage;
+            // "otype" is optional and defaults to "0". Only "1" makes each product also read its
+            // "price" attribute.
+            string proType = xmldoc.SelectSingleNode("note").Attributes["otype"] != null ? xmldoc.SelectSingleNode("note").Attributes["otype"].Value : "0";
+            foreach (XmlNode node in nodes) {
+                if(node.Name == "pro") {
+                    string ProductNumber = node.Attributes["proid"].Value;
+                    string SceneNumber = node.Attributes["scene_number"].Value;
+                    string ModeType = node.Attributes["position"].Value;
+                    // Products are matched on Title against the catalogue. A product with no match
+                    // adds no row, and the break stops at the first match.
+                    foreach(var key in GlobeClass.Products.Keys) {
+                        ProductData data = GlobeClass.Products[key];
+                        if(data.Title == ProductNumber) {
+                            GameObject go = UnityEngine.Object.Instantiate(Resources.Load("Manage/OrderProductBase")) as GameObject;
+                            // ShowProduct later finds the catalogue entry through this name, via
+                            // the image button's parent.
+                            go.name = ProductNumber;
+                            go.transform.SetParent(ProductList,false);
+                            go.transform.FindChild("ModeType").GetComponent<Text>().text = SceneNumber + "\n" + ModeType;
+                            go.transform.FindChild("ProductText").GetComponent<Text>().text = "编号：" + data.Title;
+                            if (proType == "1") {
+                                Text p = go.transform.FindChild("ProductText").GetComponent<Text>();
+                                p.text = p.text + "\n" + "价格：" + node.Attributes["price"].Value;
                             }
+                            go.transform.FindChild("NoteText").GetComponent<Text>().text = node.Attributes["remaks"].Value;
+                            LoadTexture = new WWW("file://" + GlobeClass.EscapeURL(data.MinImage));
+                            // Each thumbnail is awaited before the next node is read, so rows
+                            // appear one by one and load time grows with the product count.
+                            yield return LoadTexture;
+                            if(string.IsNullOrEmpty(LoadTexture.error)) {
+                                // Thumbnails are made into 60x60 sprites. A failed load keeps the
+                                // prefab's default image.
+                                go.transform.Find("ProductImage").GetComponent<Image>().sprite = GlobeClass.CreatSprite(LoadTexture.texture,60,60);
+                            }
+                            go.transform.FindChild("ProductImage").GetComponent<ButtonClick>().ButtonOnClick += ShowProduct;
+                            break;
                         }
-                    } else if(node.Name == "xml") {
-                        // The light-board price is written only when panel is "1". Otherwise the text
-                        // keeps whatever CloseInformation last left in it.
-                        if(node.Attributes["panel"] != null && node.Attributes["panel"].Value == "1") {
-                            LightPriceText.text = node.Attributes["dbprice"] != null ? "灯板价格：" + node.Attributes["dbprice"].Value : "灯板价格：0";
-                        }
-                        PointerOrderUrl = node.Attributes["url"].Value;
-                        OtherExpensesText.text = "其他费用：" + node.Attributes["other"].Value;
-                        LogisticsText.text = "物流费：" + node.Attributes["logistics"].Value;
-                        InstallationText.text = "安装费：" + node.Attributes["anzhuang"].Value;
-                        // "paving" is optional. An empty path is what ShowPaving passes on when it is
-                        // absent.
-                        PavingFilePath = node.Attributes["paving"] != null ? node.Attributes["paving"].Value : string.Empty;
-                        NoteText.text = "备注：" + node.Attributes["remaks"].Value;
                     }
+                } else if(node.Name == "xml") {
+                    // The light-board price is written only when panel is "1". Otherwise the text
+                    // keeps whatever CloseInformation last left in it.
+                    if(node.Attributes["panel"] != null && node.Attributes["panel"].Value == "1") {
+                        LightPriceText.text = node.Attributes["dbprice"] != null ? "灯板价格：" + node.Attributes["dbprice"].Value : "灯板价格：0";
+                    }
+                    PointerOrderUrl = node.Attributes["url"].Value;
+                    OtherExpensesText.text = "其他费用：" + node.Attributes["other"].Value;
+                    LogisticsText.text = "物流费：" + node.Attributes["logistics"].Value;
+                    InstallationText.text = "安装费：" + node.Attributes["anzhuang"].Value;
+                    // "paving" is optional. An empty path is what ShowPaving passes on when it is
+                    // absent.
+                    PavingFilePath = node.Attributes["paving"] != null ? node.Attributes["paving"].Value : string.Empty;
+                    NoteText.text = "备注：" + node.Attributes["remaks"].Value;
                 }
-            } else {
-                UguiMessageBox.Show("提示","网络连接错误");
             }
+        } else {
+            UguiMessageBox.Show("提示","网络连接错误");
+        }
         } finally {
-            // Reached on the success and the error path and when parsing throws, so the waiting box
-            // always closes.
-            UguiWaitingBox.Close();
+        // Reached on the success and the error path and when parsing throws, so the waiting box
+        // always closes.
+        UguiWaitingBox.Close();
         }
     }
     public void PointerOrderClick() {
