@@ -185,7 +185,8 @@ public class ManageOrderAdmin : MonoBehaviour {
     public void ShowInformation(GameObject Item) {
         OrderWindows.SetActive(false);
         OrderInformation.SetActive(true);
-        StartCoroutine(GetOrderInformation(Item));
+        // Started by name, so CloseInformation can stop it with StopCoroutine("GetOrderInformation").
+        StartCoroutine("GetOrderInformation", Item);
     }
     //获取订单详细信息
     private IEnumerator GetOrderInformation(GameObject Item) {
@@ -198,8 +199,9 @@ public class ManageOrderAdmin : MonoBehaviour {
         message.AddField("id", Item.name);
         WWW NetworkObject = new WWW(GlobeClass.NetworkApi, message);
         yield return NetworkObject;
-        // There is no try/catch here, unlike GetNetOrder. A malformed reply throws out of the
-        // coroutine before UguiWaitingBox.Close runs.
+        // A malformed reply still throws out of the coroutine, but the finally below closes the
+        // waiting box first.
+        try {
         if(string.IsNullOrEmpty(NetworkObject.error)) {
             Debug.Log(NetworkObject.text);
             XmlDocument xmldoc = new XmlDocument();
@@ -279,9 +281,11 @@ public class ManageOrderAdmin : MonoBehaviour {
         } else {
             UguiMessageBox.Show("提示","网络连接错误");
         }
-        // Reached on both the success and the error path, so the waiting box closes unless parsing
-        // threw.
+        } finally {
+        // Reached on the success and the error path and when parsing throws, so the waiting box
+        // always closes.
         UguiWaitingBox.Close();
+        }
     }
     public void PointerOrderClick() {
         // Assumes PointerOrderUrl already holds a query string, since "&uid=" is appended
@@ -320,6 +324,9 @@ public class ManageOrderAdmin : MonoBehaviour {
     }
     //隐藏订单详细信息显示，回到列表
     public void CloseInformation() {
+        // A detail still loading stops here, so its rows do not land in the next order's list.
+        StopCoroutine("GetOrderInformation");
+        UguiWaitingBox.Close();
         SceneImage.sprite = null;
         NumberText.text = string.Empty;
         TimeText.text = string.Empty;
