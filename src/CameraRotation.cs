@@ -165,7 +165,14 @@ public class CameraRotation : MonoBehaviour
                     // Clearing IsChange keeps the finger left after a pinch from rotating the view
                     // until a new touch begins.
                     IsChange = false;
-                    if (Input.GetTouch(0).phase == TouchPhase.Moved || Input.GetTouch(1).phase == TouchPhase.Moved)
+                    // A new pinch only records where its fingers start, so the first move is
+                    // compared with them.
+                    if (Input.GetTouch(1).phase == TouchPhase.Began)
+                    {
+                        oldPosition1 = Input.GetTouch(0).position;
+                        oldPosition2 = Input.GetTouch(1).position;
+                    }
+                    else if (Input.GetTouch(0).phase == TouchPhase.Moved || Input.GetTouch(1).phase == TouchPhase.Moved)
                     {
                         Vector2 tempPosition1 = Input.GetTouch(0).position;
                         Vector2 tempPosition2 = Input.GetTouch(1).position;

@@ -23,6 +23,8 @@ public class LoadProduct : MonoBehaviour
     private string XiLiePid = string.Empty;
     public string ProductType = "public";
     private Dictionary<string, string> ShowMenus = new Dictionary<string, string>();
+    // Raised by each search. A listing started before it stops adding items to the search results.
+    private int SelectIndex = 0;
     public static string ProductId = string.Empty;
     void Awake()
     {
@@ -389,6 +391,7 @@ public class LoadProduct : MonoBehaviour
         DirectoryInfo dir = new DirectoryInfo(GlobeClass.GetZDYHP_Path());
         FileInfo[] images = dir.GetFiles(); //获取目录下的所有文件
         WWW LoadTexture = null;
+        int index = SelectIndex;
         if (images.Length > 0)
         {
             ClearList(ProductList);
@@ -401,8 +404,8 @@ public class LoadProduct : MonoBehaviour
                     if (string.IsNullOrEmpty(LoadTexture.error))
                     {
                         // Stops adding items once the user has switched away from the combination
-                        // list while the file was loading.
-                        if (XilieName == "ZDYHP")
+                        // list or searched while the file was loading.
+                        if (XilieName == "ZDYHP" && index == SelectIndex)
                         {
                             GameObject go = Instantiate(Resources.Load("Prefabs/ZDYHPProduct")) as GameObject;
                             go.name = temp.Name;
@@ -545,6 +548,7 @@ public class LoadProduct : MonoBehaviour
         DirectoryInfo dir = new DirectoryInfo(GlobeClass.GetZJBDX_Path());
         FileInfo[] images = dir.GetFiles(); //获取目录下的所有文件
         WWW LoadTexture = null;
+        int index = SelectIndex;
         if (images.Length > 0)
         {
             ClearList(ProductList);
@@ -556,7 +560,7 @@ public class LoadProduct : MonoBehaviour
                     yield return LoadTexture;
                     if (string.IsNullOrEmpty(LoadTexture.error))
                     {
-                        if (XilieName == "ZJBDX")
+                        if (XilieName == "ZJBDX" && index == SelectIndex)
                         {
                             GameObject go = Instantiate(Resources.Load("Prefabs/ZJBDXProduct")) as GameObject;
                             go.name = temp.Name;
@@ -694,6 +698,7 @@ public class LoadProduct : MonoBehaviour
         ProductList.transform.parent.parent.GetComponent<ScrollRect>().velocity = Vector2.zero;
         ProductList.anchoredPosition = new Vector2(ProductList.anchoredPosition.x, 0);
         bool IsBreak = false;
+        int index = SelectIndex;
         foreach (string key in GlobeClass.Products.Keys)
         {
             ProductData data = GlobeClass.Products[key];
@@ -727,9 +732,10 @@ public class LoadProduct : MonoBehaviour
             else if (data.ParentId == parentid && !string.IsNullOrEmpty(data.PuTieImage) && GlobeClass.ProductInMode[GlobeClass.OpenSceneName].ContainsKey(data.Id))
             {
                 string ImagePath = "file://" + GlobeClass.EscapeURL(data.MinImage);
-                // XilieName can change between yields when the user picks another menu. This check
-                // ends the stale listing instead of adding items to the new one.
-                if (parentid == this.XilieName)
+                // XilieName can change between yields when the user picks another menu, and
+                // SelectIndex when the user searches. This check ends the stale listing instead of
+                // adding items to the new one.
+                if (parentid == this.XilieName && index == SelectIndex)
                 {
                     GameObject ProductObject = Instantiate(Resources.Load("Prefabs/DIYProductBase")) as GameObject;
                     //用户自定义产品删除功能
@@ -951,11 +957,12 @@ public class LoadProduct : MonoBehaviour
         ProductList.anchoredPosition = new Vector2(ProductList.anchoredPosition.x, 0);
         bool IsBreak = false;
         string parentid = this.XilieName;
+        int index = ++SelectIndex;
         foreach (string key in GlobeClass.Products.Keys)
         {
-            // parentid is captured before the loop, so a menu change during a yield ends the
-            // search instead of mixing results.
-            if (parentid == this.XilieName)
+            // parentid and index are captured before the loop, so a menu change or a newer search
+            // during a yield ends the search instead of mixing results.
+            if (parentid == this.XilieName && index == SelectIndex)
             {
                 ProductData data = GlobeClass.Products[key];
                 // The match is a case-insensitive substring test on the title. Products with no
@@ -965,7 +972,7 @@ public class LoadProduct : MonoBehaviour
                     string ImagePath = "file://" + GlobeClass.EscapeURL(data.MinImage);
                     GameObject ProductObject = Instantiate(Resources.Load("Prefabs/DIYProductBase")) as GameObject;
                     //用户自定义产品删除功能
-                    if (parentid == GlobeClass.UserProductPid)
+                    if (parentid == GlobeClass.UserProductPid && data.ParentId == parentid)
                     {
                         ProductObject.GetComponent<ToggleValueChange>().LongPress += new ToggleValueChange.LongPressEventHandler(DeleteProduct);
                     }

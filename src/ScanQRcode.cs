@@ -68,6 +68,12 @@ public class ScanQRcode : MonoBehaviour
     //关闭界面释放图片占用内存
     void OnDestroy()
     {
+        // A scan still running ends its decoder thread and stops the camera.
+        ScanQRState = false;
+        if (CameraTexture != null)
+        {
+            CameraTexture.Stop();
+        }
         DisplayPicture.texture = null;
     }
     //扫描开始
@@ -140,8 +146,14 @@ public class ScanQRcode : MonoBehaviour
                         QR.Options.TryHarder = false;
                     }
                     // Decode returns null when no code is found. Reading Text then throws, the
-                    // catch swallows it, and the loop tries again with the latest frame.
-                    CameraResultText = QR.Decode(Picturecolor, W, H).Text;
+                    // catch swallows it, and the loop tries again with the latest frame. A result
+                    // read after StopScanQR ended the scan is dropped.
+                    string result = QR.Decode(Picturecolor, W, H).Text;
+                    if (!ScanQRState)
+                    {
+                        break;
+                    }
+                    CameraResultText = result;
                     if (!string.IsNullOrEmpty(CameraResultText))
                     {
                         break;
@@ -188,9 +200,10 @@ public class ScanQRcode : MonoBehaviour
     public void StopScanQR(bool SetUI=true)
     {
         // Set unconditionally so that a Launch still waiting for its first frame exits even when
-        // no scan has started.
+        // no scan has started. A camera that is still there was started by such a Launch and is
+        // stopped as well.
         Stop = true;
-        if (ScanQRState||StartInput)
+        if (ScanQRState||StartInput||CameraTexture!=null)
         {
             StartInput = false;
             ScanQRState = false;
@@ -254,6 +267,7 @@ public class ScanQRcode : MonoBehaviour
                             {
                                 UguiWaitingBox.Close();
                                 UguiMessageBox.Show("提示", "下载文件失败，文件可能不存在");
+                                yield break;
                             }
                         }
                     }

@@ -64,6 +64,11 @@ public class TextureController : MonoBehaviour
             {
                 width = w;
                 height = h;
+                // The previous render target is released before one of the new size is made.
+                if (PublicModeClass.UserMode.ConventionCamera.GetComponent<Camera>().targetTexture != null)
+                {
+                    Destroy(PublicModeClass.UserMode.ConventionCamera.GetComponent<Camera>().targetTexture);
+                }
                 // Screen height is measured against a 768-pixel reference. Only screens taller
                 // than that use the convention scale factors and the larger clamp range.
                 float TempScale = Screen.height / 768f;
@@ -682,7 +687,7 @@ public class TextureController : MonoBehaviour
                         _target.GetComponent<Renderer>().material.mainTextureScale = new Vector2(SaleValueYaoXian, 1);
                         if (ModeStaticClass.ModeClass.HaveZhuanFeng.Contains(_target.name))
                         {
-                            float scaleValueX = (float)SceneModeUVSize.floor_width / (float)width;
+                            float scaleValueX = (float)SceneModeUVSize.yaoxian_width / (float)width;
                             _target.GetComponent<Renderer>().material.SetTextureScale("_ZhuanFeng", new Vector2(scaleValueX, 1));
                         }
                         float yVlaue = SelectTexture.height / 100f;

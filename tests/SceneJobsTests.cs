@@ -141,6 +141,23 @@ public class SceneJobsTests
     }
 
     [Fact]
+    public void ASearchReplacesTheListStillBeingAdded()
+    {
+        Open();
+        InputField search = U("Search").GetComponent<InputField>();
+        search.text = "0";
+        Press(U("SearchBtn"));
+        search.text = "Q3";
+        Press(U("SearchBtn"));
+        EngineHost.RunUntil(() => false, 1);
+        Assert.Equal(new[] { "1003" }, Names(P));
+        Pick("XiLie1/List/61");
+        Press(U("SearchBtn"));
+        EngineHost.RunUntil(() => false, 1);
+        Assert.Equal(new[] { "1003" }, Names(P));
+    }
+
+    [Fact]
     public void CombinationsAndCornerLinesAreListedSelectedAndDeleted()
     {
         Open();
@@ -298,6 +315,22 @@ public class SceneJobsTests
         Console.SetOut(log);
         try { Assert.Null(Scan("https://example.com/p?id=1", () => log.ToString().Contains("Application.OpenURL: https://example.com/p?id=1"))); }
         finally { Console.SetOut(console); }
+    }
+
+    [Fact]
+    public void ClosingTheScanBeforeTheCameraDeliversAFrameStopsTheCamera()
+    {
+        Open();
+        string none = Path.Combine(AppFixture.Root, Guid.NewGuid().ToString("N") + ".png");
+        File.WriteAllBytes(none, new byte[0]); // the camera is there but has no picture yet
+        Environment.SetEnvironmentVariable("UNITY_WEBCAM_IMAGE", none);
+        Press(C("WindowsUI/QRBtn"));
+        EngineHost.Step();
+        var camera = (WebCamTexture)typeof(ScanQRcode).GetField("CameraTexture", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ScanQRcode.UserQR);
+        Assert.True(camera.isPlaying && !ScanQRcode.UserQR.ScanQRState);
+        Press(C("QRPanel/CloseBtn"));
+        Environment.SetEnvironmentVariable("UNITY_WEBCAM_IMAGE", null);
+        Assert.True(!camera.isPlaying && !C("QRPanel").activeSelf);
     }
 
     [Fact]
