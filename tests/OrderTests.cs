@@ -15,6 +15,7 @@ public class OrderTests
 {
     const string M = "PeiShi/UICanvas/UIWindow/Manage/", W = M + "MakeOrder/OrderWindows", O = W + "/", L = O + "Product/ProductPanel/Viewport/List/";
     const string X = O + "Other/", A = X + "Address/AddressEditor/", PV = "ProductViewerCanvas(Clone)/", P = PV + "ProductList/List/";
+    const string I = "ItemOrderCanvas(Clone)/OrderWindows/";
 
     static void Boot()
     {
@@ -180,13 +181,8 @@ public class OrderTests
         Boot();
         Click("Main/MainUI/Manage");
         Until(() => Get(W) != null);
-        var oc = new GameObject("Design").AddComponent<OrderController>();
-        oc.OrderWindows = Get(W).GetComponent<RectTransform>();
-        oc.UIWindows = oc.OrderUI = Get(M + "Plans").GetComponent<RectTransform>();
-        EngineHost.Step();
-        GlobeClass.OpenSceneName = "A01";
-        oc.SetOrderInformation("p9d", Plan("p9d"));
-        Until(() => Shown(L + "Q3001") && Idle() && T(O + "Total/TotalText") == "500.00");
+        var oc = DesignOrder("p9d", null);
+        Until(() => Shown(L + "Q3001"));
         oc.ShowAddProduct();
         Pick("1002");
         oc.SetAddress("李四", "137", "广州");
@@ -200,7 +196,6 @@ public class OrderTests
         EngineHost.Reset();
         Boot();
         GlobeClass.OpenSceneName = "A01";
-        const string I = "ItemOrderCanvas(Clone)/OrderWindows/";
         ItemOrderController.Show("1001");
         Until(() => Shown(I + "Total") && T(I + "Total/TotalText") == "420.00");
         TypeText(I + "Other/Installation/InstallationInputField", "100");
@@ -343,7 +338,6 @@ public class OrderTests
         EngineHost.Reset();
         Boot();
         GlobeClass.OpenSceneName = "A01";
-        const string I = "ItemOrderCanvas(Clone)/OrderWindows/";
         ItemOrderController.Show("1004");
         Until(() => Shown(I + "Total") && Idle() && T(I + "Total/TotalText") == "1280.00");
         Click(I + "Other/Light/Toggle");
@@ -374,7 +368,6 @@ public class OrderTests
         Until(() => Get(W) != null);
         var oc = DesignOrder("p22off", null);
         oc.SetAddress("李四", "137", "广州");
-        const string I = "ItemOrderCanvas(Clone)/OrderWindows/";
         try
         {
             UserDataHelper.Loginway = "0";

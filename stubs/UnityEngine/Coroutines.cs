@@ -126,16 +126,11 @@ namespace UnityEngine
                 if (!co.m_Done && co.m_Wait is WaitForEndOfFrame) Advance(co);
         }
 
-        internal static void StopAll(MonoBehaviour owner)
-        {
-            foreach (Coroutine co in s_Running.ToArray())
-                if (ReferenceEquals(co.m_Owner, owner)) Finish(co);
-        }
-
+        // name null: every coroutine of the owner
         internal static void Stop(MonoBehaviour owner, string name)
         {
             foreach (Coroutine co in s_Running.ToArray())
-                if (ReferenceEquals(co.m_Owner, owner) && co.m_Name == name) Finish(co);
+                if (ReferenceEquals(co.m_Owner, owner) && (name == null || co.m_Name == name)) Finish(co);
         }
 
         internal static void AddInvoke(MonoBehaviour owner, string methodName, float time, float rate)

@@ -228,7 +228,7 @@ namespace UnityEngine
                 foreach (Component c in go.m_Components)
                 {
                     MonoBehaviour m = c as MonoBehaviour;
-                    if (!ReferenceEquals(m, null)) Scheduler.StopAll(m);
+                    if (!ReferenceEquals(m, null)) Scheduler.Stop(m, null);
                 }
             }
             foreach (Transform child in go.m_Transform.m_Children.ToArray()) RefreshActivation(child.gameObject);
@@ -262,7 +262,7 @@ namespace UnityEngine
             Behaviour b = c as Behaviour;
             if (!ReferenceEquals(b, null) && b.m_Awoken) Send(b, "OnDestroy");
             MonoBehaviour m = c as MonoBehaviour;
-            if (!ReferenceEquals(m, null)) { Scheduler.StopAll(m); Scheduler.CancelInvoke(m, null); }
+            if (!ReferenceEquals(m, null)) { Scheduler.Stop(m, null); Scheduler.CancelInvoke(m, null); }
             c.m_GameObject.m_Components.Remove(c);
             c.m_Destroyed = true;
         }
@@ -288,7 +288,7 @@ namespace UnityEngine
                 foreach (Component c in g.m_Components)
                 {
                     MonoBehaviour m = c as MonoBehaviour;
-                    if (!ReferenceEquals(m, null)) { Scheduler.StopAll(m); Scheduler.CancelInvoke(m, null); }
+                    if (!ReferenceEquals(m, null)) { Scheduler.Stop(m, null); Scheduler.CancelInvoke(m, null); }
                     c.m_Destroyed = true;
                 }
                 g.m_Destroyed = true;
