@@ -3,7 +3,7 @@ using Mono.Data.Sqlite;
 using UnityEngine;
 using Xunit;
 
-// Job: local databases (issue 6) — the shared scene database and the user's plans and templates.
+// Job: local databases — the shared scene database and the user's plans and templates.
 [Collection("app")]
 public class DatabaseTests
 {

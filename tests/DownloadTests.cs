@@ -12,7 +12,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs (issue 6): data check and download at start, scene use counts, account expiry.
+// Jobs: data check and download at start, scene use counts, account expiry.
 [Collection("app")]
 public class DownloadTests
 {

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs: main menu and brand pages, function menu, customer service (issue 7).
+// Jobs: main menu and brand pages, function menu, customer service.
 [Collection("app")]
 public class MenuTests
 {

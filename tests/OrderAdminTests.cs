@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs: order admin list and filter, order detail, delete, layout viewer (issue 10). Orders are
+// Jobs: order admin list and filter, order detail, delete, layout viewer. Orders are
 // made with a=orderadd for a user of each test's own, so other tests' orders stay out of the list.
 [Collection("app")]
 public class OrderAdminTests : IDisposable

@@ -9,7 +9,7 @@ using UnityEngine.UI;
 using Xunit;
 using static Player;
 
-// Issue 9: orders from a plan, from the 3D design and of one product; customer and product pickers; QR address.
+// Jobs: orders from a plan, from the 3D design and of one product; customer and product pickers; QR address.
 [Collection("app")]
 public class OrderTests
 {

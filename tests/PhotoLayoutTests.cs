@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs: photos and images, layout helpers (issue 13) — the photo library (ImagePicker stand-in),
+// Jobs: photos and images, layout helpers — the photo library (ImagePicker stand-in),
 // the titled image of CreateImageView, and the layout helpers on a small view (tests/Views).
 [Collection("app")]
 public class PhotoLayoutTests

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs: the user profile and phone, the VR records and the VR goggles mode (issue 11).
+// Jobs: the user profile and phone, the VR records and the VR goggles mode.
 [Collection("app")]
 public class ProfileVRTests : IDisposable
 {

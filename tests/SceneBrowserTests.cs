@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs (issue 8): the scene-template browser (PeiShi/Free pages) and the saved plans (Manage page).
+// Jobs: the scene-template browser (PeiShi/Free pages) and the saved plans (Manage page).
 // Seed scenes: A01 (free, 720, room 1, style 11), A02 (rooms 1,2, style 12), B01 (free, room 2, style 11), C01 (room 3).
 [Collection("app")]
 public class SceneBrowserTests

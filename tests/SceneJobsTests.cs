@@ -7,7 +7,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs inside a 3D template scene (issues 12, 16). Those scenes are downloaded bundles and not written:
+// Jobs inside a 3D template scene. Those scenes are downloaded bundles and not written:
 // tests/SceneJobs.xml holds the objects one would hold, opened additively as PlanPage.LoadScene does;
 // its ModeStaticClass creates the UI layer (Resources/Canvas.xml) that the jobs are driven through.
 [Collection("app")]

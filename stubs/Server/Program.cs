@@ -1,4 +1,4 @@
-// Stand-in for the brand's web server that the showroom app talks to (SERVER.md); run as `mono Server.exe <port> [dataDir]`.
+// Stand-in for the brand's web server that the showroom app talks to; run as `mono Server.exe <port> [dataDir]`.
 //
 // The real server is not part of the project. This console program replaces it on this machine:
 // it listens on http://127.0.0.1:<port>/ and answers every request the app makes (POST /api with

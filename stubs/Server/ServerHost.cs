@@ -1,4 +1,4 @@
-// Stand-in for the brand's web server (SERVER.md): the HttpListener host, its routes and the file-backed state.
+// Stand-in for the brand's web server: the HttpListener host, its routes and the file-backed state.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
