@@ -603,8 +603,8 @@ public class TextureController : MonoBehaviour
                     // The wall tiling is the wall UV size over the tile pixel size, so it tiles
                     // once per tile. For example, a wall width of 3000 with a 600-pixel tile gives
                     // 5 repeats.
-                    scaleValueXWall = (float)SceneModeUVSize.Wall_width / (float)width;
-                    scaleValueYWall = (float)SceneModeUVSize.Wall_height / (float)height;
+                    scaleValueXWall = SceneModeUVSize.Wall_width / width;
+                    scaleValueYWall = SceneModeUVSize.Wall_height / height;
                     WillBeCompared = WillBeCompared + _target.name + SelectTexture.name + width + height;
                     WallMat = SelectTexture;
 
@@ -621,8 +621,8 @@ public class TextureController : MonoBehaviour
                         _target.GetComponent<Renderer>().material.mainTextureScale = new Vector2(scaleValueXWall, scaleValueYWall);
                         if (ModeStaticClass.ModeClass.HaveZhuanFeng.Contains(_target.name))
                         {
-                            float Xzf = (float)SceneModeUVSize.Wall_width / (float)width;
-                            float Yzf = (float)SceneModeUVSize.Wall_height / (float)height;
+                            float Xzf = SceneModeUVSize.Wall_width / width;
+                            float Yzf = SceneModeUVSize.Wall_height / height;
                             _target.GetComponent<Renderer>().material.SetTextureScale("_ZhuanFeng", new Vector2(Xzf, Yzf));
                         }
                         NextZhuan = RecordModePaving(_target, true);
@@ -652,8 +652,8 @@ public class TextureController : MonoBehaviour
                         _target.GetComponent<Renderer>().material.mainTextureScale = new Vector2(scaleValueXFloor, scaleValueYFloor);
                         if (ModeStaticClass.ModeClass.HaveZhuanFeng.Contains(_target.name))
                         {
-                            float scaleValueX = (float)SceneModeUVSize.floor_width / (float)width;
-                            float scaleValueZ = (float)SceneModeUVSize.floor_height / (float)height;
+                            float scaleValueX = SceneModeUVSize.floor_width / width;
+                            float scaleValueZ = SceneModeUVSize.floor_height / height;
                             _target.GetComponent<Renderer>().material.SetTextureScale("_ZhuanFeng", new Vector2(scaleValueX, scaleValueZ));
                         }
 
@@ -679,7 +679,7 @@ public class TextureController : MonoBehaviour
                         // A trim stretches its texture along its length by the trim UV width over
                         // the texture width. It always tiles once vertically, and the object's
                         // height scale is set from the texture height in hundreds of pixels.
-                        float SaleValueYaoXian = SceneModeUVSize.yaoxian_width / (float)SelectTexture.width;
+                        float SaleValueYaoXian = SceneModeUVSize.yaoxian_width / SelectTexture.width;
                         _target.GetComponent<Renderer>().material.mainTexture = GlobeClass.ApplyTextureByTextureOfMips(SelectTexture);
                         // The trim prefix is added only to non-empty texture names.
                         if (_target.GetComponent<Renderer>().material.mainTexture.name != string.Empty)
@@ -687,7 +687,7 @@ public class TextureController : MonoBehaviour
                         _target.GetComponent<Renderer>().material.mainTextureScale = new Vector2(SaleValueYaoXian, 1);
                         if (ModeStaticClass.ModeClass.HaveZhuanFeng.Contains(_target.name))
                         {
-                            float scaleValueX = (float)SceneModeUVSize.yaoxian_width / (float)width;
+                            float scaleValueX = SceneModeUVSize.yaoxian_width / width;
                             _target.GetComponent<Renderer>().material.SetTextureScale("_ZhuanFeng", new Vector2(scaleValueX, 1));
                         }
                         float yVlaue = SelectTexture.height / 100f;
@@ -745,8 +745,8 @@ public class TextureController : MonoBehaviour
 
                             if (ModeStaticClass.ModeClass.HaveZhuanFeng.Contains(_target.name))
                             {
-                                float scaleValueX = (float)(size_x / (float)SelectTexture.width);
-                                float scaleValueZ = (float)(size_y / (float)SelectTexture.height);
+                                float scaleValueX = size_x / SelectTexture.width;
+                                float scaleValueZ = size_y / SelectTexture.height;
                                 _target.GetComponent<Renderer>().material.SetTextureScale("_ZhuanFeng", new Vector2(scaleValueX, scaleValueZ));
                             }
 
@@ -865,7 +865,7 @@ public class TextureController : MonoBehaviour
             Target.GetComponent<MeshRenderer>().material.mainTextureScale = lastRecord.Tiling;
             Target.GetComponent<MeshRenderer>().material.mainTextureOffset = lastRecord.Offset;
             Target.GetComponent<MeshRenderer>().material.SetTextureScale("_ZhuanFeng", lastRecord.ZFTiling);
-            Target.GetComponent<MeshRenderer>().material.SetTextureOffset("_ZhuanFeng", (Vector2)lastRecord.ZFOffset);
+            Target.GetComponent<MeshRenderer>().material.SetTextureOffset("_ZhuanFeng", lastRecord.ZFOffset);
             LoadProduct.LoadProductObject.SetBJQModeUI(lastRecord.IsTouGuang, lastRecord.TouGuangInteractable);
             Target.transform.localScale = lastRecord.ModeLocalScale;
             PavingProperties[lastRecord.ModeName] = lastRecord.PavingPropertie;
@@ -887,7 +887,7 @@ public class TextureController : MonoBehaviour
             Target.GetComponent<MeshRenderer>().material.mainTextureScale = nextRecord.Tiling;
             Target.GetComponent<MeshRenderer>().material.mainTextureOffset = nextRecord.Offset;
             Target.GetComponent<MeshRenderer>().material.SetTextureScale("_ZhuanFeng", nextRecord.ZFTiling);
-            Target.GetComponent<MeshRenderer>().material.SetTextureOffset("_ZhuanFeng", (Vector2)nextRecord.ZFOffset);
+            Target.GetComponent<MeshRenderer>().material.SetTextureOffset("_ZhuanFeng", nextRecord.ZFOffset);
             Target.transform.localScale = nextRecord.ModeLocalScale;
             LoadProduct.LoadProductObject.SetBJQModeUI(nextRecord.IsTouGuang, nextRecord.TouGuangInteractable);
             PavingProperties[nextRecord.ModeName] = nextRecord.PavingPropertie;
