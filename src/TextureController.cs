@@ -71,9 +71,9 @@ public class TextureController : MonoBehaviour
                 }
                 // Screen height is measured against a 768-pixel reference. Only screens taller
                 // than that use the convention scale factors and the larger clamp range.
-                float TempScale = Screen.height / 768f;
+                float ScreenScale = Screen.height / 768f;
 
-                if (TempScale > 1)
+                if (ScreenScale > 1)
                 {
                     // The render target for the pattern preview is square, sized from the larger
                     // of the two halved, scaled dimensions and clamped. High screens use
@@ -372,7 +372,7 @@ public class TextureController : MonoBehaviour
 
                                 if (PM == ProductModel.Solution)
                                 {
-                                    float a = MoveGO.GetComponent<Renderer>().material.GetFloat("_Angle");
+                                    float angle = MoveGO.GetComponent<Renderer>().material.GetFloat("_Angle");
                                     if (hit.collider.gameObject.CompareTag("floor"))
                                     {
 
@@ -393,7 +393,7 @@ public class TextureController : MonoBehaviour
                                              * offset0=offset1+(hit.point-OldMousePosition)
                                              * offset1=oldMainTextureOffset;
                                              */
-                                            offset = new Vector2(Cha.x * Mathf.Cos(a) - Cha.z * Mathf.Sin(a), Cha.x * Mathf.Sin(a) + Cha.z * Mathf.Cos(a));
+                                            offset = new Vector2(Cha.x * Mathf.Cos(angle) - Cha.z * Mathf.Sin(angle), Cha.x * Mathf.Sin(angle) + Cha.z * Mathf.Cos(angle));
 
                                             MoveGO.GetComponent<Renderer>().material.mainTextureOffset = oldMainTextureOffset + offset;
 
@@ -408,7 +408,7 @@ public class TextureController : MonoBehaviour
                                         // delta. offsetX and offsetY are reset only on mouse-up.
                                         offsetX -= MouseMoveClass.MoveX() * Time.deltaTime * speed;
                                         offsetY -= MouseMoveClass.MoveY() * Time.deltaTime * speed;
-                                        offset = new Vector2(offsetX * Mathf.Cos(a) - offsetY * Mathf.Sin(a), offsetX * Mathf.Sin(a) + offsetY * Mathf.Cos(a));
+                                        offset = new Vector2(offsetX * Mathf.Cos(angle) - offsetY * Mathf.Sin(angle), offsetX * Mathf.Sin(angle) + offsetY * Mathf.Cos(angle));
                                         MoveGO.GetComponent<Renderer>().material.mainTextureOffset = oldMainTextureOffset + offset;
                                     }
 
