@@ -819,8 +819,7 @@ public class TextureController : MonoBehaviour
     {
          
         
-        ModePaving record;
-        record = new ModePaving();
+        ModePaving record = new ModePaving();
         record.ModeName = mode.name;
         if (IsTexture)
         {
