@@ -321,8 +321,7 @@ public class LoadProduct : MonoBehaviour
     //得到产品菜单的Pid
     private string GetXiliePid(string id)
     {
-        string XilieID = string.Empty;
-        XilieID = this.XiLie1Pid;
+        string XilieID = this.XiLie1Pid;
 
         foreach (XmlNode node in GlobeClass.ProductMenuNodes)
         {
