@@ -394,11 +394,11 @@ public class LoadProduct : MonoBehaviour
         if (images.Length > 0)
         {
             ClearList(ProductList);
-            foreach (FileInfo temp in images)
+            foreach (FileInfo file in images)
             {
-                if (temp.Extension == ".jpg" || temp.Extension == ".png")
+                if (file.Extension == ".jpg" || file.Extension == ".png")
                 {
-                    LoadTexture = new WWW("file://" + GlobeClass.EscapeURL(temp.FullName));
+                    LoadTexture = new WWW("file://" + GlobeClass.EscapeURL(file.FullName));
                     yield return LoadTexture;
                     if (string.IsNullOrEmpty(LoadTexture.error))
                     {
@@ -407,7 +407,7 @@ public class LoadProduct : MonoBehaviour
                         if (XilieName == "ZDYHP" && index == SelectIndex)
                         {
                             GameObject go = Instantiate(Resources.Load("Prefabs/ZDYHPProduct")) as GameObject;
-                            go.name = temp.Name;
+                            go.name = file.Name;
                             Texture2D Tex = LoadTexture.texture;
                             go.GetComponent<RectTransform>().FindChild("ProductImage").GetComponent<Image>().sprite = GlobeClass.CreatSprite(Tex, 100, 100);
                             go.GetComponent<RectTransform>().SetParent(ProductList);
@@ -450,7 +450,7 @@ public class LoadProduct : MonoBehaviour
         }
     }
 
-    private IEnumerator GetBigZDYHP(string name)
+    private IEnumerator GetBigZDYHP(string fileName)
     {
         if (UIController.UIObject.IsSelect != null)
         {
@@ -460,15 +460,15 @@ public class LoadProduct : MonoBehaviour
         IsPublic(true);
         // The selected name is "组合铺贴@" plus the file name up to its first dot. For "a.b.png" this
         // gives "组合铺贴@a", so names that share that prefix count as the same selection.
-        if (TextureController.UserTexture.SelectTextureName != "组合铺贴@" + name.Split('.')[0])
+        if (TextureController.UserTexture.SelectTextureName != "组合铺贴@" + fileName.Split('.')[0])
         {
-            WWW LoadTexture = new WWW("file://" + GlobeClass.EscapeURL(GlobeClass.GetZDYHP_Path() + "/" + name));
+            WWW LoadTexture = new WWW("file://" + GlobeClass.EscapeURL(GlobeClass.GetZDYHP_Path() + "/" + fileName));
             yield return LoadTexture;
             if (string.IsNullOrEmpty(LoadTexture.error))
             {
                 int w = LoadTexture.texture.width;
                 int h = LoadTexture.texture.height;
-                TextureController.UserTexture.SelectTextureName = "组合铺贴@" + name.Split('.')[0];
+                TextureController.UserTexture.SelectTextureName = "组合铺贴@" + fileName.Split('.')[0];
                 // Combination layouts are applied at twice their pixel size. A 512x256 image is
                 // set as 1024x512.
                 TextureController.UserTexture.SetSelectTexture(GlobeClass.ApplyTextureByTexture(LoadTexture.texture), w * 2, h * 2); //组合铺贴产品变大一倍
@@ -551,18 +551,18 @@ public class LoadProduct : MonoBehaviour
         if (images.Length > 0)
         {
             ClearList(ProductList);
-            foreach (FileInfo temp in images)
+            foreach (FileInfo file in images)
             {
-                if (temp.Extension == ".jpg" || temp.Extension == ".png")
+                if (file.Extension == ".jpg" || file.Extension == ".png")
                 {
-                    LoadTexture = new WWW("file://" + GlobeClass.EscapeURL(temp.FullName));
+                    LoadTexture = new WWW("file://" + GlobeClass.EscapeURL(file.FullName));
                     yield return LoadTexture;
                     if (string.IsNullOrEmpty(LoadTexture.error))
                     {
                         if (XilieName == "ZJBDX" && index == SelectIndex)
                         {
                             GameObject go = Instantiate(Resources.Load("Prefabs/ZJBDXProduct")) as GameObject;
-                            go.name = temp.Name;
+                            go.name = file.Name;
                             Texture2D Tex = LoadTexture.texture;
                             // The sprite covers the whole texture with a bottom-left pivot, unlike
                             // the 100x100 GlobeClass.CreatSprite used for combinations.
@@ -630,9 +630,9 @@ public class LoadProduct : MonoBehaviour
             }
             ProductType = "public";
             IsPublic(true);
-            Texture2D temp = Tog.GetComponent<RectTransform>().FindChild("ProductImage").GetComponent<Image>().sprite.texture;
-            int w = temp.width;
-            int h = temp.height;
+            Texture2D preview = Tog.GetComponent<RectTransform>().FindChild("ProductImage").GetComponent<Image>().sprite.texture;
+            int w = preview.width;
+            int h = preview.height;
             // The preview pixels are copied into a new RGB24 texture with mipmaps, trilinear
             // filtering and a negative mip bias, so the applied texture is sharper than the
             // preview sprite.
@@ -640,14 +640,14 @@ public class LoadProduct : MonoBehaviour
             ChangeTexture.anisoLevel = 16;
             ChangeTexture.mipMapBias = -1.5f;
             ChangeTexture.filterMode = FilterMode.Trilinear;
-            Color[] pix = temp.GetPixels(0, 0, w, h);
+            Color[] pix = preview.GetPixels(0, 0, w, h);
             ChangeTexture.SetPixels(pix);
             ChangeTexture.Apply();
             // The name is cleared, so the next product click never matches the previous selection
             // and always reloads.
             TextureController.UserTexture.SelectTextureName = string.Empty;
             TextureController.UserTexture.SetSelectTexture(ChangeTexture, w, h);
-            temp = null;
+            preview = null;
             ChangeTexture = null;
             if (CombinationClass.CmbObject.IsChangeTexture)
             {
