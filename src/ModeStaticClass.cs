@@ -218,13 +218,13 @@ public class ModeStaticClass : MonoBehaviour
     private void InspectProduct(GameObject GO)
     {
         // This throws if the material has no main texture or the object has no BJQType component.
-        string Mpt = GO.GetComponent<MeshRenderer>().material.mainTexture.name;
+        string MainTextureName = GO.GetComponent<MeshRenderer>().material.mainTexture.name;
         string GOTag = GO.tag;
         BMType GoBMT = GO.GetComponent<BJQType>().Type;
         string ProductName = string.Empty;
         string ProductImage = string.Empty;
         //检测逻辑
-        if (!Contains(Mpt))
+        if (!Contains(MainTextureName))
         {
             // This throws if the open scene has no entry in ProductInMode.
             Dictionary<string, string> Products = GlobeClass.ProductInMode[GlobeClass.OpenSceneName];
