@@ -11,10 +11,10 @@ public class PavingItem : MonoBehaviour
 
     private void Update()
     {
-        var tempHeight = transform.FindChild("ProductList").GetComponent<RectTransform>().sizeDelta.y;
+        var listHeight = transform.FindChild("ProductList").GetComponent<RectTransform>().sizeDelta.y;
         // Redoes the numbering only when the list height changes, taken as a sign that products
         // were added or removed.
-        if (tempHeight != Height)   //判断产品数量是否已改变
+        if (listHeight != Height)   //判断产品数量是否已改变
         {
             for (int i = 0; i < transform.FindChild("ProductList").childCount; i++)  //对产品组件重新编号
             {
@@ -28,8 +28,8 @@ public class PavingItem : MonoBehaviour
                     transform.FindChild("ProductList").GetChild(i).transform.FindChild("Line").gameObject.SetActive(true);
                 }
             }
-            GetComponent<LayoutElement>().minHeight = tempHeight;
-            Height = tempHeight;
+            GetComponent<LayoutElement>().minHeight = listHeight;
+            Height = listHeight;
         }
     }
 }
