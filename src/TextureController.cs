@@ -71,9 +71,9 @@ public class TextureController : MonoBehaviour
                 }
                 // Screen height is measured against a 768-pixel reference. Only screens taller
                 // than that use the convention scale factors and the larger clamp range.
-                float TempScale = Screen.height / 768f;
+                float ScreenScale = Screen.height / 768f;
 
-                if (TempScale > 1)
+                if (ScreenScale > 1)
                 {
                     // The render target for the pattern preview is square, sized from the larger
                     // of the two halved, scaled dimensions and clamped. High screens use
@@ -372,7 +372,7 @@ public class TextureController : MonoBehaviour
 
                                 if (PM == ProductModel.Solution)
                                 {
-                                    float a = MoveGO.GetComponent<Renderer>().material.GetFloat("_Angle");
+                                    float angle = MoveGO.GetComponent<Renderer>().material.GetFloat("_Angle");
                                     if (hit.collider.gameObject.CompareTag("floor"))
                                     {
 
@@ -393,7 +393,7 @@ public class TextureController : MonoBehaviour
                                              * offset0=offset1+(hit.point-OldMousePosition)
                                              * offset1=oldMainTextureOffset;
                                              */
-                                            offset = new Vector2(Cha.x * Mathf.Cos(a) - Cha.z * Mathf.Sin(a), Cha.x * Mathf.Sin(a) + Cha.z * Mathf.Cos(a));
+                                            offset = new Vector2(Cha.x * Mathf.Cos(angle) - Cha.z * Mathf.Sin(angle), Cha.x * Mathf.Sin(angle) + Cha.z * Mathf.Cos(angle));
 
                                             MoveGO.GetComponent<Renderer>().material.mainTextureOffset = oldMainTextureOffset + offset;
 
@@ -408,7 +408,7 @@ public class TextureController : MonoBehaviour
                                         // delta. offsetX and offsetY are reset only on mouse-up.
                                         offsetX -= MouseMoveClass.MoveX() * Time.deltaTime * speed;
                                         offsetY -= MouseMoveClass.MoveY() * Time.deltaTime * speed;
-                                        offset = new Vector2(offsetX * Mathf.Cos(a) - offsetY * Mathf.Sin(a), offsetX * Mathf.Sin(a) + offsetY * Mathf.Cos(a));
+                                        offset = new Vector2(offsetX * Mathf.Cos(angle) - offsetY * Mathf.Sin(angle), offsetX * Mathf.Sin(angle) + offsetY * Mathf.Cos(angle));
                                         MoveGO.GetComponent<Renderer>().material.mainTextureOffset = oldMainTextureOffset + offset;
                                     }
 
@@ -603,8 +603,8 @@ public class TextureController : MonoBehaviour
                     // The wall tiling is the wall UV size over the tile pixel size, so it tiles
                     // once per tile. For example, a wall width of 3000 with a 600-pixel tile gives
                     // 5 repeats.
-                    scaleValueXWall = (float)SceneModeUVSize.Wall_width / (float)width;
-                    scaleValueYWall = (float)SceneModeUVSize.Wall_height / (float)height;
+                    scaleValueXWall = SceneModeUVSize.Wall_width / width;
+                    scaleValueYWall = SceneModeUVSize.Wall_height / height;
                     WillBeCompared = WillBeCompared + _target.name + SelectTexture.name + width + height;
                     WallMat = SelectTexture;
 
@@ -621,8 +621,8 @@ public class TextureController : MonoBehaviour
                         _target.GetComponent<Renderer>().material.mainTextureScale = new Vector2(scaleValueXWall, scaleValueYWall);
                         if (ModeStaticClass.ModeClass.HaveZhuanFeng.Contains(_target.name))
                         {
-                            float Xzf = (float)SceneModeUVSize.Wall_width / (float)width;
-                            float Yzf = (float)SceneModeUVSize.Wall_height / (float)height;
+                            float Xzf = SceneModeUVSize.Wall_width / width;
+                            float Yzf = SceneModeUVSize.Wall_height / height;
                             _target.GetComponent<Renderer>().material.SetTextureScale("_ZhuanFeng", new Vector2(Xzf, Yzf));
                         }
                         NextZhuan = RecordModePaving(_target, true);
@@ -652,8 +652,8 @@ public class TextureController : MonoBehaviour
                         _target.GetComponent<Renderer>().material.mainTextureScale = new Vector2(scaleValueXFloor, scaleValueYFloor);
                         if (ModeStaticClass.ModeClass.HaveZhuanFeng.Contains(_target.name))
                         {
-                            float scaleValueX = (float)SceneModeUVSize.floor_width / (float)width;
-                            float scaleValueZ = (float)SceneModeUVSize.floor_height / (float)height;
+                            float scaleValueX = SceneModeUVSize.floor_width / width;
+                            float scaleValueZ = SceneModeUVSize.floor_height / height;
                             _target.GetComponent<Renderer>().material.SetTextureScale("_ZhuanFeng", new Vector2(scaleValueX, scaleValueZ));
                         }
 
@@ -679,7 +679,7 @@ public class TextureController : MonoBehaviour
                         // A trim stretches its texture along its length by the trim UV width over
                         // the texture width. It always tiles once vertically, and the object's
                         // height scale is set from the texture height in hundreds of pixels.
-                        float SaleValueYaoXian = SceneModeUVSize.yaoxian_width / (float)SelectTexture.width;
+                        float SaleValueYaoXian = SceneModeUVSize.yaoxian_width / SelectTexture.width;
                         _target.GetComponent<Renderer>().material.mainTexture = GlobeClass.ApplyTextureByTextureOfMips(SelectTexture);
                         // The trim prefix is added only to non-empty texture names.
                         if (_target.GetComponent<Renderer>().material.mainTexture.name != string.Empty)
@@ -687,7 +687,7 @@ public class TextureController : MonoBehaviour
                         _target.GetComponent<Renderer>().material.mainTextureScale = new Vector2(SaleValueYaoXian, 1);
                         if (ModeStaticClass.ModeClass.HaveZhuanFeng.Contains(_target.name))
                         {
-                            float scaleValueX = (float)SceneModeUVSize.yaoxian_width / (float)width;
+                            float scaleValueX = SceneModeUVSize.yaoxian_width / width;
                             _target.GetComponent<Renderer>().material.SetTextureScale("_ZhuanFeng", new Vector2(scaleValueX, 1));
                         }
                         float yVlaue = SelectTexture.height / 100f;
@@ -745,8 +745,8 @@ public class TextureController : MonoBehaviour
 
                             if (ModeStaticClass.ModeClass.HaveZhuanFeng.Contains(_target.name))
                             {
-                                float scaleValueX = (float)(size_x / (float)SelectTexture.width);
-                                float scaleValueZ = (float)(size_y / (float)SelectTexture.height);
+                                float scaleValueX = size_x / SelectTexture.width;
+                                float scaleValueZ = size_y / SelectTexture.height;
                                 _target.GetComponent<Renderer>().material.SetTextureScale("_ZhuanFeng", new Vector2(scaleValueX, scaleValueZ));
                             }
 
@@ -819,8 +819,7 @@ public class TextureController : MonoBehaviour
     {
          
         
-        ModePaving record;
-        record = new ModePaving();
+        ModePaving record = new ModePaving();
         record.ModeName = mode.name;
         if (IsTexture)
         {
@@ -865,7 +864,7 @@ public class TextureController : MonoBehaviour
             Target.GetComponent<MeshRenderer>().material.mainTextureScale = lastRecord.Tiling;
             Target.GetComponent<MeshRenderer>().material.mainTextureOffset = lastRecord.Offset;
             Target.GetComponent<MeshRenderer>().material.SetTextureScale("_ZhuanFeng", lastRecord.ZFTiling);
-            Target.GetComponent<MeshRenderer>().material.SetTextureOffset("_ZhuanFeng", (Vector2)lastRecord.ZFOffset);
+            Target.GetComponent<MeshRenderer>().material.SetTextureOffset("_ZhuanFeng", lastRecord.ZFOffset);
             LoadProduct.LoadProductObject.SetBJQModeUI(lastRecord.IsTouGuang, lastRecord.TouGuangInteractable);
             Target.transform.localScale = lastRecord.ModeLocalScale;
             PavingProperties[lastRecord.ModeName] = lastRecord.PavingPropertie;
@@ -887,7 +886,7 @@ public class TextureController : MonoBehaviour
             Target.GetComponent<MeshRenderer>().material.mainTextureScale = nextRecord.Tiling;
             Target.GetComponent<MeshRenderer>().material.mainTextureOffset = nextRecord.Offset;
             Target.GetComponent<MeshRenderer>().material.SetTextureScale("_ZhuanFeng", nextRecord.ZFTiling);
-            Target.GetComponent<MeshRenderer>().material.SetTextureOffset("_ZhuanFeng", (Vector2)nextRecord.ZFOffset);
+            Target.GetComponent<MeshRenderer>().material.SetTextureOffset("_ZhuanFeng", nextRecord.ZFOffset);
             Target.transform.localScale = nextRecord.ModeLocalScale;
             LoadProduct.LoadProductObject.SetBJQModeUI(nextRecord.IsTouGuang, nextRecord.TouGuangInteractable);
             PavingProperties[nextRecord.ModeName] = nextRecord.PavingPropertie;
