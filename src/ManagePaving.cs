@@ -111,7 +111,7 @@ public class ManagePaving : MonoBehaviour {
     {
         // The plan row's name has the form "x*name", and the plan name is the part after the first
         // '*'; a name without '*' throws here.
-        var Plan_Name = Btn.transform.parent.name.Split('*')[1].ToString();
+        var Plan_Name = Btn.transform.parent.name.Split('*')[1];
         var Scene_Number = Btn.transform.parent.Find("SceneNumber").GetComponent<Text>().text;
         var Paving = DataHelper.SelectSceneBySceneNumber(Scene_Number);
         var XmlPath =GlobeClass.GetUserPlan_Path()+ "/" + Plan_Name;
