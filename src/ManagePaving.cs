@@ -113,13 +113,13 @@ public class ManagePaving : MonoBehaviour {
         // '*'; a name without '*' throws here.
         var Plan_Name = Btn.transform.parent.name.Split('*')[1];
         var Scene_Number = Btn.transform.parent.Find("SceneNumber").GetComponent<Text>().text;
-        var Paving = DataHelper.SelectSceneBySceneNumber(Scene_Number);
+        var SceneTable = DataHelper.SelectSceneBySceneNumber(Scene_Number);
         var XmlPath =GlobeClass.GetUserPlan_Path()+ "/" + Plan_Name;
         // A plan whose scene number has no scene row cannot be ordered, so a message is shown
         // instead.
-        if (Paving.Rows.Count>0)
+        if (SceneTable.Rows.Count>0)
         {
-            var Size = Paving.Rows[0]["scene_text"].ToString();
+            var Size = SceneTable.Rows[0]["scene_text"].ToString();
             WWWForm message = new WWWForm();//通过WWWForm类提交请求
             message.AddField("a", "ordergetcode");
             message.AddField("username", UserDataHelper.User_Name);
