@@ -67,9 +67,9 @@ public class CustomerViewer : MonoBehaviour {
 					// The list is replaced only after every node parses, so a bad response leaves the
 					// previous customers in place.
 					System.Collections.ArrayList Temp = new System.Collections.ArrayList();
-					foreach (XmlNode books in xnl){
-						Temp.Add( new CustomerData(books.Attributes["id"].Value, books.Attributes["title"].Value, 
-							                books.Attributes["phone"].Value, books.Attributes["address"].Value));
+					foreach (XmlNode node in xnl){
+						Temp.Add( new CustomerData(node.Attributes["id"].Value, node.Attributes["title"].Value, 
+							                node.Attributes["phone"].Value, node.Attributes["address"].Value));
 					}
 					MainItems.Clear();
 					MainItems.AddRange(Temp);
