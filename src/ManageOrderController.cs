@@ -462,8 +462,7 @@ public class ManageOrderController : MonoBehaviour
         float T = 0;
         for (int i = 0; i < ProductList.childCount; i++)
         {
-            float Money = ProductList.GetChild(i).GetComponent<OrderProduct>().Price;
-            T += Money;
+            T += ProductList.GetChild(i).GetComponent<OrderProduct>().Price;
         }
         return T;
     }
@@ -747,15 +746,10 @@ public class ManageOrderController : MonoBehaviour
         for (int i = 0; i < ProductList.childCount; i++)
         {
             OrderProduct OP = ProductList.GetChild(i).GetComponent<OrderProduct>();
-            string Price = OP.Price.ToString("0.00");
-            string SceneNumber = OP.SceneNumber;
-            string ModeType = OP.ModeType;
-            string Note = OP.Note;
-            string ProductNumber = OP.ProductNumber;
             // Each product is sent as number*scene*mode*price*note, and products are joined with
             // "$". Neither separator is escaped, so a note that contains '*' or '$' changes how
             // the list splits.
-            ProductText = ProductText + ProductNumber + "*" + SceneNumber + "*" + ModeType + "*" + Price + "*" + Note;
+            ProductText = ProductText + OP.ProductNumber + "*" + OP.SceneNumber + "*" + OP.ModeType + "*" + OP.Price.ToString("0.00") + "*" + OP.Note;
             if (i != ProductList.childCount - 1)
             {
                 ProductText += "$";
