@@ -255,14 +255,14 @@ public class ManageOrderController : MonoBehaviour
             {
                 string Title = data.Title;
                 string _Size = data.Size;
-                string Note = string.Empty;
+                string Caption = string.Empty;
                 if (!string.IsNullOrEmpty(Title))
                 {
-                    Note = "产品编号：" + Title + "        ";
+                    Caption = "产品编号：" + Title + "        ";
                 }
                 if (!string.IsNullOrEmpty(_Size))
                 {
-                    Note = Note + "产品尺寸：" + _Size;
+                    Caption = Caption + "产品尺寸：" + _Size;
                 }
                 bool isBJQ = false;
                 if (data.ProductType.Contains("bjq"))
@@ -270,7 +270,7 @@ public class ManageOrderController : MonoBehaviour
                     isBJQ = true;
                 }
                 string Link = "file://" + GlobeClass.EscapeURL(data.BigImage);
-                uguiShowProduct.Show(Link, Note, isBJQ);
+                uguiShowProduct.Show(Link, Caption, isBJQ);
                 break;
 
             }
@@ -444,16 +444,16 @@ public class ManageOrderController : MonoBehaviour
     /// </summary>
     public void CalculateTotal()
     {
-        float Total = GetProductTotal();
+        float Sum = GetProductTotal();
         if (LightToggle.isOn)
         {
-            Total += LightPrice;
+            Sum += LightPrice;
         }
         // The three fee fields are parsed as floats. OtherEndEdit and JSQEnd put "0" back in an
         // emptied field so that this parse sees a number.
-        Total += float.Parse(OtherExpenses.text) + float.Parse(InstallationInput.text) + float.Parse(LogisticsInput.text);
-        this.Total.text = Total.ToString("0.00");
-        OrderTotal = Total;
+        Sum += float.Parse(OtherExpenses.text) + float.Parse(InstallationInput.text) + float.Parse(LogisticsInput.text);
+        Total.text = Sum.ToString("0.00");
+        OrderTotal = Sum;
     }
 
 
@@ -891,8 +891,8 @@ public class ManageOrderController : MonoBehaviour
         ImagePicker IP = gameObject.AddComponent<ImagePicker>();
         // The saved name is the last segment of the plan path followed by "SceneImage". For
         // example, ".../plans/P12" gives "P12SceneImage".
-        string String = PlanPath.Split(new char[] { '/' })[PlanPath.Split(new char[] { '/' }).Length - 1] + "SceneImage";
-        if (IP.SaveImage(PlanPath + "/SceneImage.jpg", String))
+        string ImageName = PlanPath.Split(new char[] { '/' })[PlanPath.Split(new char[] { '/' }).Length - 1] + "SceneImage";
+        if (IP.SaveImage(PlanPath + "/SceneImage.jpg", ImageName))
         {
             UguiMessageBox.Show("提醒", "您的方案效果图已经保存到相册");
         }
