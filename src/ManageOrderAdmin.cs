@@ -300,12 +300,12 @@ public class ManageOrderAdmin : MonoBehaviour {
             if(data.Title == Btn.transform.parent.name) {
                 string Title = data.Title;
                 string Size = data.Size;
-                string Name = string.Empty;
+                string Caption = string.Empty;
                 if(!string.IsNullOrEmpty(Title)) {
-                    Name = "产品编号：" + Title + "        ";
+                    Caption = "产品编号：" + Title + "        ";
                 }
                 if(!string.IsNullOrEmpty(Size)) {
-                    Name = Name + "产品尺寸：" + Size;
+                    Caption = Caption + "产品尺寸：" + Size;
                 }
                 bool ModeActive = false;
                 // Product types containing "bjq" open the viewer with its mode switch enabled.
@@ -313,7 +313,7 @@ public class ManageOrderAdmin : MonoBehaviour {
                     ModeActive = true;
                 }
                 string URL = "file://" + GlobeClass.EscapeURL(data.BigImage);
-                uguiShowProduct.Show(URL,Name,ModeActive);
+                uguiShowProduct.Show(URL,Caption,ModeActive);
                 break;
             }
         }
