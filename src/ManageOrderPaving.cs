@@ -60,9 +60,9 @@ public class ManageOrderPaving : MonoBehaviour
 
             // Hashtable gives no order, so the layouts may not appear in the order they have in
             // the file.
-            foreach (DictionaryEntry temp in PavingModes)  //此时我们获取到了铺贴信息组件的集合
+            foreach (DictionaryEntry entry in PavingModes)  //此时我们获取到了铺贴信息组件的集合
             {
-                ModePavingInformation paving = (ModePavingInformation)temp.Value;//读取"Value"值，也就是铺贴信息
+                ModePavingInformation paving = (ModePavingInformation)entry.Value;//读取"Value"值，也就是铺贴信息
                 if (paving.ProductNames.Count > 0)//如果铺贴信息中还存在铺贴产品数据
                 {
                     //加载iTem模板
@@ -205,13 +205,13 @@ public class ManageOrderPaving : MonoBehaviour
 
         foreach (var id in GlobeClass.Products.Keys)
         {
-            var tempP = GlobeClass.Products[id];
+            var product = GlobeClass.Products[id];
             // Matches on the clicked image's parent name, which is the product title given when
             // the row was built, ignoring case.
-            if (tempP.Title.ToUpper() == Btn.transform.parent.name.ToUpper())  //查找图片显示的产品与产品信息表中的产品的编码是否相同                           
+            if (product.Title.ToUpper() == Btn.transform.parent.name.ToUpper())  //查找图片显示的产品与产品信息表中的产品的编码是否相同                           
             {
-                var title = tempP.Title;  //获取产品标题
-                var size = tempP.Size;   //获取产品尺寸
+                var title = product.Title;  //获取产品标题
+                var size = product.Size;   //获取产品尺寸
 
                 // A missing title or size just leaves its part out of the caption.
                 var prInfor = string.Empty;
@@ -223,7 +223,7 @@ public class ManageOrderPaving : MonoBehaviour
                 {
                     prInfor = prInfor + "产品尺寸：" + size;
                 }
-                var bigImageUrl = "file://" + GlobeClass.EscapeURL(tempP.BigImage);//大图路径
+                var bigImageUrl = "file://" + GlobeClass.EscapeURL(product.BigImage);//大图路径
                 uguiShowProduct.Show(bigImageUrl,prInfor,false);  //显示大图
                 break;      //完成切换，并中止循环   
 
