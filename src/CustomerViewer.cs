@@ -102,16 +102,16 @@ public class CustomerViewer : MonoBehaviour {
 			if(InputText.text == string.Empty){
 				CPage.SetItems (MainItems);
 			}else{
-				System.Collections.ArrayList _item=new System.Collections.ArrayList();
+				System.Collections.ArrayList Matches=new System.Collections.ArrayList();
 				for(int i = 0;i < MainItems.Count;i++){
 					CustomerData _Data =(CustomerData) MainItems[i];
 					// Matching is case-sensitive substring search over name, phone or address; the
 					// Id is not searched.
 					if( _Data.CustomerName.Contains(InputText.text) || _Data.CustomerPhone.Contains(InputText.text) || _Data.CustomerAddress.Contains(InputText.text)){
-						_item.Add(_Data);
+						Matches.Add(_Data);
 					}
 				}
-				CPage.SetItems (_item);
+				CPage.SetItems (Matches);
 			}
 			SelectText = InputText.text;
 		}
