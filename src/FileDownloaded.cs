@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Xml;
 using System.Threading;
-using System.Threading;
 using UnityEngine;
 using System.Collections;
 using UnityEngine.SceneManagement;
