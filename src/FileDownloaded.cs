@@ -339,7 +339,7 @@ public class FileDownloaded : MonoBehaviour {
     /// </summary>
     private void DownFile() {
         Message = "软件初始化";
-        Screen.sleepTimeout = (Int32)SleepTimeout.NeverSleep;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
         SetNoBackupFlag(Application.persistentDataPath);
         Application.runInBackground = true;
         DownLoadWindow.SetActive(true);
@@ -487,7 +487,7 @@ public class FileDownloaded : MonoBehaviour {
             }
             DownLoadProgress.SliderValue = DownProgress;
             if (DownLoadProgress.MaxValue == DownLoadProgress.SliderValue && DownLoadProgress.MaxValue != 0) {
-                Screen.sleepTimeout = (Int32)SleepTimeout.SystemSetting;
+                Screen.sleepTimeout = SleepTimeout.SystemSetting;
                 Application.runInBackground = false;
                 SceneManager.LoadScene("Main");
             }
