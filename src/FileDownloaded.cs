@@ -568,9 +568,9 @@ public class FileDownloaded : MonoBehaviour {
     /// <param name="filepath">文件当前路径</param>
     /// <returns></returns>
     private string GetDirectoryPath(string filepath) {
-        string[] Directory = filepath.Split('/');
+        string[] segments = filepath.Split('/');
         //最后一段表示当前的文件名字
-        string LastName = Directory[Directory.Length - 1];
+        string LastName = segments[segments.Length - 1];
         //前面部分目录表示当前要创建的路径
         return filepath.Replace("/" + LastName, string.Empty);
     }
