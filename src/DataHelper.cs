@@ -696,8 +696,7 @@ public class DataHelper
 
         try
         {
-            string outstring = ExecuteDataBase(sqlSelect).Rows[0][0].ToString();
-            return outstring;
+            return ExecuteDataBase(sqlSelect).Rows[0][0].ToString();
         }
         catch
         {
