@@ -665,8 +665,8 @@ public class DataHelper
             {
                 DataHelper DataHelper = new DataHelper();
                 //打开更新时执行
-                string olddbb = DataHelper.GetDBVersion();
-                if (olddbb != DB_VERSION)
+                string oldVersion = DataHelper.GetDBVersion();
+                if (oldVersion != DB_VERSION)
                 {
                     //重建库
                     string sqlInit = dbversion + ";insert into dbversion (version) values ('" + DB_VERSION + "');" + scenelist + ";" + userbrand;
