@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Xml;
 using System.Threading;
-using System.Threading;
 using UnityEngine;
 using System.Collections;
 using UnityEngine.SceneManagement;
@@ -340,7 +339,7 @@ public class FileDownloaded : MonoBehaviour {
     /// </summary>
     private void DownFile() {
         Message = "软件初始化";
-        Screen.sleepTimeout = (Int32)SleepTimeout.NeverSleep;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
         SetNoBackupFlag(Application.persistentDataPath);
         Application.runInBackground = true;
         DownLoadWindow.SetActive(true);
@@ -488,7 +487,7 @@ public class FileDownloaded : MonoBehaviour {
             }
             DownLoadProgress.SliderValue = DownProgress;
             if (DownLoadProgress.MaxValue == DownLoadProgress.SliderValue && DownLoadProgress.MaxValue != 0) {
-                Screen.sleepTimeout = (Int32)SleepTimeout.SystemSetting;
+                Screen.sleepTimeout = SleepTimeout.SystemSetting;
                 Application.runInBackground = false;
                 SceneManager.LoadScene("Main");
             }
@@ -569,9 +568,9 @@ public class FileDownloaded : MonoBehaviour {
     /// <param name="filepath">文件当前路径</param>
     /// <returns></returns>
     private string GetDirectoryPath(string filepath) {
-        string[] Directory = filepath.Split('/');
+        string[] segments = filepath.Split('/');
         //最后一段表示当前的文件名字
-        string LastName = Directory[Directory.Length - 1];
+        string LastName = segments[segments.Length - 1];
         //前面部分目录表示当前要创建的路径
         return filepath.Replace("/" + LastName, string.Empty);
     }
