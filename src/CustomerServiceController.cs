@@ -18,7 +18,7 @@ public class CustomerServiceController: MonoBehaviour {
 		string STar =GlobeClass.GetBrand_FilePath()+"/contactcus.html";
 		// The canvas is only created when the brand's contact page exists on disk.
 		if( File.Exists(STar) ){
-			GameObject Obj = Instantiate(Resources.Load("CustomerServiceCanvas")) as GameObject;
+			Instantiate(Resources.Load("CustomerServiceCanvas"));
 		}else{
 			UguiMessageBox.Show ("提示", "暂无联系方式");
 		}
@@ -29,12 +29,10 @@ public class CustomerServiceController: MonoBehaviour {
 		// Margins scale from a 1024-wide layout: on a 2048-wide screen the side inset is 624 and
 		// the content 440 high, centred vertically.
 		int Value = Mathf.FloorToInt(312f * UniWebViewHelper.screenWidth / 1024f);
-		int ValueV2=Value;
 		float ScalePath =UniWebViewHelper.screenWidth / 1024f;
 		float ValueV1 = ScalePath * 220;
 		int TopValue =Mathf.FloorToInt((UniWebViewHelper.screenHeight - ValueV1) / 2);
-		int DownValue =TopValue;
-		WebViewObject = WebViewController.LoadNetUrl (STar, new UniWebViewEdgeInsets(TopValue, Value, DownValue, ValueV2), OnReceivedMessage, null, OnWebViewShouldClose);
+		WebViewObject = WebViewController.LoadNetUrl (STar, new UniWebViewEdgeInsets(TopValue, Value, TopValue, Value), OnReceivedMessage, null, OnWebViewShouldClose);
 	}
 
 	//回调
