@@ -15,9 +15,9 @@ public class CustomerServiceController: MonoBehaviour {
 	}
 	
 	static public void Show(){
-		string STar =GlobeClass.GetBrand_FilePath()+"/contactcus.html";
+		string path =GlobeClass.GetBrand_FilePath()+"/contactcus.html";
 		// The canvas is only created when the brand's contact page exists on disk.
-		if( File.Exists(STar) ){
+		if( File.Exists(path) ){
 			Instantiate(Resources.Load("CustomerServiceCanvas"));
 		}else{
 			UguiMessageBox.Show ("提示", "暂无联系方式");
@@ -25,28 +25,28 @@ public class CustomerServiceController: MonoBehaviour {
 	}
 
 	void Start () {
-		string STar =GlobeClass.GetBrand_FilePath()+"/contactcus.html";
+		string path =GlobeClass.GetBrand_FilePath()+"/contactcus.html";
 		// Margins scale from a 1024-wide layout: on a 2048-wide screen the side inset is 624 and
 		// the content 440 high, centred vertically.
-		int Value = Mathf.FloorToInt(312f * UniWebViewHelper.screenWidth / 1024f);
-		float ScalePath =UniWebViewHelper.screenWidth / 1024f;
-		float ValueV1 = ScalePath * 220;
-		int TopValue =Mathf.FloorToInt((UniWebViewHelper.screenHeight - ValueV1) / 2);
-		WebViewObject = WebViewController.LoadNetUrl (STar, new UniWebViewEdgeInsets(TopValue, Value, TopValue, Value), OnReceivedMessage, null, OnWebViewShouldClose);
+		int sideInset = Mathf.FloorToInt(312f * UniWebViewHelper.screenWidth / 1024f);
+		float scale =UniWebViewHelper.screenWidth / 1024f;
+		float contentHeight = scale * 220;
+		int topInset =Mathf.FloorToInt((UniWebViewHelper.screenHeight - contentHeight) / 2);
+		WebViewObject = WebViewController.LoadNetUrl (path, new UniWebViewEdgeInsets(topInset, sideInset, topInset, sideInset), OnReceivedMessage, null, OnWebViewShouldClose);
 	}
 
 	//回调
 	private void OnReceivedMessage(UniWebView webView, UniWebViewMessage message){
 		if (string.Equals(message.path, "OpenUrl")) {
-			string STar =message.args["URL"];
-			if( STar!=string.Empty ){
-				Application.OpenURL (STar);
+			string url =message.args["URL"];
+			if( url!=string.Empty ){
+				Application.OpenURL (url);
 			}
 		}else if (string.Equals(message.path, "OpenWWW")) {
-			string STar =message.args["URL"];
-			if( STar!=string.Empty ){
+			string url =message.args["URL"];
+			if( url!=string.Empty ){
 				// OpenWWW receives a bare host and gets the http scheme prepended.
-				Application.OpenURL ("http://"+STar);
+				Application.OpenURL ("http://"+url);
 			}
 		}
 	}
