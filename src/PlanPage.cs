@@ -74,8 +74,8 @@ public class PlanPage : PageListBase
         WWW LoadTexture = null;
         for (int i = 0; i < Items.Count;i++ )
         {
-            PlanItem temp = (PlanItem)Items[i];
-            LoadTexture = new WWW("file://" + GlobeClass.EscapeURL(temp.Plan_Path + "/SceneImage.jpg"));
+            PlanItem plan = (PlanItem)Items[i];
+            LoadTexture = new WWW("file://" + GlobeClass.EscapeURL(plan.Plan_Path + "/SceneImage.jpg"));
             yield return LoadTexture;
             if (string.IsNullOrEmpty(LoadTexture.error))
             {
@@ -91,11 +91,11 @@ public class PlanPage : PageListBase
             LoadTexture.Dispose();
             // Handlers split this name on '*' and take the second part, so a plan name containing
             // '*' would be cut short.
-            GameObjectItems[i].name = temp.Plan_Id + "*" + temp.Plan_Name;
+            GameObjectItems[i].name = plan.Plan_Id + "*" + plan.Plan_Name;
             // The number counts from the slot, not from the plan's place in the whole list.
             GameObjectItems[i].transform.Find("PlanNumber").GetComponent<Text>().text = "方案：" + (i + 1).ToString();
-            GameObjectItems[i].transform.Find("SceneNumber").GetComponent<Text>().text = temp.Scene_Number;
-            GameObjectItems[i].transform.Find("PlanTime").GetComponent<Text>().text = temp.Plan_Time;
+            GameObjectItems[i].transform.Find("SceneNumber").GetComponent<Text>().text = plan.Scene_Number;
+            GameObjectItems[i].transform.Find("PlanTime").GetComponent<Text>().text = plan.Plan_Time;
             GameObjectItems[i].SetActive(true);
         }
         LoadTexture = null;
@@ -187,18 +187,18 @@ public class PlanPage : PageListBase
     {
         
 
-        PlanItem temp = (PlanItem)Items[ItemIndex];
-        GameObjectItems[pageItems - 1].name = temp.Plan_Id + "*" + temp.Plan_Name;
+        PlanItem plan = (PlanItem)Items[ItemIndex];
+        GameObjectItems[pageItems - 1].name = plan.Plan_Id + "*" + plan.Plan_Name;
         // The last slot always shows pageItems as its plan number, matching the slot-based
         // numbering in ILoadItems.
         GameObjectItems[pageItems - 1].transform.Find("PlanNumber").GetComponent<Text>().text = "方案：" + pageItems.ToString();
-        GameObjectItems[pageItems - 1].transform.Find("SceneNumber").GetComponent<Text>().text = temp.Scene_Number;
-        GameObjectItems[pageItems - 1].transform.Find("PlanTime").GetComponent<Text>().text = temp.Plan_Time;
+        GameObjectItems[pageItems - 1].transform.Find("SceneNumber").GetComponent<Text>().text = plan.Scene_Number;
+        GameObjectItems[pageItems - 1].transform.Find("PlanTime").GetComponent<Text>().text = plan.Plan_Time;
         GameObjectItems[pageItems - 1].SetActive(true);
 
         yield return null;
 
-        WWW LoadTexture = new WWW("file://" + GlobeClass.EscapeURL(temp.Plan_Path + "/SceneImage.jpg"));
+        WWW LoadTexture = new WWW("file://" + GlobeClass.EscapeURL(plan.Plan_Path + "/SceneImage.jpg"));
         yield return LoadTexture;
         if (string.IsNullOrEmpty(LoadTexture.error))
         {
