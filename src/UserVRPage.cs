@@ -50,11 +50,11 @@ public class UserVRPage : PageListBase
             // Every VR node needs id, title, time and url attributes. A missing one throws here.
             // The id is also the name of the folder that holds the record's images.
             string id = XmlList[i].Attributes["id"].Value;
-            string title = XmlList[i].Attributes["title"].Value;
+            string sceneNumber = XmlList[i].Attributes["title"].Value;
             string time = XmlList[i].Attributes["time"].Value;
             string url = XmlList[i].Attributes["url"].Value;
             string image = GlobeClass.GetUser_VRPath() + "/" + id + "/Image.jpg";
-            ItemsVal.Add(new UserVRData(id, title, time, image, url));
+            ItemsVal.Add(new UserVRData(id, sceneNumber, time, image, url));
         }
         SetItems(ItemsVal);
     }
@@ -87,9 +87,9 @@ public class UserVRPage : PageListBase
         // The object name carries the record id. Delete, share and view use it as the folder name.
         ItemObject.name = Data.Id;
         // Expects at least two entries: style first, room type second.
-        string[] ary = DataHelper.GetSceneStyleAndType(Data.SceneNumber);
-        string Style = ary[0];
-        string SceneType = ary[1];
+        string[] StyleAndType = DataHelper.GetSceneStyleAndType(Data.SceneNumber);
+        string Style = StyleAndType[0];
+        string SceneType = StyleAndType[1];
         ItemObject.transform.FindChild("Title").GetComponent<Text>().text =
            "编号：" + Data.SceneNumber + "\n风格：" + Style + "\n空间：" + SceneType + "\n创建时间：" + Data.CreatTime;
         ItemObject.transform.FindChild("VRImage").GetComponent<Image>().sprite = ImageTool.LoadSpritByPath(Data.Image, true);
@@ -159,9 +159,9 @@ public class UserVRPage : PageListBase
     {
         UserVRData Data = (UserVRData)Items[ItemIndex];
         GameObjectItems[pageItems - 1].name = Data.Id;
-        string[] ary = DataHelper.GetSceneStyleAndType(Data.SceneNumber);
-        string Style = ary[0];
-        string SceneType = ary[1];
+        string[] StyleAndType = DataHelper.GetSceneStyleAndType(Data.SceneNumber);
+        string Style = StyleAndType[0];
+        string SceneType = StyleAndType[1];
         GameObjectItems[pageItems - 1].transform.FindChild("Title").GetComponent<Text>().text =
            "编号：" + Data.SceneNumber + "\n风格：" + Style + "\n空间：" + SceneType + "\n创建时间：" + Data.CreatTime;
         GameObjectItems[pageItems - 1].transform.FindChild("VRImage").GetComponent<Image>().sprite = ImageTool.LoadSpritByPath(Data.Image, true);
@@ -281,21 +281,21 @@ public class UserVRPage : PageListBase
         Tex5.wrapMode = TextureWrapMode.Clamp;
         Tex6.wrapMode = TextureWrapMode.Clamp;
 
-        GameObject temp_obj = Instantiate(Resources.Load("UserVR/SkyBox")) as GameObject;
-        temp_obj.name = "SkyBox";
-        temp_obj.transform.position = Vector3.zero;
-        temp_obj.transform.FindChild("Front").GetComponent<MeshRenderer>().material.mainTexture = Tex1;
-        temp_obj.transform.FindChild("Back").GetComponent<MeshRenderer>().material.mainTexture = Tex2;
-        temp_obj.transform.FindChild("Up").GetComponent<MeshRenderer>().material.mainTexture = Tex3;
-        temp_obj.transform.FindChild("Down").GetComponent<MeshRenderer>().material.mainTexture = Tex4;
-        temp_obj.transform.FindChild("Left").GetComponent<MeshRenderer>().material.mainTexture = Tex5;
-        temp_obj.transform.FindChild("Right").GetComponent<MeshRenderer>().material.mainTexture = Tex6;
+        GameObject SkyBox = Instantiate(Resources.Load("UserVR/SkyBox")) as GameObject;
+        SkyBox.name = "SkyBox";
+        SkyBox.transform.position = Vector3.zero;
+        SkyBox.transform.FindChild("Front").GetComponent<MeshRenderer>().material.mainTexture = Tex1;
+        SkyBox.transform.FindChild("Back").GetComponent<MeshRenderer>().material.mainTexture = Tex2;
+        SkyBox.transform.FindChild("Up").GetComponent<MeshRenderer>().material.mainTexture = Tex3;
+        SkyBox.transform.FindChild("Down").GetComponent<MeshRenderer>().material.mainTexture = Tex4;
+        SkyBox.transform.FindChild("Left").GetComponent<MeshRenderer>().material.mainTexture = Tex5;
+        SkyBox.transform.FindChild("Right").GetComponent<MeshRenderer>().material.mainTexture = Tex6;
 
-        GameObject dj = Instantiate(Resources.Load("UserVR/Panoramic")) as GameObject;
-        dj.name = "Panoramic";
-        dj.transform.position = Vector3.zero;
+        GameObject Panoramic = Instantiate(Resources.Load("UserVR/Panoramic")) as GameObject;
+        Panoramic.name = "Panoramic";
+        Panoramic.transform.position = Vector3.zero;
         // CloseVR destroys the sky box through this reference.
-        dj.GetComponent<UserVRController>().Sky = temp_obj;
+        Panoramic.GetComponent<UserVRController>().Sky = SkyBox;
 
         // The floating control, UI camera and canvas stay hidden until CloseVR shows them again.
         MainMenuController.Init.UICanvas.worldCamera.gameObject.SetActive(false);
