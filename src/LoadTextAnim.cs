@@ -8,22 +8,22 @@ public class LoadTextAnim : MonoBehaviour {
     /// <summary>
     /// 频率
     /// </summary>
-    private float shotIndex = 0;
+    private float elapsedTime = 0;
 	void Start () {
         GetComponent<Text>().text = FileDownloaded.Init.Message;
 	}
     void Update() {
-        shotIndex += Time.deltaTime;
-        if (shotIndex > 0 && shotIndex < 0.5f) {
+        elapsedTime += Time.deltaTime;
+        if (elapsedTime > 0 && elapsedTime < 0.5f) {
             this.GetComponent<Text>().text = FileDownloaded.Init.Message;
-        } else if (shotIndex >= 0.5 && shotIndex < 1) {
+        } else if (elapsedTime >= 0.5 && elapsedTime < 1) {
             this.GetComponent<Text>().text = FileDownloaded.Init.Message + ".";
-        } else if (shotIndex >= 1 && shotIndex < 1.5) {
+        } else if (elapsedTime >= 1 && elapsedTime < 1.5) {
             this.GetComponent<Text>().text = FileDownloaded.Init.Message + "..";
-        } else if (shotIndex >= 1.5 && shotIndex < 2) {
+        } else if (elapsedTime >= 1.5 && elapsedTime < 2) {
             this.GetComponent<Text>().text = FileDownloaded.Init.Message + "...";
-        } else if (shotIndex >= 2) {
-            shotIndex = 0;
+        } else if (elapsedTime >= 2) {
+            elapsedTime = 0;
         }
     }
 }
