@@ -10,8 +10,8 @@ public class UI_Control_ScrollFlow_Item : MonoBehaviour {
 	public RectTransform rect;
 	public Image img;
 	public float v;
-	private Vector3 p;
-	private Vector3 s;
+	private Vector3 position;
+	private Vector3 scale;
 	public float sv;
 	private Color color;
 
@@ -29,16 +29,16 @@ public class UI_Control_ScrollFlow_Item : MonoBehaviour {
 	public void Drag(float value)
 	{
 		v += value;
-		p= rect.localPosition;
-		p.x=parent.GetPosition(v);
-		rect.localPosition=p;
+		position= rect.localPosition;
+		position.x=parent.GetPosition(v);
+		rect.localPosition=position;
 		color.a=parent.GetApa(v);
 		img.color=color;	
 		sv=parent.GetScale(v);
-		s.x=sv;
-		s.y=sv;
-		s.z=1;
-		rect.localScale=s;
+		scale.x=sv;
+		scale.y=sv;
+		scale.z=1;
+		rect.localScale=scale;
 		
 	}
 }
