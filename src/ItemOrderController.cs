@@ -178,11 +178,11 @@ public class ItemOrderController : MonoBehaviour {
 			// CreatOrder names each row after Data.Title. With duplicate titles the first match in
 			// key order wins.
 			if(Data.Title == Btn.transform.parent.name){
-				string num = Data.Title;
+				string number = Data.Title;
 				string size = Data.Size;
 				string contents = string.Empty;
-				if(!string.IsNullOrEmpty(num)){
-					contents = "产品编号：" + num + "        ";
+				if(!string.IsNullOrEmpty(number)){
+					contents = "产品编号：" + number + "        ";
 				}
 				if(!string.IsNullOrEmpty(size)){
 					contents = contents + "产品尺寸：" + size;
@@ -197,11 +197,11 @@ public class ItemOrderController : MonoBehaviour {
 	public void ShowSceneImage(){
 		if(GlobeClass.Products.ContainsKey(ProductId)){
 			ProductData Data = GlobeClass.Products[ProductId];
-			string num = Data.Title;
+			string number = Data.Title;
 			string size = Data.Size;
 			string contents = string.Empty;
-			if(!string.IsNullOrEmpty(num)){
-				contents = "产品编号：" + num + "        ";
+			if(!string.IsNullOrEmpty(number)){
+				contents = "产品编号：" + number + "        ";
 			}
 			if(!string.IsNullOrEmpty(size)){
 				contents = contents + "产品尺寸：" + size;
