@@ -358,15 +358,15 @@ public class ItemOrderController : MonoBehaviour {
 	}
 
 	public void CalculateTotal(){
-		float aa = GetProductTotal();
+		float total = GetProductTotal();
 		if(LightToggle.isOn){
-			aa += LightPrice;
+			total += LightPrice;
 		}
 		// Installation and logistics are left out of the order total; only ForecastTotal adds
 		// them.
-		aa += float.Parse(OtherExpenses.text);
-		Total.text = aa.ToString("0.00");
-		OrderTotal = aa;
+		total += float.Parse(OtherExpenses.text);
+		Total.text = total.ToString("0.00");
+		OrderTotal = total;
 	}
 
 	public float GetProductTotal(){
