@@ -372,8 +372,7 @@ public class ItemOrderController : MonoBehaviour {
 	public float GetProductTotal(){
 		float Price = 0;
 		for(int i=0;i < ProductList.childCount;i++){
-			float ProductPrice = ProductList.GetChild(i).GetComponent<OrderProduct>().Price;
-			Price += ProductPrice;
+			Price += ProductList.GetChild(i).GetComponent<OrderProduct>().Price;
 		}
 		return Price;
 	}
