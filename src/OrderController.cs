@@ -170,11 +170,11 @@ public class OrderController : MonoBehaviour
 	{
 		foreach (string Key in GlobeClass.Products.Keys)
 		{
-			ProductData Temp = GlobeClass.Products[Key];
-			if (Temp.Title == Btn.transform.parent.GetComponent<OrderProduct>().ProductNumber)
+			ProductData data = GlobeClass.Products[Key];
+			if (data.Title == Btn.transform.parent.GetComponent<OrderProduct>().ProductNumber)
 			{
-				string Number = Temp.Title;
-				string Size = Temp.Size;
+				string Number = data.Title;
+				string Size = data.Size;
 				string Comment = string.Empty;
 				if (!string.IsNullOrEmpty(Number))
 				{
@@ -186,11 +186,11 @@ public class OrderController : MonoBehaviour
 				}
 				//判断背景墙
 				bool BJQ = false;
-				if(Temp.ProductType.Contains("bjq"))
+				if(data.ProductType.Contains("bjq"))
 				{
 					BJQ = true;
 				}
-				string imgUrl = "file://" + GlobeClass.EscapeURL(Temp.BigImage);
+				string imgUrl = "file://" + GlobeClass.EscapeURL(data.BigImage);
 				uguiShowProduct.Show(imgUrl, Comment , BJQ);
 				break;
 			}
@@ -301,8 +301,8 @@ public class OrderController : MonoBehaviour
 	public string GetPrice(string Type, string ProductType) {
 		if (GlobeClass.SceneModePrice.Contains (Type)) {
 			XmlNode Node = (XmlNode)GlobeClass.SceneModePrice [Type];
-			float temp = Node.Attributes [ProductType] != null ? float.Parse (Node.Attributes [ProductType].Value) : 0;
-			return ((float)(temp * PriceRatio)).ToString ("0.00");
+			float price = Node.Attributes [ProductType] != null ? float.Parse (Node.Attributes [ProductType].Value) : 0;
+			return ((float)(price * PriceRatio)).ToString ("0.00");
 		} else {
 			return "0";
 		}
@@ -312,9 +312,9 @@ public class OrderController : MonoBehaviour
 	/// result of 0 hides the light toggle in CreatOrder.
 	/// </summary>
 	public float GetLightPrice() {
-		string t = GlobeClass.OpenSceneName.ToUpper ();
-		if (GlobeClass.SceneModePrice.Contains (t)) {
-			XmlNode Node = (XmlNode)GlobeClass.SceneModePrice [t];
+		string openScene = GlobeClass.OpenSceneName.ToUpper ();
+		if (GlobeClass.SceneModePrice.Contains (openScene)) {
+			XmlNode Node = (XmlNode)GlobeClass.SceneModePrice [openScene];
 			float price = Node.Attributes ["price"]!=null?float.Parse (Node.Attributes ["price"].Value): 0;
 			return price * PriceRatio;
 		} else {
@@ -735,8 +735,8 @@ public class OrderController : MonoBehaviour
 		ImagePicker ip = gameObject.AddComponent<ElicitIce.ImagePicker>();
 		// The save name is the last folder of PlanPath followed by "SceneImage", so
 		// ".../plans/A12" gives "A12SceneImage".
-		string guid=PlanPath.Split (new char[]{ '/' }) [PlanPath.Split (new char[]{ '/' }).Length-1]+"SceneImage";
-		if(ip.SaveImage(PlanPath+"/SceneImage.jpg",guid)){
+		string imageName=PlanPath.Split (new char[]{ '/' }) [PlanPath.Split (new char[]{ '/' }).Length-1]+"SceneImage";
+		if(ip.SaveImage(PlanPath+"/SceneImage.jpg",imageName)){
 			UguiMessageBox.Show("提醒", "您的方案效果图已经保存到相册");
 		}else{
 			UguiMessageBox.Show("提示","保存失败，请重试");
