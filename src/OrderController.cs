@@ -302,7 +302,7 @@ public class OrderController : MonoBehaviour
 		if (GlobeClass.SceneModePrice.Contains (Type)) {
 			XmlNode Node = (XmlNode)GlobeClass.SceneModePrice [Type];
 			float price = Node.Attributes [ProductType] != null ? float.Parse (Node.Attributes [ProductType].Value) : 0;
-			return ((float)(price * PriceRatio)).ToString ("0.00");
+			return (price * PriceRatio).ToString ("0.00");
 		} else {
 			return "0";
 		}
