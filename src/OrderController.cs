@@ -339,8 +339,7 @@ public class OrderController : MonoBehaviour
 		float Total = 0;
 		for (int i = 0; i < ProductList.childCount; i++)
 		{
-			float temp = ProductList.GetChild(i).GetComponent<OrderProduct>().Price;
-			Total = Total + temp;
+			Total = Total + ProductList.GetChild(i).GetComponent<OrderProduct>().Price;
 		}
 		return Total;
 	}
