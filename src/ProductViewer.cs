@@ -76,8 +76,7 @@ public class ProductViewer : MonoBehaviour
             // Lists only products of the chosen series whose id is not in the exclusion table.
             if (data.ParentId == parentid&&!ToruleoutProductList.Contains(data.Id))
             {
-                ProductInformation temp = new ProductInformation(data.Id, data.Title, "file://" + GlobeClass.EscapeURL(data.MinImage));
-                products.Add(temp);
+                products.Add(new ProductInformation(data.Id, data.Title, "file://" + GlobeClass.EscapeURL(data.MinImage)));
             }
         }
 
@@ -111,8 +110,7 @@ public class ProductViewer : MonoBehaviour
             // too.
             if (data.Title.ToUpper().Contains(SelectText.ToUpper())&&!ToruleoutProductList.Contains(data.Id))
             {
-                ProductInformation temp = new ProductInformation(data.Id, data.Title, "file://" + GlobeClass.EscapeURL(data.MinImage));
-                products.Add(temp);
+                products.Add(new ProductInformation(data.Id, data.Title, "file://" + GlobeClass.EscapeURL(data.MinImage)));
             }
         }
         // When nothing matches, the current list stays as it was.
