@@ -133,9 +133,9 @@ public class ProductViewer : MonoBehaviour
 
             // Only the keys (product ids) are passed back. Their order follows the Hashtable, not
             // the order of selection.
-            foreach (DictionaryEntry key in  PList.SelectProduts)
+            foreach (DictionaryEntry entry in  PList.SelectProduts)
             {
-                values.Add(key.Key);
+                values.Add(entry.Key);
             }
             if(CallBack!=null)
             CallBack(values);
