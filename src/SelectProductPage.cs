@@ -44,7 +44,7 @@ public class SelectProductPage : PageListBase
     {
         StartCoroutine(SetProduct(Items));
     }
-    IEnumerator SetProduct(ArrayList templist)
+    IEnumerator SetProduct(ArrayList products)
     {
         // While true, Select_Click ignores toggle changes, so restoring each item's isOn below
         // does not add or remove selections.
@@ -54,15 +54,15 @@ public class SelectProductPage : PageListBase
         int pindex = 0;
         // pindex only advances for images that loaded, so failed loads leave no gap.
         // GameObjectItems needs at least as many slots as loaded products.
-        for (int i = 0; i < templist.Count; i++)
+        for (int i = 0; i < products.Count; i++)
         {
 
-            ProductInformation temp = (ProductInformation)templist[i];
-            LoadTexture = new WWW(temp.Product_Path);
+            ProductInformation product = (ProductInformation)products[i];
+            LoadTexture = new WWW(product.Product_Path);
             yield return LoadTexture;
             if (string.IsNullOrEmpty(LoadTexture.error))
             {
-                if(SelectProduts.Contains(temp.Product_ID))
+                if(SelectProduts.Contains(product.Product_ID))
                 {
                     GameObjectItems[pindex].transform.GetComponent<Toggle>().isOn = true;
                 }
@@ -74,8 +74,8 @@ public class SelectProductPage : PageListBase
 
                 // The item name carries the product id that Select_Click uses as the selection
                 // key.
-                GameObjectItems[pindex].name = temp.Product_ID;
-                GameObjectItems[pindex].transform.FindChild("ProductName").GetComponent<Text>().text = "编号：" + temp.Product_Name;
+                GameObjectItems[pindex].name = product.Product_ID;
+                GameObjectItems[pindex].transform.FindChild("ProductName").GetComponent<Text>().text = "编号：" + product.Product_Name;
                 GameObjectItems[pindex].SetActive(true);
                 pindex++;
             }
