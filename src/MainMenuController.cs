@@ -90,7 +90,7 @@ public class MainMenuController : MonoBehaviour
     {
         UguiMessageBox.Show("提示", "当前账号:" + UserDataHelper.User_Name + "\n您确定要退出该账号吗?", UguiMessageButtonStyle.OkAndCanel,
         (UguiMessageButton Ubtn) => {
-            if (Ubtn == UguiMessageButton.OK)
+            if (Ubtn == UguiMessageButton.Ok)
             {
                 //退出
                 GlobeClass.UnLoadData();

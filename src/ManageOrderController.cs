@@ -565,7 +565,7 @@ public class ManageOrderController : MonoBehaviour
     {
         UguiMessageBox.Show("提示", "您确定要从列表中删除该产品吗？", UguiMessageButtonStyle.OkAndCanel, (Ubtn) =>
         {
-            if (Ubtn == UguiMessageButton.OK)
+            if (Ubtn == UguiMessageButton.Ok)
             {
                 // The row is unparented before it is destroyed, so the CalculateTotal call below
                 // no longer counts it in childCount within the same frame.
@@ -600,7 +600,7 @@ public class ManageOrderController : MonoBehaviour
                         AddressText.text = "姓名：" + NameInput.text + "    联系电话：" + PhoneInput.text + "\n地址：" + AddressInput.text;
                         AddressEdit.SetActive(false);
                         AddressInformation.SetActive(true);
-                        if (Ubtn == UguiMessageButton.OK)
+                        if (Ubtn == UguiMessageButton.Ok)
                         {
                             StartCoroutine(AddCustomer(CustomerName, CustomerPhone, CustomerAddress));
                         }
@@ -662,7 +662,7 @@ public class ManageOrderController : MonoBehaviour
             // details.
             UguiMessageBox.Show("提示", "添加失败，是否重试？", UguiMessageButtonStyle.OkAndCanel, (Ubtn) =>
             {
-                if (Ubtn == UguiMessageButton.OK)
+                if (Ubtn == UguiMessageButton.Ok)
                 {
                     StartCoroutine(AddCustomer(cName, cPhone, cAddress));
                 }
@@ -714,7 +714,7 @@ public class ManageOrderController : MonoBehaviour
                 {
                     UguiMessageBox.Show("提示", "该订单合计为‘0’，确定要提交吗？", UguiMessageButtonStyle.OkAndCanel, (Ubtn) =>
                     {
-                        if (Ubtn == UguiMessageButton.OK)
+                        if (Ubtn == UguiMessageButton.Ok)
                         {
                             // The coroutine is started by name as a string, so renaming
                             // SumbitNetWork breaks this call without any compile error.

@@ -413,7 +413,7 @@ public class OrderController : MonoBehaviour
 	private void DeleteProduct(Button Btn)
 	{
 		UguiMessageBox.Show("提示", "您确定要从列表中删除该产品吗？", UguiMessageButtonStyle.OkAndCanel, (UguiMessageButton Ubtn) => {
-			if (Ubtn == UguiMessageButton.OK)
+			if (Ubtn == UguiMessageButton.Ok)
 			{
 				// Detaching first removes the row from ProductList before the deferred Destroy.
 				// Because of that, the CalculateTotal below no longer counts its price.
@@ -442,7 +442,7 @@ public class OrderController : MonoBehaviour
 						AddressText.text ="姓名："+NameInput.text+"    联系电话："+PhoneInput.text+"\n地址："+AddressInput.text;
 						AddressEdit.SetActive(false);
 						AddressInformation.SetActive(true);
-						if (Ubtn == UguiMessageButton.OK)
+						if (Ubtn == UguiMessageButton.Ok)
 						{
 							StartCoroutine (AddCustomer(CustomerName, CustomerPhone, CustomerAddress));
 						}
@@ -499,7 +499,7 @@ public class OrderController : MonoBehaviour
 			// A network error offers a retry, which starts the same coroutine again with the same
 			// values.
 			UguiMessageBox.Show("提示", "添加失败，是否重试？", UguiMessageButtonStyle.OkAndCanel, (UguiMessageButton Ubtn) => {
-				if (Ubtn == UguiMessageButton.OK)
+				if (Ubtn == UguiMessageButton.Ok)
 				{
 					StartCoroutine(AddCustomer(cName, cPhone, cAddress));
 				}
@@ -563,7 +563,7 @@ public class OrderController : MonoBehaviour
 				{
 					// A zero total needs an explicit confirmation before the order is sent.
 					UguiMessageBox.Show("提示", "该订单合计为‘0’，确定要提交吗？", UguiMessageButtonStyle.OkAndCanel, (UguiMessageButton Ubtn) => {
-						if (Ubtn == UguiMessageButton.OK)
+						if (Ubtn == UguiMessageButton.Ok)
 						{
 							if (UserDataHelper.Loginway == "1")
 							{

@@ -111,7 +111,7 @@ public class PlanPage : PageListBase
     {
         UguiMessageBox.Show("提示", "您确定要删除该方案吗", UguiMessageButtonStyle.OkAndCanel, (UguiMessageButton Ubtn) =>
         {
-            if (Ubtn == UguiMessageButton.OK)
+            if (Ubtn == UguiMessageButton.Ok)
             {
                 // The name is the part after '*' in the item name. It is what the database deletes
                 // by, while the folder path comes from the item at the same index.

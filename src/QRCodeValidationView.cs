@@ -106,7 +106,7 @@ public class QRCodeValidationView : MonoBehaviour
             // Retrying skips the 5 second wait.
             UguiMessageBox.Show("提示", "服务器失联了，是否重试？", UguiMessageButtonStyle.OkAndCanel, (Ubtn) =>
              {
-                 if (Ubtn == UguiMessageButton.Button_Ok)
+                 if (Ubtn == UguiMessageButton.Ok)
                  {
                      StartCoroutine(ValidationAddress(false));
                  }
