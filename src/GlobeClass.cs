@@ -525,14 +525,6 @@ public static class GlobeClass
     }
 
     /// <summary>
-    /// 画布高度（参考单位）
-    /// </summary>
-    public static float GetScaleSceneHeight()
-    {
-        return UICanvesScaler.GetScaleHeight();
-    }
-
-    /// <summary>
     /// VR 眼镜模式只在手机上提供
     /// </summary>
     public static bool IsEnableVR()

@@ -18,7 +18,7 @@ public class UserVRPage : PageListBase
     public override void AdaptiveScreen()
     {
         GridLayoutGroup GridLayoutGroup = List.GetComponent<GridLayoutGroup>();
-        float ContentHeight = GlobeClass.GetScaleSceneHeight() - Mathf.Abs(GetComponent<RectTransform>().offsetMax.y) - Mathf.Abs(GetComponent<RectTransform>().offsetMin.y) - ParentPadding;
+        float ContentHeight = UICanvesScaler.GetScaleHeight() - Mathf.Abs(GetComponent<RectTransform>().offsetMax.y) - Mathf.Abs(GetComponent<RectTransform>().offsetMin.y) - ParentPadding;
         int LineNumber = Mathf.FloorToInt(ContentHeight / (GridLayoutGroup.cellSize.y + GridLayoutGroup.spacing.y));
         // The last row needs no trailing spacing, so a leftover taller than one cell still fits a
         // row. Example: height 700, cell 200 and spacing 40 give floor(700/240)=2 rows with 220
