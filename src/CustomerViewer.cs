@@ -66,13 +66,13 @@ public class CustomerViewer : MonoBehaviour {
 					XmlNodeList xnl = xmlDoc.SelectSingleNode("note").ChildNodes;
 					// The list is replaced only after every node parses, so a bad response leaves the
 					// previous customers in place.
-					System.Collections.ArrayList Temp = new System.Collections.ArrayList();
+					System.Collections.ArrayList Customers = new System.Collections.ArrayList();
 					foreach (XmlNode node in xnl){
-						Temp.Add( new CustomerData(node.Attributes["id"].Value, node.Attributes["title"].Value, 
+						Customers.Add( new CustomerData(node.Attributes["id"].Value, node.Attributes["title"].Value, 
 							                node.Attributes["phone"].Value, node.Attributes["address"].Value));
 					}
 					MainItems.Clear();
-					MainItems.AddRange(Temp);
+					MainItems.AddRange(Customers);
 					CPage.SetItems(MainItems);
 				}catch{
 					UguiMessageBox.Show("提示","服务器故障，请重试");
